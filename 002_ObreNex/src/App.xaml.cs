@@ -1,0 +1,97 @@
+using Prism;
+using Prism.Behaviors;
+using Prism.Ioc;
+using ObreNex.Views;
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using nexus.protocols.ble;
+using ObreNex.Views.PopupViews;
+using ApplicationInterfaces.DependencyServices;
+using ApplicationModels.Translation;
+using ObreNex.Resources;
+using ApplicationInterfaces.Brandings;
+using System.Collections.Generic;
+using Prism.Unity;
+
+namespace ObreNex
+{
+    public partial class App : PrismApplication
+    {
+        public static IBluetoothLowEnergyAdapter Adapter { get; set; }
+
+        public App(IBluetoothLowEnergyAdapter iAdapter)
+        {
+            InitializeComponent();
+            Adapter = iAdapter;
+        }
+
+        public App(IPlatformInitializer initializer, IBluetoothLowEnergyAdapter iAdapter) : base(initializer)
+        {
+            Adapter = iAdapter;
+        }
+        
+        protected override async void OnInitialized()
+        {
+            InitializeComponent();
+
+            try
+            {
+
+                SetStylingResources();
+
+                if (Device.RuntimePlatform == Device.iOS || Device.RuntimePlatform == Device.Android)
+                {
+                    CultureInfo ci = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
+                    AppLanguage.Culture = ci;
+                }
+
+                await NavigationService.NavigateAsync(new Uri("/NavigationPage/StartupPage", UriKind.Absolute));
+            }
+            catch (Exception ex)
+            {
+                Label err = new Label { Text = $"Exception: {ex}" };
+                var stack = new StackLayout
+                {
+                    VerticalOptions = LayoutOptions.Center,
+                    Padding = new Thickness(0, 10, 0, 10)
+                };
+                stack.Children.Add(err);
+                ScrollView scroll = new ScrollView();
+                scroll.Content = stack;
+                MainPage = new ContentPage
+                {
+                    Content = scroll
+                };
+            }
+        }
+
+        private void SetStylingResources()
+        {
+            List<Style> styles = GetStyles();
+            foreach (var style in styles)
+            {
+                Resources.Add(style);
+            }
+        }
+
+        private List<Style> GetStyles()
+        {
+            IBrandDesign brand = Container.Resolve<IBrandDesign>();
+            return brand.GetStyles();
+        }
+
+        protected override void OnStart()
+        {
+        }
+
+        protected override void OnSleep()
+        {
+        }
+
+        protected override void OnResume()
+        {
+        }
+    }
+}

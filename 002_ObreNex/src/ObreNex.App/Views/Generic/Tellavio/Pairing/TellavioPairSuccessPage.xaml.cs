@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio.Pairing
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioPairSuccessPage : ContentPage
+    {
+        public TellavioPairSuccessPage() =>
+            InitializeComponent();
+    }
+}

@@ -1,0 +1,15 @@
+using ObreNex.MarkupExtensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Infrastructure
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MainMenu : MasterDetailPage
+    {
+        public MainMenu()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using Lanvovo;
+using System;
+using System.Reflection;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.MarkupExtensions
+{
+    [ContentProperty("Source")]
+    public class ImageResourceExtension : IMarkupExtension
+    {
+        public string Source { get; set; }
+
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            if (Source == null)
+                return null;
+
+            ImageSource imageSource = null;
+
+           
+                imageSource = ImageSource.FromResource(Source, typeof(LanvovoClass).GetTypeInfo().Assembly);
+          
+            return imageSource;
+        }
+    }
+}

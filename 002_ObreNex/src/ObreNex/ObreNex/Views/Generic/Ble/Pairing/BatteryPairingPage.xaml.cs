@@ -1,0 +1,56 @@
+using System;
+
+using Xamarin.Forms;
+
+namespace ObreNex.Views.Generic.Ble.Pairing {
+    public partial class BatteryPairingPage : ContentPage {
+
+        private bool isScaling = true;
+
+        public BatteryPairingPage() {
+            InitializeComponent();
+        }
+
+        private async void ScaleImage(Image image) {
+            var isCancelled = await image.ScaleTo(2, 4000);
+            if (!isCancelled) {
+                await image.ScaleTo(1, 1);
+            }
+            ScaleImage(image);
+        }
+
+        private async void FadeImage(Image image) {
+            var isCancelled = await image.FadeTo(0, 4000);
+            if (!isCancelled) {
+                await image.FadeTo(1, 1);
+            }
+            FadeImage(image);
+        }
+
+        private async void InitImageScaleAndFade() {
+            ScaleImage(PulseScale);
+            FadeImage(PulseScale);
+            await System.Threading.Tasks.Task.Delay(1002);
+            ScaleImage(PulseScale1);
+            FadeImage(PulseScale1);
+            await System.Threading.Tasks.Task.Delay(1002);
+            ScaleImage(PulseScale2);
+            FadeImage(PulseScale2);
+            await System.Threading.Tasks.Task.Delay(1002);
+            ScaleImage(PulseScale3);
+            FadeImage(PulseScale3);
+        }
+
+        protected override void OnAppearing() {
+            base.OnAppearing();
+            if (isScaling) {
+                isScaling = false;
+                InitImageScaleAndFade();
+            }
+        }
+
+        protected override void OnDisappearing() {
+            base.OnDisappearing();
+        }
+    }
+}

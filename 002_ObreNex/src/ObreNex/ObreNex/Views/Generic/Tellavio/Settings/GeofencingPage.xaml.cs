@@ -1,0 +1,15 @@
+using System.Diagnostics.CodeAnalysis;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio.Settings
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GeofencingPage : ContentPage
+    {
+        public GeofencingPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ObreNex.Services.Language;
+using ObreNex.ViewModels.PrismPages.Generic.Infrastructure;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Infrastructure
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class StartupPage : ContentPage
+    {
+        public StartupPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio.Pairing
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioPairCodePage : ContentPage
+    {
+        public TellavioPairCodePage()
+        {
+            InitializeComponent();
+        }
+
+
+    }
+}

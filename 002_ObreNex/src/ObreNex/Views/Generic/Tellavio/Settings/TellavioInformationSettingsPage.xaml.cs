@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio.Settings
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioInformationSettingsPage : ContentPage
+    {
+        public TellavioInformationSettingsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

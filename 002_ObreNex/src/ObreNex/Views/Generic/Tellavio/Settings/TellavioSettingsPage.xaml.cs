@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio.Settings
+{
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioSettingsPage : TabbedPage
+    {
+        public TellavioSettingsPage()
+        {
+            InitializeComponent();
+        }
+	}
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Tellavio
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioEnterPinCodePage
+    {
+        public TellavioEnterPinCodePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace ObreNex.Views.Generic.Tellavio.Pairing
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TellavioPairingInformationPage : ContentPage
+    {
+        public TellavioPairingInformationPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

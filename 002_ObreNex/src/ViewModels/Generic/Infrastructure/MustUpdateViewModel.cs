@@ -1,0 +1,36 @@
+using ApplicationInterfaces.Brandings;
+using ApplicationInterfaces.Repositories;
+using ApplicationModels.Translation;
+using Prism.Navigation;
+using System;
+using Xamarin.Forms;
+
+namespace ObreNex.ViewModels.Generic.Infrastructure
+{
+    public class MustUpdateViewModel : BaseViewModel, INavigatedAware
+    {
+        public string AppUpdateText { get; set; }
+        public MustUpdateViewModel(INavigationService navigationService,
+            IUserRepository userRepository, IBrandDesign brandDesign) : base(navigationService)
+        {
+            BackgroundColor = brandDesign.BackgroundColor;
+            AppUpdateText = AppLanguage.MustUpdateApp;
+            Device.StartTimer(TimeSpan.FromSeconds(7), () =>
+            {
+                userRepository.Logout();
+                NavigateLoginRootAsync();
+                return false;
+            }
+            );
+        }
+
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+          
+        }
+
+        public void OnNavigatedTo(INavigationParameters parameters)
+        {
+        }
+    }
+}

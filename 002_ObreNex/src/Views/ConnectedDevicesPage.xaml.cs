@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace ObreNex.Views
+{
+    public partial class ConnectedDevicesPage : ContentPage
+    {
+        public ConnectedDevicesPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

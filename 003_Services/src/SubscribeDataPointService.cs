@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using ApplicationInterfaces.Services;
+using ApplicationModels.DataResult;
+using ApplicationModels.Enums;
+using Services.Helper;
+using ApplicationModels.Models;
+
+namespace Services
+{
+    public class SubscribeDataPointService : ISubscribeDataPointService
+    {
+        private readonly Dictionary<int, List<EventHandler<DataPointEventArgs>>> _callBacks;
+        private readonly Dictionary<int, DevicePollManager> _pollManagers;
+
+        private readonly IDeviceService _deviceService;
+      
+
+        public SubscribeDataPointService(IDeviceService deviceService)
+        {
+            _deviceService = deviceService;
+            _callBacks = new Dictionary<int, List<EventHandler<DataPointEventArgs>>>();
+            _pollManagers = new Dictionary<int, DevicePollManager>();
+      
+            
+        }
+
+        private bool DoesListContainCallback(EventHandler<DataPointEventArgs> callback, int deviceId)
+        {
+            if (_callBacks.ContainsKey(deviceId))
+            {
+                var callbackList = _callBacks[deviceId];
+                foreach (var action in callbackList)
+                {
+                    if (action.Equals(callback))
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Adds all datapoints to poll list and poll them until all callbacks are unsubbed 
+        /// </summary>
+        /// <param name="deviceId">Device identifier</param>
+        /// <param name="datapointIndexes">Datapoints to subscribe</param>
+        /// <param name="callBack">Action to call, when data received</param>
+        /// <returns></returns>
+        public bool SubscribeDataPoints(int deviceId, List<XlinkParameter> datapointIndexes, EventHandler<DataPointEventArgs> callBack)
+        {
+            DevicePollManager ppm = null;
+            if (!_pollManagers.ContainsKey(deviceId))
+            {
+                ppm = new DevicePollManager(_deviceService);
+                _pollManagers.Add(deviceId, ppm);
+            }
+            else
+            {
+                ppm = _pollManagers[deviceId];
+            }
+
+            foreach (var index in datapointIndexes)
+            {
+                if (ppm.AddPoint(deviceId, index))
+                    ppm.ForcePollAsync(index);
+            }
+
+            if (!DoesListContainCallback(callBack, deviceId))
+            {
+                if (_callBacks.ContainsKey(deviceId))
+                    _callBacks[deviceId].Add(callBack);
+                else
+                {
+                    var list = new List<EventHandler<DataPointEventArgs>>();
+                    list.Add(callBack);
+                    _callBacks.Add(deviceId, list);
+                }
+            }
+            ppm.Init(deviceId, OnPollManagerDataPointChanged);
+            ppm.StartPoll();
+            return true;
+        }
+
+        private void OnPollManagerDataPointChanged(object sender, DataPointEventArgs eventArgs)
+        {
+            if (eventArgs != null)
+            {
+                var callbackList = _callBacks[eventArgs.DeviceId];
+                foreach (var action in callbackList)
+                {
+                    action.Invoke(this, eventArgs);
+                }
+            }
+        }
+        /// <summary>
+        /// Removes all datapoints from poll list and they won't show up in callback until 
+        /// user calls <see cref="SubscribeDataPoints"/> method again
+        /// </summary>
+        /// <param name="deviceId">Device identifier</param>
+        /// <param name="datapointIndexes">Datapoints to unsubscribe</param>
+        /// <returns></returns>
+        public bool UnSubscribeDataPoints(int deviceId, List<int> datapointIndexes)
+        {
+            _pollManagers.TryGetValue(deviceId, out var ppm);
+            if (ppm != null)
+            {
+                ppm.StopPoll();
+                _pollManagers.Remove(deviceId);
+                return true;
+            }
+            else
+                return false;
+        }
+
+        /// <summary>
+        /// Removes all datapoints from poll list and they won't show up in callback until 
+        /// user calls <see cref="SubscribeDataPoints"/> method again
+        /// </summary>
+        /// <param name="deviceId">Device identifier</param>
+        /// <returns>Was unsubbing succeeful</returns>
+        public bool UnSubscribeAllDataPointsForDevice(int deviceId)
+        {
+            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            {
+                ppm?.StopPoll();
+                _pollManagers?.Remove(deviceId);
+                return true;
+            }
+            else
+                return false;
+        }
+
+        public void ForceReadDataPoints(int deviceId, XlinkParameter parameter)
+        {
+            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            {
+                ppm.ForcePollAsync(parameter);
+            }
+        }
+
+        public void StartReadOut(int deviceId)
+        {
+            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            {
+                ppm?.StartPoll();
+            }
+        }
+
+        public void PauseReadOut(int deviceId)
+        {
+            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            {
+                ppm.PausePoll();
+            }
+        }
+
+        public void ResumeReadOut(int deviceId)
+        {
+            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            {
+                ppm.ResumePoll();
+            }
+        }
+    }
+}

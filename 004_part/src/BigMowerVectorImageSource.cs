@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Dravetra
+{
+    public partial class DravetraClass
+    {
+        public ImageSource BigMowerImageSource
+        {
+            get
+            {
+                return ImageSource.FromResource("Dravetra.Images.BigMower.png");
+            }
+        }
+    }
+}

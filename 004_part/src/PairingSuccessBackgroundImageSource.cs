@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Dravetra
+{
+    public partial class DravetraClass
+    {
+        public ImageSource PairingSuccessBackgroundImageSource
+        {
+            get
+            {
+                return ImageSource.FromResource("Dravetra.Images.pairsuccess.png");
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+
+namespace Dravetra
+{
+    public partial class DravetraClass
+    {
+        public ImageSource BlePairingPulseCirclImageSource
+        {
+            get;
+        }
+
+        public Color AvatarNameColor
+        {
+            get
+            {
+                return MenuTextColor;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ApplicationInterfaces.Brandings
+{
+    public enum StyleClasses
+    {
+        AccentButton,
+        GhostButton,
+        InvertedButton,
+        LinkButton
+    }
+}

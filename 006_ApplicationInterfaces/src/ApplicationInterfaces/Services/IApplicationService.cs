@@ -1,0 +1,9 @@
+namespace ApplicationInterfaces.Services
+{
+    using System.Threading.Tasks;
+
+    public interface IApplicationService
+    {
+        Task<LatestAppInfoDto> GetUpdateAppInfoAsync(System.Version version);
+    }
+}

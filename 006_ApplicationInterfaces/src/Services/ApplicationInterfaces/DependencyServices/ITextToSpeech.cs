@@ -1,0 +1,7 @@
+namespace ApplicationInterfaces.DependencyServices
+{
+    public interface ITextToSpeech
+    {
+        void Speak(string text);
+    }
+}

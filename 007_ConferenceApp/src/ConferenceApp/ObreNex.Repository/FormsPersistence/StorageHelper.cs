@@ -1,0 +1,48 @@
+using System;
+using Newtonsoft.Json;
+
+namespace ObreNex.Repository.FormsPersistence
+{
+    /// <summary>
+    /// Storage helper.
+    /// </summary>
+    public static class StorageHelper
+    {
+        /// <summary>
+        /// Serializes to json.
+        /// </summary>
+        /// <returns>The to json.</returns>
+        /// <param name="obj">Object.</param>
+        public static string SerializeToJson(object obj)
+        {
+            try
+            {
+                var serializedObj = JsonConvert.SerializeObject(obj);
+                return serializedObj;
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Deserializes from json.
+        /// </summary>
+        /// <returns>The from json.</returns>
+        /// <param name="jsonObj">Json object.</param>
+        /// <typeparam name="T">The 1st type parameter.</typeparam>
+        public static T DeserializeFromJson<T>(string jsonObj)
+        {
+            try
+            {
+                var currObj = JsonConvert.DeserializeObject<T>(jsonObj);
+                return currObj;
+            }
+            catch (Exception)
+            {
+                return default(T);
+            }
+        }
+    }
+}

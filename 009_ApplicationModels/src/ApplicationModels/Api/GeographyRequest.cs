@@ -1,0 +1,10 @@
+namespace ApplicationModels.Api
+{
+    public class GeographyRequest
+    {
+        /// <summary>
+        /// 经纬度
+        /// </summary>
+        public string param { get; set; }
+    }
+}

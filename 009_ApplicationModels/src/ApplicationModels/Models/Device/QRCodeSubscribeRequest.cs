@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+using XLinkHttpModels.XLinkRestfulEnum;
+
+namespace ApplicationModels.Models.Device
+{
+    public class QRCodeSubscribeRequest
+    {
+        [JsonProperty(PropertyName = "qrcode")] public string qrCode { get; set; }
+    }
+}

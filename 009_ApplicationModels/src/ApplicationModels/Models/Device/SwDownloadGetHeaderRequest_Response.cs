@@ -1,0 +1,10 @@
+namespace ApplicationModels.Models.Device
+{
+    public class SwDownloadGetHeaderRequest
+    {
+    }
+
+    public class SwDownloadGetHeaderResponse
+    {
+    }
+}

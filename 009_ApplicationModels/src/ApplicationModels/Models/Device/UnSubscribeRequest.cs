@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+using XLinkHttpModels.XLinkRestfulEnum;
+
+namespace ApplicationModels.Models.Device
+{
+    public class UnSubscribeRequest
+    {
+        [JsonProperty(PropertyName = "device_id")]
+        public string deviceId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ApplicationModels.Models
+{
+    public enum Order
+    {
+        ASCEND,
+        DESCEND
+    }
+}

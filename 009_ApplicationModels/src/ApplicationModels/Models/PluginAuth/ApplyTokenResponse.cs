@@ -1,0 +1,15 @@
+using Newtonsoft.Json;
+
+namespace ApplicationModels.Models.PluginAuth
+{
+    public class ApplyTokenResponse
+    {
+
+        [JsonProperty(PropertyName = "app_id")]
+        public string appId { get; set; }
+        [JsonProperty(PropertyName = "access_token")]
+        public string accessToken { get; set; }
+
+
+    }
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace ApplicationModels.Models.Privacy
+{
+    public class PrivacyDeleteItem
+    {
+        [JsonProperty(PropertyName = "privacy_id")]
+        public int PrivacyId { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace ApplicationModels.Models.Privacy
+{
+    /// <summary>
+    /// 厂商的用户隐私数据模型
+    /// </summary>
+    public class UserPrivacyDataResponse
+    {
+        public int Count { get; set; }
+        public IList<UserPrivacyItem> List { get; set; }
+
+    }
+}

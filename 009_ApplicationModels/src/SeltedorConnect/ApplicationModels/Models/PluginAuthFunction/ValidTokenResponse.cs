@@ -1,0 +1,45 @@
+namespace ApplicationModels.Models.PluginAuthFunction
+{
+    using IxreRelHttpModels.IxreRelRestfulEnum;
+
+    using Newtonsoft.Json;
+
+    public class ValidTokenResponse
+    {
+        [JsonProperty(PropertyName = "app_id")]
+        public string appId { get; set; }
+
+        public PluginRole role { get; set; }
+
+        // Maybe memberId or userId maybe deviceId or dealer
+        // Depend on [Role]!!!
+        [JsonProperty(PropertyName = "member_id")]
+        public int roleId { get; set; }
+
+        [JsonProperty(PropertyName = "user_id")]
+        public int roleId1
+        {
+            set
+            {
+                this.roleId = value;
+            }
+        }
+
+        [JsonProperty(PropertyName = "device_id")]
+        public int roleId2
+        {
+            set
+            {
+                this.roleId = value;
+            }
+        }
+        [JsonProperty(PropertyName = "dealer_id")]
+        public int roleId3
+        {
+            set
+            {
+                this.roleId = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApplicationModels.Models.ThirdParty
+{
+    public class InitPwdRequest
+    {
+        public string password { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApplicationModels.Models.User
+{
+    public class AvatarUploadResponse
+    {
+        public string url { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApplicationModels.Models.User
+{
+    public class EmailCaptchaRequest
+    {
+        public string email { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApplicationModels.Models.User
+{
+    public class EmailCaptchaResponse
+    {
+        public string url { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApplicationModels.Models.UserAuth
+{
+    public class EmailRegisterResponse
+    {
+        public string email { get; set; }
+    }
+}

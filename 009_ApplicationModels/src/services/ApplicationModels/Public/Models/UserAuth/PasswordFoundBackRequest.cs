@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+
+namespace ApplicationModels.Models.UserAuth
+{
+    public class PasswordFoundBackRequest
+    {
+        [JsonProperty(PropertyName = "corp_id")]
+        public string corpId { get; set; }
+        public string phone { get; set; }
+        [JsonProperty(PropertyName = "phone_zone")]
+        public string phoneZone { get; set; }
+        public string verifycode { get; set; }
+        [JsonProperty(PropertyName = "new_password")]
+        public string newPassword { get; set; }
+
+
+    }
+}
