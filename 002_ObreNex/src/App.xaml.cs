@@ -7,13 +7,15 @@ using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using nexus.protocols.ble;
-using ObreNex.Views.PopupViews;
 using ApplicationInterfaces.DependencyServices;
 using ApplicationModels.Translation;
-using ObreNex.Resources;
 using ApplicationInterfaces.Brandings;
 using System.Collections.Generic;
 using Prism.Unity;
+using ApplicationInterfaces.Repositories;
+using ObreNex.Repository;
+using ObreNex.ViewModels.Generic.Infrastructure;
+using ObreNex.Views.Generic.Infrastructure;
 
 namespace ObreNex
 {
@@ -65,6 +67,16 @@ namespace ObreNex
                     Content = scroll
                 };
             }
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IBrandDesign, Lanvovo.LanvovoClass>();
+            containerRegistry.RegisterSingleton<IUserRepository, UserRepository>();
+            containerRegistry.RegisterSingleton<IEnvironmentStorage, EnvironmentStorage>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<StartupPage, StartupViewModel>();
         }
 
         private void SetStylingResources()

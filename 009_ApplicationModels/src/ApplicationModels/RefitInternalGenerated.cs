@@ -510,22 +510,22 @@ namespace ApplicationModels.Api
 
 
         /// <inheritdoc />
-        global::System.Threading.Tasks.Task<global::ApplicationModels.LatestAppVersionResponse> global::ApplicationModels.Api.IApplicationManagement.GetLatestAndroidVersionInfo(string appId, string corpId, string accessToken)
+        global::System.Threading.Tasks.Task<global::ApplicationModels.Api.LatestAppVersionResponse> global::ApplicationModels.Api.IApplicationManagement.GetLatestAndroidVersionInfo(string appId, string corpId, string accessToken)
         {
             var arguments = new object[] { appId, corpId, accessToken };
             var func = requestBuilder.BuildRestResultFuncForMethod("GetLatestAndroidVersionInfo", new global::System.Type[] { typeof(string), typeof(string), typeof(string) });
-            return (global::System.Threading.Tasks.Task<global::ApplicationModels.LatestAppVersionResponse>)func(Client, arguments);
+            return (global::System.Threading.Tasks.Task<global::ApplicationModels.Api.LatestAppVersionResponse>)func(Client, arguments);
         }
 
 
 
 
         /// <inheritdoc />
-        global::System.Threading.Tasks.Task<global::ApplicationModels.LatestiOSAppVersionResponse> global::ApplicationModels.Api.IApplicationManagement.GetLatestiOSVersionInfo(string appId, string corpId, string accessToken)
+        global::System.Threading.Tasks.Task<global::ApplicationModels.Api.LatestiOSAppVersionResponse> global::ApplicationModels.Api.IApplicationManagement.GetLatestiOSVersionInfo(string appId, string corpId, string accessToken)
         {
             var arguments = new object[] { appId, corpId, accessToken };
             var func = requestBuilder.BuildRestResultFuncForMethod("GetLatestiOSVersionInfo", new global::System.Type[] { typeof(string), typeof(string), typeof(string) });
-            return (global::System.Threading.Tasks.Task<global::ApplicationModels.LatestiOSAppVersionResponse>)func(Client, arguments);
+            return (global::System.Threading.Tasks.Task<global::ApplicationModels.Api.LatestiOSAppVersionResponse>)func(Client, arguments);
         }
 
     }
@@ -554,10 +554,10 @@ namespace ApplicationModels.Api
 
 
         /// <inheritdoc />
-        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CountryListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationCountryListAsync(global::ApplicationModels.GeographyRequest param, string token)
+        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CountryListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationCountryListAsync(global::ApplicationModels.Api.GeographyRequest param, string token)
         {
             var arguments = new object[] { param, token };
-            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationCountryListAsync", new global::System.Type[] { typeof(global::ApplicationModels.GeographyRequest), typeof(string) });
+            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationCountryListAsync", new global::System.Type[] { typeof(global::ApplicationModels.Api.GeographyRequest), typeof(string) });
             return (global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CountryListResponse>)func(Client, arguments);
         }
 
@@ -565,10 +565,10 @@ namespace ApplicationModels.Api
 
 
         /// <inheritdoc />
-        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.ProvinceListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationProvinceListAsync(global::ApplicationModels.GeographyRequest param, string token)
+        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.ProvinceListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationProvinceListAsync(global::ApplicationModels.Api.GeographyRequest param, string token)
         {
             var arguments = new object[] { param, token };
-            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationProvinceListAsync", new global::System.Type[] { typeof(global::ApplicationModels.GeographyRequest), typeof(string) });
+            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationProvinceListAsync", new global::System.Type[] { typeof(global::ApplicationModels.Api.GeographyRequest), typeof(string) });
             return (global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.ProvinceListResponse>)func(Client, arguments);
         }
 
@@ -576,10 +576,10 @@ namespace ApplicationModels.Api
 
 
         /// <inheritdoc />
-        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CityListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationCityListAsync(global::ApplicationModels.GeographyRequest param, string token)
+        global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CityListResponse> global::ApplicationModels.Api.IGeographyApi.GetGeographyLocationCityListAsync(global::ApplicationModels.Api.GeographyRequest param, string token)
         {
             var arguments = new object[] { param, token };
-            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationCityListAsync", new global::System.Type[] { typeof(global::ApplicationModels.GeographyRequest), typeof(string) });
+            var func = requestBuilder.BuildRestResultFuncForMethod("GetGeographyLocationCityListAsync", new global::System.Type[] { typeof(global::ApplicationModels.Api.GeographyRequest), typeof(string) });
             return (global::System.Threading.Tasks.Task<global::ApplicationModels.Models.Geography.CityListResponse>)func(Client, arguments);
         }
 

@@ -17,5 +17,7 @@ namespace BleAgent.DFU
         Successful,          // 12
         Fail,                // 13
         Cancel,
+        EntireDfuFinish,
+        EntireDfuError,
     }
 }

@@ -7,7 +7,8 @@ namespace BleAgent.Command.CommandQueue
         public enum PhonePlatformType
         {
             iOS,
-            Android
+            Android,
+            IOS = iOS
         }
 
         public enum Type
@@ -17,7 +18,9 @@ namespace BleAgent.Command.CommandQueue
             Notify,
             DfuWriteControl,
             DfuWritePackage,
-            DfuNotify
+            DfuNotify,
+            WRITE = Write,
+            OneTime = Write
         }
 
         private PhonePlatformType _platformType;

@@ -47,7 +47,15 @@ namespace BleAgent
             Connecting,
             Connected,
             ConnectSuccessFul,
-            ConnectFail
+            ConnectFail,
+            StatusDisconnected = Disconnected,
+            StatusDisconnecting = Disconnecting,
+            StatusDisconnectCompleted = ConnectFail,
+            StatusConnecting = Connecting,
+            StatusConnected = Connected,
+            StatusServicesDiscovered = ConnectSuccessFul,
+            CONNECTED = ConnectSuccessFul,
+            CentralDisconnect = ConnectFail
         }
         public MyConnectionProgress connState = MyConnectionProgress.Disconnected;
 

@@ -272,7 +272,7 @@ namespace BleAgent
             return false;
         }
 
-        public void AddDevice2Dic(string macAddress, IBlePeripheral Device)
+        public void AddDevice2Dic(string macAddress, IBlePeripheral Device = null)
         {
             macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))

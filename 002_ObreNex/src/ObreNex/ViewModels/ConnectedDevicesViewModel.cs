@@ -32,7 +32,7 @@ using DependencyServices = ObreNex.Constants.DependencyServices;
 using Device = Xamarin.Forms.Device;
 using BleAgent;
 using Xamarin.Essentials;
-using BleAgent.BLEDeviceOperator;
+using static BleAgent.BLEDeviceOperator;
 using BleAgent.Command.ReadCommand;
 using BleAgent.Command;
 using ObreNex.ViewDTO.BleDeviceItem;

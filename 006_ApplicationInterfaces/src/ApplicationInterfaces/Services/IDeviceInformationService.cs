@@ -12,6 +12,6 @@ namespace ApplicationInterfaces.Services
 
         Task<string> GetCuttingBootVersionAsync(int deviceId);
 
-        Task<(double Lat, double Lon)> GetGpsPositionForMowerAsync(int deviceId);
+        Task<(double latitude, double longitude)> GetGpsPositionForMowerAsync(int deviceId);
     }
 }

@@ -13,7 +13,7 @@ namespace ApplicationInterfaces.Services
     {
         Task<Result<DeviceStatusResponse>> GetDeviceStatus(int deviceId);
 
-        Task<Result<SubscribeDevicesResponse>> GetUserSubscribeDevices(int userid, IDictionary<string, object> map);
+        Task<Result<SubscribeDevicesResponse>> GetUserSubscribeDevices(int userid, IDictionary<string, object> map = null);
 
         Task<Result<DeviceInfo>> GetDeviceSubscribedInfo(int userId, int deviceId);
 
@@ -33,7 +33,7 @@ namespace ApplicationInterfaces.Services
 
         Task<Result<ReturnCode>> StopMowerAsync(int deviceId);
 
-        Task<Result<ReturnCode>> ParkMowerAsync(int deviceId, ushort minutesParkTime);
+        Task<Result<ReturnCode>> ParkMowerAsync(int deviceId, ushort minutesParkTime = 0);
 
         Task<Result<CommandResponse>> SendCommandRawAsync(int devId, string hexData, int index = 0);
 

@@ -44,7 +44,22 @@ namespace ApplicationInterfaces.Services
         SubscribeAlreadyDone,
 
         // Returnvalues that can not be paired at all
-        ValidationFailed
+        ValidationFailed,
+
+        // the names PairDeviceService and the view models use
+        ResidualFormerUpgrade,
+        NoDevice,
+        PairNotAllowed,
+        PairCommFail,
+        OK = Ok,
+        Success = Ok,
+        DeviceAlreadyBonded = ResidualFormerUpgrade,
+        DeviceAlreadySubscribed = SubscribeAlreadyDone,
+        InvalidSerialNumber = ValidationFailed,
+        UserCodeValidationFailed = PairFailedWrongCode,
+        DeviceNotReady = PairFailedMowerUnavailable,
+        PairCallException = PairFailedUnknownReason,
+        CommandResponseError = PairFailedNotReachedEndpoint
     }
 
     public interface IPairDeviceService

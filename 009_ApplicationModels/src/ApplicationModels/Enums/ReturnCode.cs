@@ -30,6 +30,17 @@ namespace ApplicationModels.Enums
 		/// PIN code needed.
 		/// ReturnCode.ErrorPinCodeNeeded.
 		/// </summary>
-		ErrorPinCodeNeeded = 4
+		ErrorPinCodeNeeded = 4,
+		Ok = OK,
+		Success = OK,
+		Error = ErrorUnknown,
+		SetSettingPinCodeError = ErrorPinCodeNeeded,
+		WrongPin = ErrorPinCodeNeeded,
+		UserAccessControlError = ErrorPinCodeNeeded,
+
+		// HTTP-like values, as a CommandResponse.Status cast to ReturnCode gives them
+		ActionFailed = 400,
+		NotFound = 404,
+		ServerError = 500
 	}
 }

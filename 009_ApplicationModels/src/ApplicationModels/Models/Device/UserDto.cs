@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using XLinkHttpModels.XLinkRestfulEnum;
+using static XLinkHttpModels.XLinkRestfulEnum;
 
 namespace ApplicationModels.Models.Device
 {

@@ -1,5 +1,3 @@
-using ObreNex.Services.Language;
-using ObreNex.ViewModels.PrismPages.Generic.Infrastructure;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -16,7 +16,7 @@ using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.Thirdparty.DFUUpdata.Model;
 using ApplicationModels.Translation;
 using BleAgent;
-using BleAgent.BLEDeviceOperator;
+using static BleAgent.BLEDeviceOperator;
 using BleAgent.Command;
 using BleAgent.Command.CommandQueue;
 using BleAgent.Command.WriteCommand;

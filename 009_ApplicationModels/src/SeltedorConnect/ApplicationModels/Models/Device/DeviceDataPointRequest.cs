@@ -3,7 +3,7 @@ namespace ApplicationModels.Models.Device
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;
-    using IxreRelHttpModels.IxreRelRestfulEnum;
+    using static XLinkHttpModels.XLinkRestfulEnum;
 
     [Obsolete]
     public class DeviceDataPointRequest

@@ -1,7 +1,7 @@
 namespace ApplicationModels.Models.Device
 {
     using Newtonsoft.Json;
-    using IxreRelHttpModels.IxreRelRestfulEnum;
+    using static XLinkHttpModels.XLinkRestfulEnum;
 
     public class DeviceResponse
     {

@@ -5,7 +5,7 @@ namespace ApplicationModels.Models.Device
     public class DeviceSnapshotRequest
     {
         [JsonProperty(PropertyName = "sort_by_date")]
-        public IxreRelHttpModels.IxreRelRestfulEnum.Sort sortByDate;
+        public XLinkHttpModels.XLinkRestfulEnum.Sort sortByDate;
 
         public int offset { set; get; } //不设置为0
         public int limit { set; get; } //不设置为15

@@ -1,6 +1,6 @@
 namespace ApplicationModels.Models.PluginAuthFunction
 {
-    using IxreRelHttpModels.IxreRelRestfulEnum;
+    using static XLinkHttpModels.XLinkRestfulEnum;
 
     using Newtonsoft.Json;
 

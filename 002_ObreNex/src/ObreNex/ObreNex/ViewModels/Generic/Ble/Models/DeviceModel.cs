@@ -1,6 +1,6 @@
 using Acr.UserDialogs;
 using BleAgent;
-using BleAgent.BLEDeviceOperator;
+using static BleAgent.BLEDeviceOperator;
 using BleAgent.Scan;
 using ObreNex.Helpers;
 using ObreNex.ViewModels.Generic.Ble.DataPoint;

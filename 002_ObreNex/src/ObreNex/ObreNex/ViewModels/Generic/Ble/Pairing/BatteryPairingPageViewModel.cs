@@ -7,7 +7,7 @@ using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.Models.Http;
 using ApplicationModels.Translation;
 using BleAgent;
-using BleAgent.BLEDeviceOperator;
+using static BleAgent.BLEDeviceOperator;
 using BleAgent.Command.WriteCommand;
 using BleAgent.Interface;
 using BleAgent.Log;

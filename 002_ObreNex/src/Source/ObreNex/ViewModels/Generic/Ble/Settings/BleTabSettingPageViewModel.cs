@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BleAgent;
-using BleAgent.BLEDeviceOperator;
+using static BleAgent.BLEDeviceOperator;
 using BleAgent.Command.CommandQueue;
 using BleAgent.Command.WriteCommand;
 using BleAgent.Models;

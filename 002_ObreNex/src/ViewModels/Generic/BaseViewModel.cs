@@ -1,0 +1,63 @@
+#region Using Directives
+
+using Prism.Mvvm;
+using Prism.Navigation;
+using Xamarin.Forms;
+
+#endregion
+
+namespace ObreNex.ViewModels.Generic
+{
+    /// <summary>
+    /// The base of the app's view models: the page's navigation service, the page title and background, and the
+    /// fire-and-forget navigation the commands use.
+    /// </summary>
+    public abstract class BaseViewModel : BindableBase
+    {
+        protected INavigationService pw;
+
+        private string _pageTitle;
+        private Color _backgroundColor;
+
+        protected BaseViewModel(INavigationService navigationService)
+        {
+            pw = navigationService;
+        }
+
+        protected INavigationService NavigationService => pw;
+
+        public string PageTitle
+        {
+            get => _pageTitle;
+            set => SetProperty(ref _pageTitle, value);
+        }
+
+        public Color BackgroundColor
+        {
+            get => _backgroundColor;
+            set => SetProperty(ref _backgroundColor, value);
+        }
+
+        protected async void NavigateAsync(string page)
+        {
+            await pw.NavigateAsync(page);
+        }
+
+        protected async void NavigateAsync(string page, INavigationParameters parameters)
+        {
+            await pw.NavigateAsync(page, parameters);
+        }
+
+        /// <summary>Makes the page the new root: the detail of the main menu.</summary>
+        protected async void NavigateNewRootAsync(string page)
+        {
+            await pw.NavigateAsync($"/MainMenu/NavigationPage/{page}");
+        }
+
+        /// <summary>Back to the start page, where the user signs in.</summary>
+        protected async void NavigateLoginRootAsync()
+        {
+            await pw.NavigateAsync("/NavigationPage/StartupPage");
+        }
+    }
+}

@@ -1,0 +1,4 @@
+// Stand-in for Xamarin.Forms: the stand-ins built on it (Prism's navigation) reach the application's page stacks.
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Prism")]
