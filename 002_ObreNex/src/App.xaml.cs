@@ -13,7 +13,10 @@ using ApplicationInterfaces.Brandings;
 using System.Collections.Generic;
 using Prism.Unity;
 using ApplicationInterfaces.Repositories;
+using ApplicationInterfaces.Services;
 using ObreNex.Repository;
+using Services;
+using Services.Mqtt;
 using ObreNex.ViewModels.Generic.Infrastructure;
 using ObreNex.Views.Generic.Infrastructure;
 
@@ -74,6 +77,24 @@ namespace ObreNex
             containerRegistry.RegisterSingleton<IBrandDesign, Lanvovo.LanvovoClass>();
             containerRegistry.RegisterSingleton<IUserRepository, UserRepository>();
             containerRegistry.RegisterSingleton<IEnvironmentStorage, EnvironmentStorage>();
+            containerRegistry.RegisterSingleton<IRegistrationRepository, RegistrationRepository>();
+            containerRegistry.RegisterSingleton<IMowerStateRepository, MowerStateRepository>();
+            containerRegistry.RegisterSingleton<ISettingsRepository, SettingsRepository>();
+            containerRegistry.RegisterSingleton<IBleBatteryRepository, BleBatteryRepository>();
+
+            containerRegistry.RegisterSingleton<IDeviceService, DeviceService>();
+            containerRegistry.RegisterSingleton<ISubscribeDataPointService, SubscribeDataPointService>();
+            containerRegistry.Register<IAccountService, AccountService>();
+            containerRegistry.Register<IUserService, UserService>();
+            containerRegistry.Register<IApplicationService, ApplicationService>();
+            containerRegistry.Register<IConsentService, ConsentService>();
+            containerRegistry.Register<IGeographyService, GeographyService>();
+            containerRegistry.Register<IPairDeviceService, PairDeviceService>();
+            containerRegistry.Register<IDeviceInformationService, DeviceInformationService>();
+            containerRegistry.Register<IMowerFotaService, MowerFotaService>();
+            containerRegistry.Register<IBleDeviceService, BleDeviceService>();
+            containerRegistry.Register<IBleToolsService, BleToolsService>();
+            containerRegistry.Register<IXlinkMqttClient, XlinkMqttClient>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<StartupPage, StartupViewModel>();

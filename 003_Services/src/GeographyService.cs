@@ -26,7 +26,7 @@ namespace Services
                 BaseAddress = new Uri(BaseAddressApiServer),
                 Timeout = TimeSpan.FromSeconds(60),
             };
-            _api = RestService.For<IGeographyApi>(httpClient);
+            _api = RestService.For<IGeographyApi>(httpClient, ApiSettings);
         }
 
         public async Task<Result<CountryListResponse>> GetCountriesAsync()

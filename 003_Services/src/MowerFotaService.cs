@@ -23,7 +23,7 @@ namespace Services
                 Timeout = TimeSpan.FromSeconds(60),
             };
            
-            _api = RestService.For<DeviceApi>(httpClient);
+            _api = RestService.For<DeviceApi>(httpClient, ApiSettings);
             _deviceService = deviceService;
         }
 

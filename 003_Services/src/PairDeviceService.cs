@@ -183,7 +183,7 @@ namespace Services
         public async System.Threading.Tasks.Task<Result<SerialNumberResponse>> ValidateSerialNumberAsync(string serialNumber)
         {
             
-            var api = RestService.For<DeviceApi>(BaseAddressApiServerLayer2);
+            var api = RestService.For<DeviceApi>(BaseAddressApiServerLayer2, ApiSettings);
             try
             {
                 var res = await api.GetSerialNumberValidation(serialNumber, GetAccessToken());
@@ -213,7 +213,7 @@ namespace Services
                     BaseAddress = new Uri(BaseAddressApiServerLayer2),
                     Timeout = TimeSpan.FromSeconds(25),
                 };
-                var api = RestService.For<DeviceApi>(httpClient);
+                var api = RestService.For<DeviceApi>(httpClient, ApiSettings);
                 var res = await api.PairWithDevice(request, GetAccessToken());
                 return new Result<PairingResponse>(res);
             }
@@ -267,7 +267,7 @@ namespace Services
                     BaseAddress = new Uri(BaseAddressApiServerLayer2),
                     Timeout = TimeSpan.FromSeconds(25),
                 };
-                var api = RestService.For<DeviceApi>(httpClient);
+                var api = RestService.For<DeviceApi>(httpClient, ApiSettings);
                 var sub = new SerialNumberSubscribeRequest { Product_Id = ProductIdRoboticLawnMower1, Sn = serialNumber };
                 var res = await api.postSerialNumberSubscription(userId, sub, GetAccessToken());
                 if (res != null)

@@ -28,7 +28,7 @@ namespace Services
 		{
 			if (!string.IsNullOrEmpty(BaseAddressApiServer))
 			{
-				_api = RestService.For<UserAuthApi>(new HttpClient() { BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(30) });
+				_api = RestService.For<UserAuthApi>(new HttpClient() { BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(30) }, ApiSettings);
 			}
 		}
 		public async Task<Result<EmailRegisterResponse>> RegisterUserAsync(RegistrationDto user)
@@ -119,6 +119,14 @@ namespace Services
 				return new Result<UserAuthResponse>(ResultType.Error, ex.Message);
 			}
 		}
+		/// <summary>
+		/// Logout: wipes out the stored authorization
+		/// </summary>
+		public Task LogoutAsync()
+		{
+			_userRepository.Logout();
+			return Task.CompletedTask;
+		}
 		private IEnumerable<string> GetErrors(AggregateException ae)
 		{
 			List<string> lst = new List<string>();
@@ -163,7 +171,7 @@ namespace Services
 		/// <returns></returns>
 		public async Task<Result<TokenRefreshResponse>> GetRefreshToken(TokenRefreshRequest request, string token)
 		{
-			var api = RestService.For<UserApi>(BaseAddressApiServer);
+			var api = RestService.For<UserApi>(BaseAddressApiServer, ApiSettings);
 			try
 			{
 				var result = await api.postUserTokenRefresh(request, token);

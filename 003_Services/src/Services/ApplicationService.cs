@@ -12,6 +12,7 @@ using Services.RestClient;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 
 namespace Services
@@ -24,7 +25,7 @@ namespace Services
 			if (!string.IsNullOrEmpty(BaseAddressApiServer))
 			{
 				_api = RestService.For<IApplicationManagement>(new System.Net.Http.HttpClient()
-				{ BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(30) });
+				{ BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(30) }, ApiSettings);
 			}
 		}
 

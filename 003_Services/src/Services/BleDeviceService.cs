@@ -24,7 +24,7 @@ namespace Services
         {
             var handler = new System.Net.Http.HttpClient()
             { BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(15) };
-            _api = RestService.For<DeviceApi>(handler);
+            _api = RestService.For<DeviceApi>(handler, ApiSettings);
 
         }
         public async Task<Result<string>> SubscribeBleDeviceAsync(int userId, string active_code, string mac, string product_id)

@@ -16,7 +16,9 @@ namespace Services.RestClient
 {
     public class RestClientBase
     {
-        private readonly IUserRepository _userRepository;
+        protected static readonly RefitSettings ApiSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
+
+        protected readonly IUserRepository _userRepository;
 
         protected string ProductIdRoboticLawnMower1;
         protected string ProductIdBluetooth;
@@ -76,7 +78,7 @@ namespace Services.RestClient
         {
             var client = new HttpClient { BaseAddress = new Uri(BaseAddressApiServer), Timeout = new TimeSpan(0, 0, 60) };
 
-            var api = RestService.For<UserApi>(client);
+            var api = RestService.For<UserApi>(client, ApiSettings);
 
             try
             {

@@ -31,13 +31,34 @@ namespace Services
             if (!string.IsNullOrEmpty(BaseAddressApiServer))
             {
                 var client = new HttpClient { BaseAddress = new Uri(BaseAddressApiServer), Timeout = new TimeSpan(0, 0, 60) };
-                _api = RestService.For<UserApi>(client);
+                _api = RestService.For<UserApi>(client, ApiSettings);
             }
 
     
 
         }
 
+
+        public async Task<Result<string>> UpdateAccountSettings(int userId, UserRequest request, string token)
+        {
+            try
+            {
+                var res = await _api.putUser(userId, request, token);
+                return new Result<string>(res);
+            }
+            catch (ApiException ex)
+            {
+                return new Result<string>(ResultType.Error, ex.Message);
+            }
+            catch (TaskCanceledException)
+            {
+                return new Result<string>(ResultType.ConnectionTimeout, AppLanguage.ConnectionProblems);
+            }
+            catch (Exception ex)
+            {
+                return new Result<string>(ResultType.Error, ex.Message);
+            }
+        }
 
         public async Task<Result<UserDto>> GetUserInfo(int userId)
         {

@@ -16,5 +16,24 @@ namespace ObreNex.Constants
         public const string PrefKeyRefreshToken = nameof(PrefKeyRefreshToken);
         public const string PrefPassword = nameof(PrefPassword);
         public const string CurrentEnvironment = nameof(CurrentEnvironment);
+        public const string RegistrationInfo = nameof(RegistrationInfo);
+        public const string AcceptUserInformation = nameof(AcceptUserInformation);
+        public const string ConsentInfo = nameof(ConsentInfo);
+        public const string AcceptEula = nameof(AcceptEula);
+        public const string UserInfoStoredInBackend = nameof(UserInfoStoredInBackend);
+        public const string UserConsentStoredInBackend = nameof(UserConsentStoredInBackend);
+        public const string MowerState = nameof(MowerState);
+        public const string BatteryInfo = nameof(BatteryInfo);
+        public const string WeekTimers = nameof(WeekTimers);
+        public const string AlarmSetting = nameof(AlarmSetting);
+        public const string GeofenceCenterPointSetting = nameof(GeofenceCenterPointSetting);
+        public const string GeofenceCenterPoint = nameof(GeofenceCenterPoint);
+        public const string GeofenceCenterRadius = nameof(GeofenceCenterRadius);
+        public const string PinProtectionSetting = nameof(PinProtectionSetting);
+        public const string RainSensorSetting = nameof(RainSensorSetting);
+        public const string StartingPointSetting = nameof(StartingPointSetting);
+        public const string UseWireSetting = nameof(UseWireSetting);
+        public const string MaxDistanceToFindChargingStation = nameof(MaxDistanceToFindChargingStation);
+        public const string MaxDistanceInGuideWirePassages = nameof(MaxDistanceInGuideWirePassages);
     }
 }

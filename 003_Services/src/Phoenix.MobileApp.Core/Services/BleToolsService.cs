@@ -44,7 +44,7 @@ namespace Services
                 Timeout = TimeSpan.FromSeconds(60)
             };
 
-            _bleToolsApi = RestService.For<BleToolsApi>(httpClient);
+            _bleToolsApi = RestService.For<BleToolsApi>(httpClient, ApiSettings);
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Services
                 BaseAddress = new Uri(BaseAddressApiServer),
                 Timeout = TimeSpan.FromSeconds(30)
             };
-            _api = RestService.For<IPrivacyApi>(httpClient);
+            _api = RestService.For<IPrivacyApi>(httpClient, ApiSettings);
         }
 
         public async Task<bool> SetConsentInformationAsync(ConsentDto consent, int userId)

@@ -33,7 +33,7 @@ namespace Services
                 BaseAddress = new Uri(BaseAddressApiServer),
                 Timeout = TimeSpan.FromSeconds(60)
             };
-            _api = RestService.For<DeviceApi>(httpClient);
+            _api = RestService.For<DeviceApi>(httpClient, ApiSettings);
         }
 
         public async Task<Result<DeviceInfo>> GetDeviceSubscribedInfo(int userId, int deviceId)
@@ -63,6 +63,7 @@ namespace Services
         {
             try
             {
+                map = map ?? new Dictionary<string, object>();
                 map.Add("version", 0);
                 SubscribeDevicesResponse res = await _api.getUserSubscribeDevices(userid, map, GetAccessToken());
 
@@ -185,7 +186,7 @@ namespace Services
 
         public async Task<Result<GetCorridorWidthResponse>> GetCorridorWidthAsync(int deviceId)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetCorridorWidth);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetCorridorWidth);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -247,7 +248,7 @@ namespace Services
         public async Task<Result<ReturnCode>> StartMowerAsync(int deviceId, ushort minutesOverrideTimer = 0,
             ushort pin = 0)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.StartMowerCommand,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.StartMowerCommand,
                 minutesOverrideTimer, pin);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
@@ -272,7 +273,7 @@ namespace Services
         public async Task<Result<ReturnCode>> StopMowerAsync(int deviceId)
         {
             string packet =
-                new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.StopMowerCommand, (ushort) 0);
+                new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.StopMowerCommand, (ushort) 0);
             SendCommandRawAsync(deviceId, packet);
             return new Result<ReturnCode>();
         }
@@ -281,7 +282,7 @@ namespace Services
         {
             if (minutesParkTime == 0)
                 minutesParkTime = 65534;
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.ParkMowerCommand,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.ParkMowerCommand,
                 minutesParkTime);
             SendCommandRawAsync(deviceId, packet);
             return new Result<ReturnCode>();
@@ -291,7 +292,7 @@ namespace Services
         public async Task<Result<WeekTimers>> GetAllWeekTimersAsync(int deviceId)
         {
             string packet =
-                new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetAllWeekTimer);
+                new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetAllWeekTimer);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -442,7 +443,7 @@ namespace Services
 
         public async Task<Result<ReturnCode>> SetAllWeekTimersAsync(int deviceId, WeekTimers timers)
         {
-            PacketBuilder packetBuilder = new PacketBuilder(isJsonPacket: false);
+            PacketBuilder packetBuilder = new PacketBuilder(useCrc16: false);
             string packet = packetBuilder.BuildPackage(XlinkParameter.SetAllWeekTimer,
                 timers.Monday1.StartHour, timers.Monday1.StartMinute, timers.Monday1.LengthMinutes,
                 timers.Monday1.IsEnabledToByte(),
@@ -483,7 +484,7 @@ namespace Services
             int dayIndex = ((int) day + 6) % 7;
             byte t = (byte) (dayIndex * 2 + timerNumber);
             byte m = mode ? (byte) 1 : (byte) 0;
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetTimerMode,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetTimerMode,
                 t, m);
 
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
@@ -492,7 +493,7 @@ namespace Services
 
         public async Task<Result<ReturnCode>> SetClockAsync(int deviceId, UInt32 utcTime, int timezoneOffset)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetClock,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetClock,
                 utcTime, timezoneOffset);
 
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet, 1);
@@ -501,7 +502,7 @@ namespace Services
 
         public async Task<Result<TimeResponse>> GetClockAsync(int deviceId)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetClock);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetClock);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet, 1);
             if (response.Type == ResultType.Ok)
             {
@@ -544,7 +545,7 @@ namespace Services
 
         public async Task<Result<ReturnCode>> RequestMowerStateAsync(int deviceId)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetStateCommand);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetStateCommand);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             return CreateReturnCodeFromCommandResponse(response);
         }
@@ -557,7 +558,7 @@ namespace Services
                 return new Result<ReturnCode>(ResultType.BadRequest, AppLanguage.InvalidPinCodeZero);
             }
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(
                 XlinkParameter.ChangePinCode, (ushort) 65535, pinCode);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             return CreateReturnCodeFromCommandResponse(response);
@@ -573,7 +574,7 @@ namespace Services
                 return new Result<ReturnCode>(ResultType.BadRequest, AppLanguage.InvalidPinCodeZero);
             }
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(
                 XlinkParameter.ChangePinCode, oldPinCode, newPinCode);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
@@ -712,7 +713,7 @@ namespace Services
         public async Task<Result<bool>> GetFrostSensorSetting(int deviceId)
         {
             string packet =
-                new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetFrostSensor);
+                new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetFrostSensor);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -740,7 +741,7 @@ namespace Services
         public async Task<Result<bool>> GetUseWireSettingAsync(int deviceId)
         {
             string packet =
-                new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetUseWire);
+                new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetUseWire);
 
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
@@ -801,7 +802,7 @@ namespace Services
         {
             if (payload.ToLower().StartsWith("ffff04"))
             {
-                string noStart = new PacketBuilder(isJsonPacket: false).BuildPackage(param).Substring(0,4).ToLower();
+                string noStart = new PacketBuilder(useCrc16: false).BuildPackage(param).Substring(0,4).ToLower();
                 if (payload.ToLower().EndsWith(noStart))
                 {
                     if (payload.Substring(6, 2) == "00")
@@ -823,7 +824,7 @@ namespace Services
             if (isUseWire)
                 val = 5;
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetUseWire, val);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetUseWire, val);
 
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
             return CreateReturnCodeFromCommandResponse(res);
@@ -833,7 +834,7 @@ namespace Services
         {
             if (maxDistance < 0 || maxDistance > 20)
                 return new Result<ReturnCode>(ReturnCode.ActionFailed);
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(
                 XlinkParameter.SetCorridorWidthForBoundaryWire, (byte) 0, (byte) maxDistance);
 
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
@@ -847,7 +848,7 @@ namespace Services
         {
             if (maxDistance < 0 || maxDistance > 20)
                 return new Result<ReturnCode>(ReturnCode.ActionFailed);
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(
                 XlinkParameter.SetCorridorWidthForGuideWire, (byte) 0, (byte) maxDistance);
 
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
@@ -888,7 +889,7 @@ namespace Services
         public async Task<Result<ReturnCode>> SetFrostSensorSetting(int deviceId, bool isFrostSensor)
         {
             byte isOn = isFrostSensor ? (byte) 1 : (byte) 0;
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetFrostSensor,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetFrostSensor,
                 isOn);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
             if (res.Type != ResultType.Ok || res.Data == null)
@@ -952,7 +953,7 @@ namespace Services
 
         private async Task<Result<GetSecurityLevelResponse>> GetSecuritySettingsResponse(int deviceId, ushort pinCode)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetSecurityLevel, pinCode);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetSecurityLevel, pinCode);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -976,7 +977,7 @@ namespace Services
             if (res.Type == ResultType.Ok)
             {
                 ushort level = SetBit(res.Data.SecurityLevel, 2, isAlarm);
-                string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetSecurityLevel,
+                string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetSecurityLevel,
                     pinCode, level);
                 Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
                 if (response.Type == ResultType.Ok)
@@ -1001,7 +1002,7 @@ namespace Services
             if (res.Type == ResultType.Ok)
             {
                 ushort level = SetBit(res.Data.SecurityLevel, 3, isGeofenceCenterPoint);
-                string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetSecurityLevel,
+                string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetSecurityLevel,
                     pinCode, level);
                 Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
                 if (response.Type == ResultType.Ok)
@@ -1025,7 +1026,7 @@ namespace Services
             ushort pinCode)
         {
             XlinkParameter param = XlinkParameter.SetGeoFenceCenterPoint;
-            string packet = new PacketBuilder(isJsonPacket: false)
+            string packet = new PacketBuilder(useCrc16: false)
                 .BuildPackage(param, pinCode);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
@@ -1045,7 +1046,7 @@ namespace Services
         public async Task<Result<ReturnCode>> SetGeofenceCenterPoint(int deviceId, ushort pinCode)
         {
             XlinkParameter param = XlinkParameter.SetGeoFenceCenterPoint;
-            string packet = new PacketBuilder(isJsonPacket: false)
+            string packet = new PacketBuilder(useCrc16: false)
                 .BuildPackage(param, pinCode);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
@@ -1075,7 +1076,7 @@ namespace Services
             if (res.Type == ResultType.Ok)
             {
                 ushort level = SetBit(res.Data.SecurityLevel, 0, isPinProtection);
-                string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetSecurityLevel,
+                string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetSecurityLevel,
                     pinCode, level);
                 Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
                 if (response.Type == ResultType.Ok)
@@ -1116,7 +1117,7 @@ namespace Services
                     break;
             }
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(param);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(param);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -1129,7 +1130,7 @@ namespace Services
 
         public async Task<Result<GetStartPointResponse>> GetAllStartPointSettingsAsync(int deviceId)
         {
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.GetAllStartPoint);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.GetAllStartPoint);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
 
             if (res.Type == ResultType.Ok)
@@ -1163,7 +1164,7 @@ namespace Services
                     break;
             }
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(param, enabled);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(param, enabled);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
             {
@@ -1197,7 +1198,7 @@ namespace Services
                     break;
             }
 
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(param, how, distance, howOften);
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(param, how, distance, howOften);
             Result<CommandResponse> res = await SendCommandRawAsync(deviceId, packet);
             if (res.Type == ResultType.Ok)
             {
@@ -1210,7 +1211,7 @@ namespace Services
         public async Task<Result<ReturnCode>> SetFactorySettingResetAsync(int deviceId, ushort pinCode)
         {
             ushort level3parameterData = 3;
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.SetFactoryReset,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetFactoryReset,
                 pinCode, level3parameterData);
             
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
@@ -1231,7 +1232,7 @@ namespace Services
         public async Task<Result<ReturnCode>> SetNewReadomLoopCodeAsync(int deviceId, ushort pinCode)
         {
             ushort parameterData = 1;
-            string packet = new PacketBuilder(isJsonPacket: false).BuildPackage(XlinkParameter.ReadomLoopCode,
+            string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.ReadomLoopCode,
                 pinCode, parameterData);
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             if (response.Type == ResultType.Ok)
