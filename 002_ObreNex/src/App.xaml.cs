@@ -1,5 +1,4 @@
 using Prism;
-using Prism.Behaviors;
 using Prism.Ioc;
 using ObreNex.Views;
 using System;

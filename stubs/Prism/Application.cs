@@ -80,13 +80,7 @@ namespace Prism.Unity
 
         public void Register(Type from, Type to) => _container.RegisterType(from, to);
 
-        public void Register(Type from, Type to, string name) => _container.RegisterType(from, to, name);
-
-        public bool IsRegistered(Type type) => _container.IsRegistered(type);
-
         public object Resolve(Type type) => _container.Resolve(type);
-
-        public object Resolve(Type type, string name) => _container.Resolve(type, name);
 
         public object Resolve(Type type, params (Type Type, object Instance)[] parameters) =>
             _container.Resolve(type, parameters.Select(p => (ResolverOverride)new DependencyOverride(p.Type, p.Instance)).ToArray());
@@ -102,17 +96,11 @@ namespace Prism.Ioc
         void RegisterSingleton(Type from, Type to);
 
         void Register(Type from, Type to);
-
-        void Register(Type from, Type to, string name);
-
-        bool IsRegistered(Type type);
     }
 
     public interface IContainerProvider
     {
         object Resolve(Type type);
-
-        object Resolve(Type type, string name);
 
         object Resolve(Type type, params (Type Type, object Instance)[] parameters);
     }
@@ -128,12 +116,6 @@ namespace Prism.Ioc
 
     public static class IContainerRegistryExtensions
     {
-        public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance)
-        {
-            registry.RegisterInstance(typeof(T), instance);
-            return registry;
-        }
-
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom
         {
             registry.RegisterSingleton(typeof(TFrom), typeof(TTo));

@@ -124,28 +124,4 @@ namespace Prism.Commands
 
         protected override void Execute(object parameter) => Execute();
     }
-
-    public class DelegateCommand<T> : DelegateCommandBase
-    {
-        private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
-
-        public DelegateCommand(Action<T> executeMethod) : this(executeMethod, _ => true)
-        {
-        }
-
-        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
-        {
-            _execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            _canExecute = canExecuteMethod;
-        }
-
-        public void Execute(T parameter) => _execute(parameter);
-
-        public bool CanExecute(T parameter) => _canExecute(parameter);
-
-        protected override bool CanExecute(object parameter) => CanExecute((T)XamlConvert.ConvertTo(parameter, typeof(T)));
-
-        protected override void Execute(object parameter) => Execute((T)XamlConvert.ConvertTo(parameter, typeof(T)));
-    }
 }

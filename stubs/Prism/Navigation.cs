@@ -11,35 +11,18 @@ using Xamarin.Forms.Platform;
 
 namespace Prism.Navigation
 {
-    public enum NavigationMode
-    {
-        Back,
-        New
-    }
-
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
         void Add(string key, object value);
 
         bool ContainsKey(string key);
 
-        int Count { get; }
-
-        IEnumerable<string> Keys { get; }
-
-        T GetValue<T>(string key);
-
-        IEnumerable<T> GetValues<T>(string key);
-
         bool TryGetValue<T>(string key, out T value);
-
-        object this[string key] { get; }
     }
 
     /// <summary>Navigation parameters: an ordered list of entries with case-sensitive keys.</summary>
     public class NavigationParameters : INavigationParameters
     {
-        internal const string NavigationModeKey = "__NavigationMode";
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();
 
         public NavigationParameters()
@@ -56,19 +39,9 @@ namespace Prism.Navigation
             }
         }
 
-        public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
-
-        public int Count => _entries.Count;
-
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
-
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
 
         public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
-
-        public T GetValue<T>(string key) => TryGetValue<T>(key, out var value) ? value : default(T);
-
-        public IEnumerable<T> GetValues<T>(string key) => _entries.Where(e => e.Key == key).Select(e => (T)XamlConvert.ConvertTo(e.Value, typeof(T)));
 
         public bool TryGetValue<T>(string key, out T value)
         {
@@ -84,23 +57,6 @@ namespace Prism.Navigation
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        internal NavigationParameters With(NavigationMode mode)
-        {
-            var copy = new NavigationParameters();
-            foreach (var entry in _entries.Where(e => e.Key != NavigationModeKey))
-            {
-                copy.Add(entry.Key, entry.Value);
-            }
-            copy.Add(NavigationModeKey, mode);
-            return copy;
-        }
-    }
-
-    public static class INavigationParametersExtensions
-    {
-        public static NavigationMode GetNavigationMode(this INavigationParameters parameters) =>
-            parameters.TryGetValue<NavigationMode>(NavigationParameters.NavigationModeKey, out var mode) ? mode : NavigationMode.New;
     }
 
     public interface INavigatedAware
@@ -135,25 +91,11 @@ namespace Prism.Navigation
 
     public interface INavigationService
     {
-        Task<INavigationResult> GoBackAsync();
-
-        Task<INavigationResult> GoBackAsync(INavigationParameters parameters);
-
-        Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null);
-
         Task<INavigationResult> NavigateAsync(Uri uri);
-
-        Task<INavigationResult> NavigateAsync(Uri uri, INavigationParameters parameters);
 
         Task<INavigationResult> NavigateAsync(string name);
 
         Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);
-    }
-
-    public static class INavigationServiceExtensions
-    {
-        public static string GetNavigationUriPath(this INavigationService navigationService) =>
-            (navigationService as PageNavigationService)?.UriPath() ?? "";
     }
 
     /// <summary>The navigation service of one page (or of the application, for absolute navigation).</summary>
@@ -162,77 +104,25 @@ namespace Prism.Navigation
         private static bool _navigating;
         private readonly IContainerProvider _container;
         private readonly Application _application;
+        private readonly Page _page;
 
         public PageNavigationService(IContainerProvider container, Application application, Page page)
         {
             _container = container;
             _application = application;
-            Page = page;
+            _page = page;
         }
-
-        public Page Page { get; set; }
 
         public Task<INavigationResult> NavigateAsync(string name) => NavigateAsync(name, null);
 
-        public Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters) =>
-            NavigateAsync(new Uri(name, name.StartsWith("/") ? UriKind.Absolute : UriKind.Relative), parameters);
+        public Task<INavigationResult> NavigateAsync(Uri uri) => NavigateAsync(uri.OriginalString, null);
 
-        public Task<INavigationResult> NavigateAsync(Uri uri) => NavigateAsync(uri, null);
-
-        public Task<INavigationResult> NavigateAsync(Uri uri, INavigationParameters parameters) =>
-            Run(() => Navigate(uri.OriginalString, parameters));
-
-        public Task<INavigationResult> GoBackAsync() => GoBackAsync(null);
-
-        public Task<INavigationResult> GoBackAsync(INavigationParameters parameters) => Run(() =>
-        {
-            var page = Current();
-            var navigationPage = page.Parent as NavigationPage;
-            if (navigationPage != null && navigationPage.Stack.Count > 1)
-            {
-                navigationPage.PopAsync();
-            }
-            else if (_application.ModalPages.Contains(TopOf(page)))
-            {
-                _application.PopModal();
-            }
-            else
-            {
-                throw new InvalidOperationException("There is no page to go back to");
-            }
-            Arrived(page, parameters);
-        });
-
-        public Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null) => Run(() =>
-        {
-            var page = Current();
-            var navigationPage = page.Parent as NavigationPage ?? throw new InvalidOperationException("The page is not in a NavigationPage");
-            var popped = navigationPage.Stack.Skip(1).Reverse().ToList();
-            navigationPage.PopToRootAsync();
-            foreach (var gone in popped)
-            {
-                Aware<INavigatedAware>(gone, a => a.OnNavigatedFrom(Parameters(parameters, NavigationMode.Back)));
-            }
-            Aware<INavigatedAware>(navigationPage.RootPage, a => a.OnNavigatedTo(Parameters(parameters, NavigationMode.Back)));
-        });
-
-        private static Page TopOf(Page page)
-        {
-            while (page.Parent is Page parent)
-            {
-                page = parent;
-            }
-            return page;
-        }
-
-        private Page Current() => Page ?? throw new InvalidOperationException("This navigation service has no page");
-
-        private async Task<INavigationResult> Run(Action navigation)
+        public async Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters)
         {
             _navigating = true;
             try
             {
-                navigation();
+                Navigate(name, parameters);
                 return new NavigationResult { Success = true };
             }
             catch (Exception ex)
@@ -254,16 +144,9 @@ namespace Prism.Navigation
             {
                 return;
             }
-            var parameters = new NavigationParameters().With(NavigationMode.Back);
+            var parameters = new NavigationParameters();
             Aware<INavigatedAware>(popped, a => a.OnNavigatedFrom(parameters));
             Aware<INavigatedAware>(current, a => a.OnNavigatedTo(parameters));
-        }
-
-        private void Arrived(Page from, INavigationParameters parameters)
-        {
-            var parametersBack = Parameters(parameters, NavigationMode.Back);
-            Aware<INavigatedAware>(from, a => a.OnNavigatedFrom(parametersBack));
-            Aware<INavigatedAware>(Shown(), a => a.OnNavigatedTo(parametersBack));
         }
 
         /// <summary>The page the user sees now.</summary>
@@ -277,14 +160,14 @@ namespace Prism.Navigation
             return page;
         }
 
-        private static INavigationParameters Parameters(INavigationParameters parameters, NavigationMode mode)
+        private static INavigationParameters Copy(INavigationParameters parameters)
         {
             var result = new NavigationParameters();
             foreach (var entry in parameters ?? new NavigationParameters())
             {
                 result.Add(entry.Key, entry.Value);
             }
-            return result.With(mode);
+            return result;
         }
 
         internal static void Aware<T>(Page page, Action<T> action) where T : class
@@ -315,7 +198,7 @@ namespace Prism.Navigation
             var created = new List<(Page Page, INavigationParameters Parameters)>();
             foreach (var segment in segments)
             {
-                var segmentParameters = Parameters(parameters, NavigationMode.New);
+                var segmentParameters = Copy(parameters);
                 foreach (var entry in segment.Query)
                 {
                     segmentParameters.Add(entry.Key, entry.Value);
@@ -331,7 +214,7 @@ namespace Prism.Navigation
             else
             {
                 var useModal = created.Count > 0 && created[0].Parameters.TryGetValue<bool>("useModalNavigation", out var modal) && modal;
-                var host = Current().Parent as NavigationPage;
+                var host = (_page ?? throw new InvalidOperationException("This navigation service has no page")).Parent as NavigationPage;
                 var chained = Chain(created.Select(c => c.Page).ToList());
                 if (host != null && !useModal && !(chained is NavigationPage))
                 {
@@ -345,7 +228,7 @@ namespace Prism.Navigation
                     _application.PushModal(chained);
                 }
             }
-            Aware<INavigatedAware>(previous, a => a.OnNavigatedFrom(Parameters(parameters, NavigationMode.New)));
+            Aware<INavigatedAware>(previous, a => a.OnNavigatedFrom(Copy(parameters)));
             foreach (var (page, pageParameters) in created)
             {
                 Aware<INavigatedAware>(page, a => a.OnNavigatedTo(pageParameters));
@@ -380,23 +263,11 @@ namespace Prism.Navigation
             {
                 navigationPage.Popped += (s, e) => OnSystemBack(e.Page, navigationPage.CurrentPage);
             }
-            PageNavigationRegistry.Names.AddOrUpdate(page, name);
             if (ViewModelLocator.GetAutowireViewModel(page) == null)
             {
                 ViewModelLocator.SetAutowireViewModel(page, true);
             }
             return page;
-        }
-
-        internal string UriPath()
-        {
-            var names = new List<string>();
-            for (Element element = Page; element is Page page; element = element.Parent)
-            {
-                var name = PageNavigationRegistry.Names.TryGetValue(page, out var registered) ? registered : page.GetType().Name;
-                names.Insert(0, _application.ModalPages.Contains(page) ? name + "?useModalNavigation=true" : name);
-            }
-            return "/" + string.Join("/", names);
         }
     }
 
@@ -404,8 +275,6 @@ namespace Prism.Navigation
     public static class PageNavigationRegistry
     {
         internal static readonly Dictionary<string, Type> Pages = new Dictionary<string, Type>();
-        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Page, string> Names =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<Page, string>();
 
         public static void Register(string name, Type pageType) => Pages[name] = pageType;
     }

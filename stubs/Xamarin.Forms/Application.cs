@@ -39,12 +39,10 @@ namespace Xamarin.Forms
             get => _mainPage;
             set
             {
-                _mainPage?.SendDisappearing();
                 _modalPages.Clear();
                 _mainPage = value;
                 Adopt(value);
                 OnPropertyChanged();
-                value?.SendAppearing();
             }
         }
 
@@ -68,7 +66,6 @@ namespace Xamarin.Forms
             _modalPages.Add(page);
             Adopt(page);
             OnPropertyChanged(nameof(MainPage));
-            page.SendAppearing();
         }
 
         internal Page PopModal()
@@ -79,7 +76,6 @@ namespace Xamarin.Forms
             }
             var page = _modalPages[_modalPages.Count - 1];
             _modalPages.RemoveAt(_modalPages.Count - 1);
-            page.SendDisappearing();
             OnPropertyChanged(nameof(MainPage));
             ModalPopped?.Invoke(this, new ModalPoppedEventArgs(page));
             return page;
@@ -200,10 +196,6 @@ namespace Xamarin.Forms
                 }
             }), null, interval, interval);
         }
-
-        public static double GetNamedSize(NamedSize size, Type targetElementType) => NamedSizes.Of(size);
-
-        public static double GetNamedSize(NamedSize size, Element targetElement) => NamedSizes.Of(size);
     }
 
     internal static class NamedSizes
@@ -243,18 +235,6 @@ namespace Xamarin.Forms
         private static readonly List<Type> Types = new List<Type>();
         private static readonly Dictionary<Type, object> Instances = new Dictionary<Type, object>();
         private static bool _scanned;
-
-        public static void Register<T>() where T : class => Register(typeof(T));
-
-        public static void Register<T, TImpl>() where T : class where TImpl : class, T => Register(typeof(TImpl));
-
-        private static void Register(Type type)
-        {
-            lock (Types)
-            {
-                Types.Add(type);
-            }
-        }
 
         public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
         {

@@ -37,10 +37,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Label));
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Label), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Label), 14d);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Label));
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Label));
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label));
-        public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Label));
 
         public string Text
         {
@@ -60,12 +58,6 @@ namespace Xamarin.Forms
             set => SetValue(FontSizeProperty, value);
         }
 
-        public string FontFamily
-        {
-            get => (string)GetValue(FontFamilyProperty);
-            set => SetValue(FontFamilyProperty, value);
-        }
-
         public FontAttributes FontAttributes
         {
             get => (FontAttributes)GetValue(FontAttributesProperty);
@@ -76,12 +68,6 @@ namespace Xamarin.Forms
         {
             get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty);
             set => SetValue(HorizontalTextAlignmentProperty, value);
-        }
-
-        public TextAlignment VerticalTextAlignment
-        {
-            get => (TextAlignment)GetValue(VerticalTextAlignmentProperty);
-            set => SetValue(VerticalTextAlignmentProperty, value);
         }
     }
 
@@ -99,8 +85,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((Button)b).OnCommandChanged((ICommand)o, (ICommand)n));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(Button),
             propertyChanged: (b, o, n) => ((Button)b).RefreshCanExecute());
-
-        public event EventHandler Clicked;
 
         public string Text
         {
@@ -185,14 +169,13 @@ namespace Xamarin.Forms
             }
         }
 
-        /// <summary>What a tap on the button does: the Clicked event, then the command.</summary>
+        /// <summary>What a tap on the button does: runs its command.</summary>
         public void SendClicked()
         {
             if (!IsEnabled)
             {
                 return;
             }
-            Clicked?.Invoke(this, EventArgs.Empty);
             if (Command != null && Command.CanExecute(CommandParameter))
             {
                 Command.Execute(CommandParameter);
@@ -210,8 +193,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((Picker)b).OnSelectedIndexChanged());
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(Picker), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((Picker)b).OnSelectedItemChanged());
-
-        public event EventHandler SelectedIndexChanged;
 
         public string Title
         {
@@ -243,22 +224,8 @@ namespace Xamarin.Forms
             set => SetValue(SelectedItemProperty, value);
         }
 
-        public BindingBase ItemDisplayBinding { get; set; }
-
         /// <summary>The text shown for an item.</summary>
-        public string DisplayText(object item)
-        {
-            if (item == null)
-            {
-                return "";
-            }
-            if (ItemDisplayBinding is Binding binding && !string.IsNullOrEmpty(binding.Path))
-            {
-                var property = item.GetType().GetProperty(binding.Path);
-                return property?.GetValue(item)?.ToString() ?? "";
-            }
-            return item.ToString();
-        }
+        public string DisplayText(object item) => item?.ToString() ?? "";
 
         private void OnItemsSourceChanged(IList oldValue, IList newValue)
         {
@@ -279,7 +246,6 @@ namespace Xamarin.Forms
         {
             var items = ItemsSource;
             SelectedItem = items != null && SelectedIndex >= 0 && SelectedIndex < items.Count ? items[SelectedIndex] : null;
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnSelectedItemChanged()
@@ -291,50 +257,11 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms
 {
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue)
-        {
-            OldTextValue = oldTextValue;
-            NewTextValue = newTextValue;
-        }
-
-        public string OldTextValue { get; }
-
-        public string NewTextValue { get; }
-    }
-
-    /// <summary>The keyboard kind (Default, Email, Numeric, …); the console has one keyboard for all.</summary>
-    public sealed class Keyboard
-    {
-        private Keyboard(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
-
-        public static Keyboard Default { get; } = new Keyboard(nameof(Default));
-        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
-        public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
-        public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-        public static Keyboard Text { get; } = new Keyboard(nameof(Text));
-        public static Keyboard Url { get; } = new Keyboard(nameof(Url));
-        public static Keyboard Chat { get; } = new Keyboard(nameof(Chat));
-        public static Keyboard Plain { get; } = new Keyboard(nameof(Plain));
-    }
-
     public class InputView : View
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay);
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView));
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView), Color.Default);
-        public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView), Color.Default);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputView), int.MaxValue);
-        public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
-
-        public event EventHandler<TextChangedEventArgs> TextChanged;
 
         public string Text
         {
@@ -353,24 +280,6 @@ namespace Xamarin.Forms
             get => (Color)GetValue(TextColorProperty);
             set => SetValue(TextColorProperty, value);
         }
-
-        public Color PlaceholderColor
-        {
-            get => (Color)GetValue(PlaceholderColorProperty);
-            set => SetValue(PlaceholderColorProperty, value);
-        }
-
-        public int MaxLength
-        {
-            get => (int)GetValue(MaxLengthProperty);
-            set => SetValue(MaxLengthProperty, value);
-        }
-
-        public Keyboard Keyboard
-        {
-            get => (Keyboard)GetValue(KeyboardProperty);
-            set => SetValue(KeyboardProperty, value);
-        }
     }
 
     public class Entry : InputView
@@ -379,9 +288,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Entry), 14d);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Entry));
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Entry));
-        public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry));
-
-        public event EventHandler Completed;
 
         public bool IsPassword
         {
@@ -405,19 +311,6 @@ namespace Xamarin.Forms
         {
             get => (FontAttributes)GetValue(FontAttributesProperty);
             set => SetValue(FontAttributesProperty, value);
-        }
-
-        public TextAlignment HorizontalTextAlignment
-        {
-            get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty);
-            set => SetValue(HorizontalTextAlignmentProperty, value);
-        }
-
-        /// <summary>What typing does: the text, cut at the maximum length, then Completed.</summary>
-        public void SendTyped(string text)
-        {
-            Text = text != null && text.Length > MaxLength ? text.Substring(0, MaxLength) : text;
-            Completed?.Invoke(this, EventArgs.Empty);
         }
     }
 }

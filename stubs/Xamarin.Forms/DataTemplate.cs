@@ -3,26 +3,15 @@ using System;
 
 namespace Xamarin.Forms
 {
-    public class ElementTemplate
+    public class DataTemplate
     {
         private readonly Func<object> _loadTemplate;
 
-        internal ElementTemplate(Func<object> loadTemplate)
+        public DataTemplate(Func<object> loadTemplate)
         {
             _loadTemplate = loadTemplate;
         }
 
         public object CreateContent() => _loadTemplate?.Invoke();
-    }
-
-    public class DataTemplate : ElementTemplate
-    {
-        public DataTemplate(Func<object> loadTemplate) : base(loadTemplate)
-        {
-        }
-
-        public DataTemplate(Type type) : base(() => Activator.CreateInstance(type))
-        {
-        }
     }
 }

@@ -13,10 +13,6 @@ namespace Xamarin.Forms
         private Element _parent;
         internal Dictionary<string, object> NameScope;
 
-        public string AutomationId { get; set; }
-
-        public string ClassId { get; set; }
-
         public Element Parent
         {
             get => _parent;
@@ -59,14 +55,6 @@ namespace Xamarin.Forms
                 child.Parent = this;
             }
         }
-
-        internal IEnumerable<Element> Ancestors()
-        {
-            for (var element = Parent; element != null; element = element.Parent)
-            {
-                yield return element;
-            }
-        }
     }
 
     public class NavigableElement : Element
@@ -91,8 +79,6 @@ namespace Xamarin.Forms
                 ApplyStyles();
             }
         }
-
-        public INavigation Navigation => new NavigationProxy(this);
 
         protected override void OnParentSet()
         {
@@ -144,14 +130,10 @@ namespace Xamarin.Forms
     public class VisualElement : NavigableElement
     {
         private ResourceDictionary _resources;
-        private BehaviorCollection _behaviors;
 
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
-        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
 
         public bool IsVisible
         {
@@ -171,24 +153,6 @@ namespace Xamarin.Forms
             set => SetValue(BackgroundColorProperty, value);
         }
 
-        public double Opacity
-        {
-            get => (double)GetValue(OpacityProperty);
-            set => SetValue(OpacityProperty, value);
-        }
-
-        public double WidthRequest
-        {
-            get => (double)GetValue(WidthRequestProperty);
-            set => SetValue(WidthRequestProperty, value);
-        }
-
-        public double HeightRequest
-        {
-            get => (double)GetValue(HeightRequestProperty);
-            set => SetValue(HeightRequestProperty, value);
-        }
-
         public ResourceDictionary Resources
         {
             get => _resources ?? (_resources = new ResourceDictionary());
@@ -196,26 +160,17 @@ namespace Xamarin.Forms
         }
 
         internal ResourceDictionary ResourcesOrNull => _resources;
-
-        public IList<Behavior> Behaviors => _behaviors ?? (_behaviors = new BehaviorCollection(this));
     }
 
     public class View : VisualElement
     {
         public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness));
-        public static readonly BindableProperty HorizontalOptionsProperty = BindableProperty.Create(nameof(HorizontalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
         public static readonly BindableProperty VerticalOptionsProperty = BindableProperty.Create(nameof(VerticalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
 
         public Thickness Margin
         {
             get => (Thickness)GetValue(MarginProperty);
             set => SetValue(MarginProperty, value);
-        }
-
-        public LayoutOptions HorizontalOptions
-        {
-            get => (LayoutOptions)GetValue(HorizontalOptionsProperty);
-            set => SetValue(HorizontalOptionsProperty, value);
         }
 
         public LayoutOptions VerticalOptions
@@ -274,28 +229,8 @@ namespace Xamarin.Forms
         internal override IEnumerable<Element> LogicalChildren => _children;
     }
 
-    public enum StackOrientation
-    {
-        Vertical,
-        Horizontal
-    }
-
     public class StackLayout : Layout<View>
     {
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(StackOrientation), typeof(StackLayout), StackOrientation.Vertical);
-        public static readonly BindableProperty SpacingProperty = BindableProperty.Create(nameof(Spacing), typeof(double), typeof(StackLayout), 6d);
-
-        public StackOrientation Orientation
-        {
-            get => (StackOrientation)GetValue(OrientationProperty);
-            set => SetValue(OrientationProperty, value);
-        }
-
-        public double Spacing
-        {
-            get => (double)GetValue(SpacingProperty);
-            set => SetValue(SpacingProperty, value);
-        }
     }
 
     [ContentProperty("Content")]

@@ -2,9 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Reflection;
-using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
@@ -47,20 +45,10 @@ namespace Xamarin.Forms
         public static Color Transparent => new Color(1, 1, 1, 0);
         public static Color Black => FromRgb(0, 0, 0);
         public static Color White => FromRgb(255, 255, 255);
-        public static Color Red => FromRgb(255, 0, 0);
-        public static Color Green => FromRgb(0, 128, 0);
-        public static Color Blue => FromRgb(0, 0, 255);
-        public static Color Gray => FromRgb(128, 128, 128);
-        public static Color LightGray => FromRgb(211, 211, 211);
-        public static Color DarkGray => FromRgb(169, 169, 169);
-        public static Color Yellow => FromRgb(255, 255, 0);
-        public static Color Orange => FromRgb(255, 165, 0);
 
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255d, g / 255d, b / 255d);
 
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255d, g / 255d, b / 255d, a / 255d);
-
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b);
 
         /// <summary>Reads RGB, ARGB, RRGGBB or AARRGGBB, with or without '#'.</summary>
         public static Color FromHex(string hex)
@@ -85,8 +73,6 @@ namespace Xamarin.Forms
             }
             return FromRgba((int)(argb >> 16) & 0xFF, (int)(argb >> 8) & 0xFF, (int)argb & 0xFF, (int)(argb >> 24) & 0xFF);
         }
-
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
 
         public bool Equals(Color other) => _isDefault == other._isDefault && R == other.R && G == other.G && B == other.B && A == other.A;
 
@@ -133,8 +119,6 @@ namespace Xamarin.Forms
         public override bool Equals(object obj) => obj is Thickness other && Equals(other);
 
         public override int GetHashCode() => HashCode.Combine(Left, Top, Right, Bottom);
-
-        public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
     }
 
     public enum LayoutAlignment
@@ -170,44 +154,14 @@ namespace Xamarin.Forms
     /// <summary>An image by its name: the console platform shows the name, it draws no pictures.</summary>
     public abstract class ImageSource : Element
     {
-        public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-
         public static ImageSource FromResource(string resource, Assembly sourceAssembly = null) => new StreamImageSource { Name = resource };
-
-        public static ImageSource FromResource(string resource, Type resolvingType) => new StreamImageSource { Name = resource };
-
-        public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
-
-        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Name = "stream", Stream = stream };
-
-        public static implicit operator ImageSource(string source) => source == null ? null : FromFile(source);
-
-        public abstract string Description { get; }
-
-        public override string ToString() => Description;
-    }
-
-    public sealed class FileImageSource : ImageSource
-    {
-        public string File { get; set; }
-
-        public override string Description => File;
     }
 
     public sealed class StreamImageSource : ImageSource
     {
         public string Name { get; set; }
 
-        public Func<Stream> Stream { get; set; }
-
-        public override string Description => Name;
-    }
-
-    public sealed class UriImageSource : ImageSource
-    {
-        public Uri Uri { get; set; }
-
-        public override string Description => Uri?.ToString();
+        public override string ToString() => Name;
     }
 
     public sealed class Setter
@@ -294,12 +248,6 @@ namespace Xamarin.Forms
 
         public string Class { get; set; }
 
-        public Style BasedOn { get; set; }
-
-        public bool ApplyToDerivedTypes { get; set; }
-
-        public bool CanCascade { get; set; }
-
         internal static string ClassKey(string name) => "StyleClass:" + name;
 
         /// <summary>Sets the style's values that the element does not set itself, and attaches its triggers.</summary>
@@ -309,7 +257,6 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            BasedOn?.ApplyTo(target);
             foreach (var setter in Setters)
             {
                 if (!target.IsSet(setter.Property))
@@ -330,80 +277,5 @@ namespace Xamarin.Forms
         {
             this[style.Class != null ? Style.ClassKey(style.Class) : style.TargetType.FullName] = style;
         }
-
-        public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
-
-        public new bool TryGetValue(string key, out object value)
-        {
-            if (base.TryGetValue(key, out value))
-            {
-                return true;
-            }
-            foreach (var merged in MergedDictionaries)
-            {
-                if (merged.TryGetValue(key, out value))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-    }
-
-    public enum ToolbarItemOrder
-    {
-        Default,
-        Primary,
-        Secondary
-    }
-
-    public class MenuItem : Element
-    {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(MenuItem));
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(MenuItem));
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(MenuItem));
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(MenuItem));
-
-        public event EventHandler Clicked;
-
-        public string Text
-        {
-            get => (string)GetValue(TextProperty);
-            set => SetValue(TextProperty, value);
-        }
-
-        public ICommand Command
-        {
-            get => (ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
-        }
-
-        public ImageSource IconImageSource
-        {
-            get => (ImageSource)GetValue(IconImageSourceProperty);
-            set => SetValue(IconImageSourceProperty, value);
-        }
-
-        public void Activate()
-        {
-            Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command != null && Command.CanExecute(CommandParameter))
-            {
-                Command.Execute(CommandParameter);
-            }
-        }
-    }
-
-    public class ToolbarItem : MenuItem
-    {
-        public ToolbarItemOrder Order { get; set; }
-
-        public int Priority { get; set; }
     }
 }

@@ -58,13 +58,6 @@ namespace Xamarin.Forms.Platform
         internal int Pending => _queue.Count;
     }
 
-    /// <summary>One interactive element of the screen, as numbered in the last drawing.</summary>
-    public interface IConsoleInteractive
-    {
-        /// <summary>The words the element is found by (its text, title or placeholder).</summary>
-        string Caption { get; }
-    }
-
     public sealed class ConsolePlatform
     {
         private readonly TextWriter _output;
@@ -84,9 +77,6 @@ namespace Xamarin.Forms.Platform
 
         /// <summary>The platform the application runs on now.</summary>
         public static ConsolePlatform Current { get; private set; }
-
-        /// <summary>The text of the open loading dialog, or null.</summary>
-        public string Loading { get; private set; }
 
         /// <summary>The last screen drawn.</summary>
         public string Screen
@@ -197,18 +187,6 @@ namespace Xamarin.Forms.Platform
         /// <summary>Prints a line under the screen, e.g. a navigation that failed.</summary>
         public void Report(string text) => Write(text);
 
-        public void ShowLoading(string text)
-        {
-            Loading = text ?? "";
-            _dirty = true;
-        }
-
-        public void HideLoading()
-        {
-            Loading = null;
-            _dirty = true;
-        }
-
         private void Write(string text)
         {
             lock (_output)
@@ -313,7 +291,6 @@ namespace Xamarin.Forms.Platform
                 case Button button: return button.Text;
                 case Picker picker: return picker.Title;
                 case Entry entry: return entry.Placeholder;
-                case IConsoleInteractive interactive: return interactive.Caption;
                 default: return null;
             }
         }
@@ -336,7 +313,7 @@ namespace Xamarin.Forms.Platform
                     button.SendClicked();
                     return;
                 case ("type", Entry entry):
-                    entry.SendTyped(value);
+                    entry.Text = value;
                     return;
                 case ("pick", Picker picker):
                     var items = picker.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
@@ -376,10 +353,6 @@ namespace Xamarin.Forms.Platform
                 var shown = Visible(page);
                 builder.AppendLine($"== {(string.IsNullOrEmpty(shown.Title) ? shown.GetType().Name : shown.Title)} ==");
                 DrawElement(shown, builder);
-            }
-            if (Loading != null)
-            {
-                builder.AppendLine(Loading.Length == 0 ? "Loading…" : "Loading… " + Loading);
             }
             var text = builder.ToString();
             bool changed;

@@ -15,13 +15,6 @@ namespace Xamarin.Forms
         public string Name { get; }
     }
 
-    public interface IProvideValueTarget
-    {
-        object TargetObject { get; }
-
-        object TargetProperty { get; }
-    }
-
     public interface IXamlTypeResolver
     {
         Type Resolve(string qualifiedTypeName, IServiceProvider serviceProvider = null);
@@ -143,24 +136,5 @@ namespace Xamarin.Forms.Xaml
             var loader = (XamlLoader)serviceProvider.GetService(typeof(XamlLoader));
             return loader.FindName(Name);
         }
-    }
-
-    [ContentProperty("TypeName")]
-    public class TypeExtension : IMarkupExtension<Type>
-    {
-        public string TypeName { get; set; }
-
-        public Type ProvideValue(IServiceProvider serviceProvider)
-        {
-            var resolver = (IXamlTypeResolver)serviceProvider.GetService(typeof(IXamlTypeResolver));
-            return resolver.Resolve(TypeName, serviceProvider);
-        }
-
-        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
-    }
-
-    public class NullExtension : IMarkupExtension
-    {
-        public object ProvideValue(IServiceProvider serviceProvider) => null;
     }
 }

@@ -95,18 +95,6 @@ namespace Xamarin.Forms
             {
                 return typeof(LayoutOptions).GetField(text, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);
             }
-            if (type == typeof(ImageSource))
-            {
-                return ImageSource.FromFile(text);
-            }
-            if (type == typeof(Uri))
-            {
-                return new Uri(text, UriKind.RelativeOrAbsolute);
-            }
-            if (type == typeof(Type))
-            {
-                return Type.GetType(text);
-            }
             if (type.IsAssignableFrom(typeof(List<string>)))
             {
                 return text.Split(',').Select(p => p.Trim()).ToList();

@@ -57,7 +57,7 @@ namespace Xamarin.Forms.Xaml
     }
 
     /// <summary>Builds objects from XAML: elements, attributes, property elements, content, templates, resources and markup extensions.</summary>
-    public sealed class XamlLoader : IServiceProvider, IXamlTypeResolver, IProvideValueTarget
+    public sealed class XamlLoader : IServiceProvider, IXamlTypeResolver
     {
         public static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2009/xaml";
         private const string FormsNamespace = "http://xamarin.com/schemas/2014/forms";
@@ -69,8 +69,6 @@ namespace Xamarin.Forms.Xaml
         private readonly List<object> _parents = new List<object>();
         private readonly List<Action> _deferred = new List<Action>();
         private XElement _context;
-        private object _targetObject;
-        private object _targetProperty;
 
         public XamlLoader(object root, Assembly assembly, Dictionary<string, object> names = null)
         {
@@ -106,16 +104,12 @@ namespace Xamarin.Forms.Xaml
 
         object IServiceProvider.GetService(Type serviceType)
         {
-            if (serviceType == typeof(XamlLoader) || serviceType == typeof(IXamlTypeResolver) || serviceType == typeof(IProvideValueTarget))
+            if (serviceType == typeof(XamlLoader) || serviceType == typeof(IXamlTypeResolver))
             {
                 return this;
             }
             return null;
         }
-
-        object IProvideValueTarget.TargetObject => _targetObject;
-
-        object IProvideValueTarget.TargetProperty => _targetProperty;
 
         public object FindName(string name)
         {
@@ -322,7 +316,7 @@ namespace Xamarin.Forms.Xaml
                     var prefix = attribute.Name.Namespace == XNamespace.None ? element.GetDefaultNamespace().NamespaceName : attribute.Name.NamespaceName;
                     var owner = ResolveType(prefix, local.Substring(0, dot)) ?? throw Error(element, $"Unknown type in {local}");
                     var property = FindBindableProperty(owner, local.Substring(dot + 1)) ?? throw Error(element, $"Unknown attached property {local}");
-                    SetBindable((BindableObject)target, property, ProvideValue(value, target, property));
+                    SetBindable((BindableObject)target, property, ProvideValue(value));
                     return;
                 }
                 var eventInfo = target.GetType().GetEvent(local);
@@ -333,7 +327,7 @@ namespace Xamarin.Forms.Xaml
                     eventInfo.AddEventHandler(target, Delegate.CreateDelegate(eventInfo.EventHandlerType, _root, handler));
                     return;
                 }
-                SetMember(target, local, ProvideValue(value, target, local), element);
+                SetMember(target, local, ProvideValue(value), element);
             }
             try
             {
@@ -355,7 +349,7 @@ namespace Xamarin.Forms.Xaml
             }
             else if (local == "Value")
             {
-                var provided = ProvideValue(value, setter, local);
+                var provided = ProvideValue(value);
                 setter.Value = setter.Property != null ? XamlConvert.ConvertTo(provided, setter.Property.ReturnType) : provided;
             }
             else
@@ -364,7 +358,7 @@ namespace Xamarin.Forms.Xaml
             }
         }
 
-        private object ProvideValue(string value, object target, object property)
+        private object ProvideValue(string value)
         {
             if (value.StartsWith("{}"))
             {
@@ -375,10 +369,10 @@ namespace Xamarin.Forms.Xaml
                 return value;
             }
             var position = 0;
-            return ParseMarkup(value, ref position, target, property);
+            return ParseMarkup(value, ref position);
         }
 
-        private object ParseMarkup(string text, ref int position, object target, object property)
+        private object ParseMarkup(string text, ref int position)
         {
             position++;
             var nameStart = position;
@@ -419,7 +413,7 @@ namespace Xamarin.Forms.Xaml
                 object argument;
                 if (text[position] == '{')
                 {
-                    argument = ParseMarkup(text, ref position, target, property);
+                    argument = ParseMarkup(text, ref position);
                     position++;
                 }
                 else
@@ -456,19 +450,7 @@ namespace Xamarin.Forms.Xaml
                 first = false;
                 SetMember(extension, key, argument, null);
             }
-            var saveTarget = _targetObject;
-            var saveProperty = _targetProperty;
-            _targetObject = target;
-            _targetProperty = property;
-            try
-            {
-                return ((IMarkupExtension)extension).ProvideValue(this);
-            }
-            finally
-            {
-                _targetObject = saveTarget;
-                _targetProperty = saveProperty;
-            }
+            return ((IMarkupExtension)extension).ProvideValue(this);
         }
 
         internal static BindableProperty FindBindableProperty(Type type, string name)
