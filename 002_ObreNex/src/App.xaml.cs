@@ -18,6 +18,13 @@ using Services;
 using Services.Mqtt;
 using ObreNex.ViewModels.Generic.Infrastructure;
 using ObreNex.Views.Generic.Infrastructure;
+using ObreNex.ViewModels;
+using ObreNex.ViewModels.Generic.UserRegistration;
+using ObreNex.ViewModels.Generic.Tellavio;
+using ObreNex.ViewModels.Popup;
+using ObreNex.Views.Generic.UserRegistration;
+using ObreNex.Views.Generic.Tellavio;
+using ObreNex.Views.Popup;
 
 namespace ObreNex
 {
@@ -97,6 +104,24 @@ namespace ObreNex
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<StartupPage, StartupViewModel>();
+            containerRegistry.RegisterForNavigation<MainMenu, MainMenuViewModel>();
+            containerRegistry.RegisterForNavigation<PopUpDialogPage, PopUpDialogViewModel>();
+            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationPage, UserRegistrationViewModel>();
+            containerRegistry.RegisterForNavigation<CountryCodesPage, CountryCodesViewModel>();
+            containerRegistry.RegisterForNavigation<UserRightsInformationPage, UserRightsInformationViewModel>();
+            containerRegistry.RegisterForNavigation<ConsentPage, ConsentPageViewModel>();
+            containerRegistry.RegisterForNavigation<EulaPage, EulaViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationSuccessPage, RegistrationSuccessViewModel>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordPage, ForgotPasswordPageViewModel>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordSuccessfulPage, ForgotPasswordSuccesfulViewModel>();
+            containerRegistry.RegisterForNavigation<ChangePasswordPage, ChangePasswordViewModel>();
+            containerRegistry.RegisterForNavigation<AccountPage, AccountPageViewModel>();
+            containerRegistry.RegisterForNavigation<AboutAppPage, AboutAppViewModel>();
+            containerRegistry.RegisterForNavigation<LogoutPage, LogoutPageViewModel>();
+            containerRegistry.RegisterForNavigation<MustUpdateAppPage, MustUpdateViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectedDevicesPage, ConnectedDevicesViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioInstallationWizardPage, TellavioInstallationGuideViewModel>();
         }
 
         private void SetStylingResources()

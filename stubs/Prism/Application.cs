@@ -5,6 +5,7 @@ using System.Linq;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
+using Prism.Services;
 using Unity;
 using Unity.Lifetime;
 using Unity.Resolution;
@@ -15,6 +16,14 @@ namespace Prism
     public interface IPlatformInitializer
     {
         void RegisterTypes(IContainerRegistry containerRegistry);
+    }
+
+    /// <summary>A tab's page or view model: told when its tab is selected or left.</summary>
+    public interface IActiveAware
+    {
+        bool IsActive { get; set; }
+
+        event EventHandler IsActiveChanged;
     }
 
     public abstract class PrismApplicationBase : Application
@@ -32,6 +41,7 @@ namespace Prism
             _container.RegisterInstance(typeof(IContainerProvider), _container);
             _container.RegisterInstance(typeof(IContainerRegistry), _container);
             _container.RegisterInstance(typeof(Application), this);
+            _container.RegisterInstance(typeof(IPageDialogService), new PageDialogService());
             ViewModelLocationProvider.SetDefaultViewModelFactory((view, type) =>
                 _container.Resolve(type, (typeof(INavigationService), CreateNavigationService(view as Page))));
             platformInitializer?.RegisterTypes(_container);
@@ -138,5 +148,33 @@ namespace Prism.Ioc
             ViewModelLocationProvider.Register<TView, TViewModel>();
             registry.RegisterForNavigation<TView>(name);
         }
+    }
+}
+
+namespace Prism.Services
+{
+    /// <summary>Alerts and action sheets over the pages; the app only has it injected.</summary>
+    public interface IPageDialogService
+    {
+    }
+
+    internal class PageDialogService : IPageDialogService
+    {
+    }
+}
+
+namespace Prism.Services.Dialogs
+{
+    /// <summary>The app imports this namespace and uses nothing of it.</summary>
+    public interface IDialogService
+    {
+    }
+}
+
+namespace Prism.Events
+{
+    /// <summary>The app imports this namespace and uses nothing of it.</summary>
+    public interface IEventAggregator
+    {
     }
 }

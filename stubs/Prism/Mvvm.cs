@@ -124,4 +124,18 @@ namespace Prism.Commands
 
         protected override void Execute(object parameter) => Execute();
     }
+
+    public class DelegateCommand<T> : DelegateCommandBase
+    {
+        private readonly Action<T> _execute;
+
+        public DelegateCommand(Action<T> executeMethod)
+        {
+            _execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
+        }
+
+        protected override bool CanExecute(object parameter) => true;
+
+        protected override void Execute(object parameter) => _execute((T)XamlConvert.ConvertTo(parameter, typeof(T)));
+    }
 }

@@ -1,4 +1,5 @@
-// Stand-in for Prism.Forms navigation: parameters, the aware interfaces and the page navigation service.
+// Stand-in for Prism.Forms navigation: parameters, the aware interfaces and the page navigation service (with the
+// popup pages of Prism.Plugin.Popups and the tab pages' active-aware behaviour).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,11 +14,29 @@ namespace Prism.Navigation
 {
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
+        int Count { get; }
+
+        object this[string key] { get; }
+
         void Add(string key, object value);
 
         bool ContainsKey(string key);
 
         bool TryGetValue<T>(string key, out T value);
+
+        T GetValue<T>(string key);
+    }
+
+    public enum NavigationMode
+    {
+        Back,
+        New
+    }
+
+    public static class NavigationParametersExtensions
+    {
+        public static NavigationMode GetNavigationMode(this INavigationParameters parameters) =>
+            (parameters as NavigationParameters)?.Mode ?? NavigationMode.New;
     }
 
     /// <summary>Navigation parameters: an ordered list of entries with case-sensitive keys.</summary>
@@ -34,10 +53,21 @@ namespace Prism.Navigation
             foreach (var pair in (query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var equals = pair.IndexOf('=');
-                var key = Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals));
-                Add(key, equals < 0 ? "" : Uri.UnescapeDataString(pair.Substring(equals + 1)));
+                if (equals > 0)
+                {
+                    Add(Uri.UnescapeDataString(pair.Substring(0, equals)), Uri.UnescapeDataString(pair.Substring(equals + 1)));
+                }
             }
         }
+
+        /// <summary>Whether the navigation goes to a new page or back to one (Prism keeps it apart from the entries).</summary>
+        internal NavigationMode Mode { get; set; } = NavigationMode.New;
+
+        public int Count => _entries.Count;
+
+        public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
+
+        public T GetValue<T>(string key) => TryGetValue(key, out T value) ? value : default(T);
 
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
 
@@ -96,6 +126,18 @@ namespace Prism.Navigation
         Task<INavigationResult> NavigateAsync(string name);
 
         Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);
+
+        Task<INavigationResult> GoBackAsync(INavigationParameters parameters = null);
+    }
+
+    public static class INavigationServiceExtensions
+    {
+        /// <summary>Pops every page above the first page of this page's navigation page.</summary>
+        public static Task<INavigationResult> GoBackToRootAsync(this INavigationService navigationService, INavigationParameters parameters = null) =>
+            ((PageNavigationService)navigationService).GoBackAsync(parameters, true);
+
+        /// <summary>The path of page names from the application to this page, modal pages marked with useModalNavigation.</summary>
+        public static string GetNavigationUriPath(this INavigationService navigationService) => ((PageNavigationService)navigationService).UriPath();
     }
 
     /// <summary>The navigation service of one page (or of the application, for absolute navigation).</summary>
@@ -117,23 +159,28 @@ namespace Prism.Navigation
 
         public Task<INavigationResult> NavigateAsync(Uri uri) => NavigateAsync(uri.OriginalString, null);
 
-        public async Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters)
+        public Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters) => Run(() => Navigate(name, parameters));
+
+        public Task<INavigationResult> GoBackAsync(INavigationParameters parameters = null) => GoBackAsync(parameters, false);
+
+        internal Task<INavigationResult> GoBackAsync(INavigationParameters parameters, bool toRoot) => Run(() => GoBack(parameters ?? new NavigationParameters(), toRoot));
+
+        private static Task<INavigationResult> Run(Action navigate)
         {
             _navigating = true;
             try
             {
-                Navigate(name, parameters);
-                return new NavigationResult { Success = true };
+                navigate();
+                return Task.FromResult<INavigationResult>(new NavigationResult { Success = true });
             }
             catch (Exception ex)
             {
                 ConsolePlatform.Current?.Report("navigation: " + ex.GetBaseException().Message);
-                return new NavigationResult { Exception = ex };
+                return Task.FromResult<INavigationResult>(new NavigationResult { Exception = ex });
             }
             finally
             {
                 _navigating = false;
-                await Task.CompletedTask;
             }
         }
 
@@ -144,21 +191,15 @@ namespace Prism.Navigation
             {
                 return;
             }
-            var parameters = new NavigationParameters();
-            Aware<INavigatedAware>(popped, a => a.OnNavigatedFrom(parameters));
-            Aware<INavigatedAware>(current, a => a.OnNavigatedTo(parameters));
+            var parameters = new NavigationParameters { Mode = NavigationMode.Back };
+            Aware<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(parameters));
+            Aware<INavigatedAware>(Leaf(current), a => a.OnNavigatedTo(parameters));
         }
 
         /// <summary>The page the user sees now.</summary>
-        private Page Shown()
-        {
-            Page page = _application.ModalPages.LastOrDefault() ?? _application.MainPage;
-            while (page is NavigationPage navigationPage && navigationPage.CurrentPage != null)
-            {
-                page = navigationPage.CurrentPage;
-            }
-            return page;
-        }
+        private Page Shown() => Leaf(_application.ModalPages.LastOrDefault() ?? _application.MainPage);
+
+        private static Page Leaf(Page page) => page?.Leaf;
 
         private static INavigationParameters Copy(INavigationParameters parameters)
         {
@@ -183,6 +224,10 @@ namespace Prism.Navigation
             if (page.BindingContext is T viewModelAware)
             {
                 action(viewModelAware);
+            }
+            foreach (var tab in (page as TabbedPage)?.Children ?? Enumerable.Empty<Page>())
+            {
+                Aware(tab, action);
             }
         }
 
@@ -214,9 +259,9 @@ namespace Prism.Navigation
             else
             {
                 var useModal = created.Count > 0 && created[0].Parameters.TryGetValue<bool>("useModalNavigation", out var modal) && modal;
-                var host = (_page ?? throw new InvalidOperationException("This navigation service has no page")).Parent as NavigationPage;
+                var host = Ancestors(_page ?? throw new InvalidOperationException("This navigation service has no page")).OfType<NavigationPage>().FirstOrDefault();
                 var chained = Chain(created.Select(c => c.Page).ToList());
-                if (host != null && !useModal && !(chained is NavigationPage))
+                if (host != null && !useModal && !(chained is NavigationPage) && !chained.IsPopup)
                 {
                     foreach (var (page, _) in created)
                     {
@@ -233,6 +278,89 @@ namespace Prism.Navigation
             {
                 Aware<INavigatedAware>(page, a => a.OnNavigatedTo(pageParameters));
             }
+            foreach (var tabbed in created.Select(c => c.Page).OfType<TabbedPage>())
+            {
+                Aware<IActiveAware>(tabbed.CurrentPage, a => a.IsActive = true);
+            }
+        }
+
+        private static IEnumerable<Element> Ancestors(Element element)
+        {
+            for (var parent = element.Parent; parent != null; parent = parent.Parent)
+            {
+                yield return parent;
+            }
+        }
+
+        /// <summary>
+        /// Pops this page (or all pages above the root) off its navigation page, or closes it when it is a modal page or
+        /// popup; the pages left and the page shown again hear it with the same parameters.
+        /// </summary>
+        private void GoBack(INavigationParameters parameters, bool toRoot)
+        {
+            var page = _page ?? throw new InvalidOperationException("This navigation service has no page");
+            while (page.Parent is Page parent && !(parent is NavigationPage))
+            {
+                page = parent;
+            }
+            List<Page> left;
+            if (page.Parent is NavigationPage navigationPage && navigationPage.Stack.Count > 1)
+            {
+                left = toRoot ? navigationPage.PopToRoot() : new List<Page> { navigationPage.PopAsync().Result };
+            }
+            else
+            {
+                var modal = page.Parent is NavigationPage host ? host : page;
+                if (!_application.ModalPages.Contains(modal) || toRoot)
+                {
+                    throw new InvalidOperationException("There is no page to go back to");
+                }
+                while (_application.ModalPages.Contains(modal))
+                {
+                    _application.PopModal();
+                }
+                left = new List<Page> { modal };
+            }
+            if (parameters is NavigationParameters navigationParameters)
+            {
+                navigationParameters.Mode = NavigationMode.Back;
+            }
+            foreach (var leftPage in left)
+            {
+                Aware<INavigatedAware>(Leaf(leftPage), a => a.OnNavigatedFrom(parameters));
+            }
+            Aware<INavigatedAware>(Shown(), a => a.OnNavigatedTo(parameters));
+        }
+
+        internal string UriPath()
+        {
+            var segments = new List<string>();
+            string Name(Page page) => PageNavigationRegistry.Pages.FirstOrDefault(p => p.Value == page.GetType()).Key ?? page.GetType().Name;
+            void Visit(Page page)
+            {
+                var name = Name(page);
+                var modalIndex = _application.ModalPages.ToList().IndexOf(page);
+                if (page.Parent is NavigationPage navigationPage)
+                {
+                    Visit(navigationPage);
+                    segments.AddRange(navigationPage.Stack.TakeWhile(p => p != page).Select(Name));
+                }
+                else if (page.Parent is Page container)
+                {
+                    Visit(container);
+                }
+                else if (modalIndex >= 0)
+                {
+                    Visit(Leaf(modalIndex == 0 ? _application.MainPage : _application.ModalPages[modalIndex - 1]));
+                    name += "?useModalNavigation=true";
+                }
+                segments.Add(name);
+            }
+            if (_page != null)
+            {
+                Visit(_page);
+            }
+            return "/" + string.Join("/", segments);
         }
 
         /// <summary>Puts the created pages into each other: a NavigationPage holds the pages after it.</summary>
@@ -248,6 +376,11 @@ namespace Prism.Navigation
                     }
                     pages.RemoveRange(i, pages.Count - i);
                 }
+                else if (pages[i - 1] is MasterDetailPage masterDetail)
+                {
+                    masterDetail.Detail = pages[i];
+                    pages.RemoveRange(i, pages.Count - i);
+                }
             }
             return pages.FirstOrDefault();
         }
@@ -258,14 +391,26 @@ namespace Prism.Navigation
             {
                 throw new InvalidOperationException($"The page {name} is not registered for navigation");
             }
-            var page = (Page)_container.Resolve(type);
+            // A page made by its parameterless constructor when it has one (the container would pick NavigationPage(Page root)).
+            var page = (Page)(type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : _container.Resolve(type));
             if (page is NavigationPage navigationPage)
             {
                 navigationPage.Popped += (s, e) => OnSystemBack(e.Page, navigationPage.CurrentPage);
             }
-            if (ViewModelLocator.GetAutowireViewModel(page) == null)
+            var tabs = (page as TabbedPage)?.Children ?? new List<Page>();
+            foreach (var autowired in tabs.Append(page).Where(p => ViewModelLocator.GetAutowireViewModel(p) == null))
             {
-                ViewModelLocator.SetAutowireViewModel(page, true);
+                ViewModelLocator.SetAutowireViewModel(autowired, true);
+            }
+            if (page is TabbedPage tabbedPage)
+            {
+                var selected = tabbedPage.CurrentPage;
+                tabbedPage.CurrentPageChanged += (s, e) =>
+                {
+                    Aware<IActiveAware>(selected, a => a.IsActive = false);
+                    selected = tabbedPage.CurrentPage;
+                    Aware<IActiveAware>(selected, a => a.IsActive = true);
+                };
             }
             return page;
         }

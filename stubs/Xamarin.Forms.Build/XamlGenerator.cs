@@ -110,7 +110,7 @@ namespace Xamarin.Forms.Build
             source.AppendLine(indent + "        global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(" + className + "));");
             foreach (var field in fields)
             {
-                source.AppendLine(indent + "        " + Identifier(field.Value) + " = global::Xamarin.Forms.NameScopeExtensions.FindByName<"
+                source.AppendLine(indent + "        " + Identifier(field.Value) + " = global::Xamarin.Forms.Xaml.NameScopeExtensions.FindByName<"
                     + field.Key + ">(this, " + SymbolDisplay.FormatLiteral(field.Value, true) + ");");
             }
             source.AppendLine(indent + "    }");

@@ -39,7 +39,8 @@ namespace Xamarin.Forms
             get => _mainPage;
             set
             {
-                _modalPages.Clear();
+                // Popups sit above whatever main page is shown; modal pages go with the old main page.
+                _modalPages.RemoveAll(p => !p.IsPopup);
                 _mainPage = value;
                 Adopt(value);
                 OnPropertyChanged();
@@ -94,7 +95,8 @@ namespace Xamarin.Forms
             }
             foreach (var entry in JObject.Parse(File.ReadAllText(PropertiesFile)).Properties())
             {
-                var type = Type.GetType((string)entry.Value["type"]);
+                var typeName = (string)entry.Value["type"];
+                var type = typeName == null ? null : Type.GetType(typeName);
                 properties[entry.Name] = type == null ? null : entry.Value["value"].ToObject(type);
             }
             return properties;
@@ -133,7 +135,12 @@ namespace Xamarin.Forms
 
         public void SendStart() => OnStart();
 
-        public void SendSleep() => OnSleep();
+        /// <summary>The app goes to sleep: the properties are saved, as the platform does.</summary>
+        public void SendSleep()
+        {
+            OnSleep();
+            SavePropertiesAsync();
+        }
     }
 
     public class ModalPoppedEventArgs : EventArgs

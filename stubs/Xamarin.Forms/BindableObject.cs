@@ -351,6 +351,9 @@ namespace Xamarin.Forms
             }
         }
 
+        /// <summary>The value the path reads from a given source, without listening to it.</summary>
+        internal object ValueFor(object source) => Resolve(source, false, out _);
+
         private static string[] Parts(string path)
         {
             if (string.IsNullOrWhiteSpace(path) || path.Trim() == ".")

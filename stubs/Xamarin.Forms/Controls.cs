@@ -69,6 +69,16 @@ namespace Xamarin.Forms
             get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty);
             set => SetValue(HorizontalTextAlignmentProperty, value);
         }
+
+        public TextAlignment VerticalTextAlignment { get; set; }
+
+        public LineBreakMode LineBreakMode { get; set; }
+    }
+
+    public enum LineBreakMode
+    {
+        NoWrap,
+        WordWrap
     }
 
     public class Button : View
@@ -145,6 +155,8 @@ namespace Xamarin.Forms
             get => GetValue(CommandParameterProperty);
             set => SetValue(CommandParameterProperty, value);
         }
+
+        public Thickness Padding { get; set; }
 
         private void OnCommandChanged(ICommand oldCommand, ICommand newCommand)
         {
@@ -224,8 +236,12 @@ namespace Xamarin.Forms
             set => SetValue(SelectedItemProperty, value);
         }
 
+        /// <summary>How an item is shown: through this binding's path, else the item's text.</summary>
+        public BindingBase ItemDisplayBinding { get; set; }
+
         /// <summary>The text shown for an item.</summary>
-        public string DisplayText(object item) => item?.ToString() ?? "";
+        public string DisplayText(object item) =>
+            (ItemDisplayBinding is Binding binding && item != null ? binding.ValueFor(item) : item)?.ToString() ?? "";
 
         private void OnItemsSourceChanged(IList oldValue, IList newValue)
         {
@@ -259,7 +275,8 @@ namespace Xamarin.Forms
 {
     public class InputView : View
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay);
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
+            propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView));
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView), Color.Default);
 
@@ -280,6 +297,30 @@ namespace Xamarin.Forms
             get => (Color)GetValue(TextColorProperty);
             set => SetValue(TextColorProperty, value);
         }
+
+        public Keyboard Keyboard { get; set; }
+
+        public int MaxLength { get; set; } = int.MaxValue;
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+    }
+
+    public class TextChangedEventArgs : EventArgs
+    {
+        public TextChangedEventArgs(string oldTextValue, string newTextValue)
+        {
+            OldTextValue = oldTextValue;
+            NewTextValue = newTextValue;
+        }
+
+        public string OldTextValue { get; }
+
+        public string NewTextValue { get; }
+    }
+
+    public class Keyboard
+    {
+        public static Keyboard Numeric { get; } = new Keyboard();
     }
 
     public class Entry : InputView
@@ -311,6 +352,175 @@ namespace Xamarin.Forms
         {
             get => (FontAttributes)GetValue(FontAttributesProperty);
             set => SetValue(FontAttributesProperty, value);
+        }
+
+        public Color PlaceholderColor { get; set; }
+
+        public TextAlignment HorizontalTextAlignment { get; set; }
+    }
+
+    public class ToggledEventArgs : EventArgs
+    {
+        public ToggledEventArgs(bool value)
+        {
+            Value = value;
+        }
+
+        public bool Value { get; }
+    }
+
+    public class Switch : View
+    {
+        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
+            propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
+
+        public bool IsToggled
+        {
+            get => (bool)GetValue(IsToggledProperty);
+            set => SetValue(IsToggledProperty, value);
+        }
+
+        public event EventHandler<ToggledEventArgs> Toggled;
+    }
+
+    public class ValueChangedEventArgs : EventArgs
+    {
+        public ValueChangedEventArgs(double oldValue, double newValue)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public double OldValue { get; }
+
+        public double NewValue { get; }
+    }
+
+    public class Slider : View
+    {
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(Slider), 0d, BindingMode.TwoWay,
+            propertyChanged: (b, o, n) => ((Slider)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)o, (double)n)));
+        public static readonly BindableProperty MinimumTrackColorProperty = BindableProperty.Create(nameof(MinimumTrackColor), typeof(Color), typeof(Slider), Color.Default);
+        public static readonly BindableProperty MaximumTrackColorProperty = BindableProperty.Create(nameof(MaximumTrackColor), typeof(Color), typeof(Slider), Color.Default);
+
+        public double Minimum { get; set; }
+
+        public double Maximum { get; set; } = 1;
+
+        public double Value
+        {
+            get => (double)GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
+
+        public Color MinimumTrackColor
+        {
+            get => (Color)GetValue(MinimumTrackColorProperty);
+            set => SetValue(MinimumTrackColorProperty, value);
+        }
+
+        public Color MaximumTrackColor
+        {
+            get => (Color)GetValue(MaximumTrackColorProperty);
+            set => SetValue(MaximumTrackColorProperty, value);
+        }
+
+        public event EventHandler<ValueChangedEventArgs> ValueChanged;
+    }
+
+    public class TimePicker : View
+    {
+        public static readonly BindableProperty TimeProperty = BindableProperty.Create(nameof(Time), typeof(TimeSpan), typeof(TimePicker), TimeSpan.Zero, BindingMode.TwoWay);
+
+        public TimeSpan Time
+        {
+            get => (TimeSpan)GetValue(TimeProperty);
+            set => SetValue(TimeProperty, value);
+        }
+    }
+
+    public enum Aspect
+    {
+        AspectFit,
+        AspectFill,
+        Fill
+    }
+
+    public class Image : View
+    {
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(Image));
+
+        public ImageSource Source
+        {
+            get => (ImageSource)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
+
+        public Aspect Aspect { get; set; }
+    }
+
+    public class BoxView : View
+    {
+        public double CornerRadius { get; set; }
+    }
+
+    public class ActivityIndicator : View
+    {
+        public bool IsRunning { get; set; }
+    }
+
+    public class ProgressBar : View
+    {
+        public static readonly BindableProperty ProgressProperty = BindableProperty.Create(nameof(Progress), typeof(double), typeof(ProgressBar), 0d);
+
+        public double Progress
+        {
+            get => (double)GetValue(ProgressProperty);
+            set => SetValue(ProgressProperty, value);
+        }
+
+        public Color ProgressColor { get; set; }
+    }
+
+    public abstract class WebViewSource : BindableObject
+    {
+    }
+
+    public class UrlWebViewSource : WebViewSource
+    {
+        public static readonly BindableProperty UrlProperty = BindableProperty.Create(nameof(Url), typeof(string), typeof(UrlWebViewSource));
+
+        public string Url
+        {
+            get => (string)GetValue(UrlProperty);
+            set => SetValue(UrlProperty, value);
+        }
+    }
+
+    public class HtmlWebViewSource : WebViewSource
+    {
+        public static readonly BindableProperty HtmlProperty = BindableProperty.Create(nameof(Html), typeof(string), typeof(HtmlWebViewSource));
+
+        public string Html
+        {
+            get => (string)GetValue(HtmlProperty);
+            set => SetValue(HtmlProperty, value);
+        }
+    }
+
+    public class WebView : View
+    {
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(WebViewSource), typeof(WebView));
+
+        public WebViewSource Source
+        {
+            get => (WebViewSource)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
+
+        /// <summary>Runs a script in the page; the console shows the page's text and runs no scripts.</summary>
+        public void Eval(string script)
+        {
         }
     }
 }

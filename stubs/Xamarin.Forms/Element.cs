@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
@@ -39,9 +40,12 @@ namespace Xamarin.Forms
         /// <summary>The children in drawing order.</summary>
         internal virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
 
+        /// <summary>What inherits this element's binding context: the children and e.g. gesture recognizers.</summary>
+        internal virtual IEnumerable<BindableObject> ContextChildren => LogicalChildren;
+
         protected override void OnBindingContextChanged()
         {
-            foreach (var child in LogicalChildren.ToList())
+            foreach (var child in ContextChildren.ToList())
             {
                 child.SetInheritedBindingContext(BindingContext);
             }
@@ -134,6 +138,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
+        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
+        private IList<Behavior> _behaviors;
 
         public bool IsVisible
         {
@@ -160,12 +167,57 @@ namespace Xamarin.Forms
         }
 
         internal ResourceDictionary ResourcesOrNull => _resources;
+
+        public double Opacity
+        {
+            get => (double)GetValue(OpacityProperty);
+            set => SetValue(OpacityProperty, value);
+        }
+
+        public double Scale
+        {
+            get => (double)GetValue(ScaleProperty);
+            set => SetValue(ScaleProperty, value);
+        }
+
+        public double TranslationX { get; set; }
+
+        public double TranslationY { get; set; }
+
+        public double WidthRequest { get; set; } = -1;
+
+        public double HeightRequest { get; set; } = -1;
+
+        public double MinimumWidthRequest { get; set; } = -1;
+
+        public double MinimumHeightRequest { get; set; } = -1;
+
+        public IList<Behavior> Behaviors => _behaviors ?? (_behaviors = new BehaviorCollection(this));
+
+        /// <summary>Attaches each behavior added to the element.</summary>
+        private sealed class BehaviorCollection : Collection<Behavior>
+        {
+            private readonly VisualElement _owner;
+
+            public BehaviorCollection(VisualElement owner)
+            {
+                _owner = owner;
+            }
+
+            protected override void InsertItem(int index, Behavior item)
+            {
+                base.InsertItem(index, item);
+                item.Attach(_owner);
+            }
+        }
     }
 
     public class View : VisualElement
     {
         public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness));
         public static readonly BindableProperty VerticalOptionsProperty = BindableProperty.Create(nameof(VerticalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        public static readonly BindableProperty HorizontalOptionsProperty = BindableProperty.Create(nameof(HorizontalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        private IList<IGestureRecognizer> _gestureRecognizers;
 
         public Thickness Margin
         {
@@ -178,10 +230,23 @@ namespace Xamarin.Forms
             get => (LayoutOptions)GetValue(VerticalOptionsProperty);
             set => SetValue(VerticalOptionsProperty, value);
         }
+
+        public LayoutOptions HorizontalOptions
+        {
+            get => (LayoutOptions)GetValue(HorizontalOptionsProperty);
+            set => SetValue(HorizontalOptionsProperty, value);
+        }
+
+        public IList<IGestureRecognizer> GestureRecognizers => _gestureRecognizers ?? (_gestureRecognizers = new ElementCollection<IGestureRecognizer>(this));
+
+        internal bool IsTappable => _gestureRecognizers?.OfType<TapGestureRecognizer>().Any() == true;
+
+        internal override IEnumerable<BindableObject> ContextChildren =>
+            base.ContextChildren.Concat(_gestureRecognizers?.OfType<BindableObject>() ?? Enumerable.Empty<BindableObject>());
     }
 
     /// <summary>A list of child elements that keeps the children's parent.</summary>
-    internal class ElementCollection<T> : ObservableCollection<T> where T : Element
+    internal class ElementCollection<T> : ObservableCollection<T> where T : class
     {
         private readonly Element _owner;
 
@@ -193,13 +258,13 @@ namespace Xamarin.Forms
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            _owner.Adopt(item);
+            _owner.Adopt(item as Element);
         }
 
         protected override void SetItem(int index, T item)
         {
             base.SetItem(index, item);
-            _owner.Adopt(item);
+            _owner.Adopt(item as Element);
         }
     }
 
@@ -229,8 +294,17 @@ namespace Xamarin.Forms
         internal override IEnumerable<Element> LogicalChildren => _children;
     }
 
+    public enum StackOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+
     public class StackLayout : Layout<View>
     {
+        public StackOrientation Orientation { get; set; }
+
+        public double Spacing { get; set; } = 6;
     }
 
     [ContentProperty("Content")]
@@ -261,5 +335,29 @@ namespace Xamarin.Forms
         }
 
         internal override IEnumerable<Element> LogicalChildren => Content == null ? Enumerable.Empty<Element>() : new Element[] { Content };
+
+        public ScrollOrientation Orientation { get; set; }
+
+        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
+
+        /// <summary>The console shows the whole page: there is nothing to scroll.</summary>
+        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => Task.CompletedTask;
+    }
+
+    public enum ScrollOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+
+    public enum ScrollBarVisibility
+    {
+        Default,
+        Never
+    }
+
+    public enum ScrollToPosition
+    {
+        End
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 
 namespace Xamarin.Forms
@@ -155,6 +156,21 @@ namespace Xamarin.Forms
     public abstract class ImageSource : Element
     {
         public static ImageSource FromResource(string resource, Assembly sourceAssembly = null) => new StreamImageSource { Name = resource };
+
+        public static ImageSource FromFile(string file) => new FileImageSource { File = file };
+
+        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Name = "image" };
+
+        public static implicit operator ImageSource(string source) => FromFile(source);
+    }
+
+    public sealed class FileImageSource : ImageSource
+    {
+        public string File { get; set; }
+
+        public override string ToString() => File;
+
+        public static implicit operator FileImageSource(string file) => new FileImageSource { File = file };
     }
 
     public sealed class StreamImageSource : ImageSource
@@ -277,5 +293,14 @@ namespace Xamarin.Forms
         {
             this[style.Class != null ? Style.ClassKey(style.Class) : style.TargetType.FullName] = style;
         }
+    }
+}
+
+namespace Xamarin.Forms.Internals
+{
+    /// <summary>The app imports this namespace and uses nothing of it; the namespace needs one type.</summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
     }
 }

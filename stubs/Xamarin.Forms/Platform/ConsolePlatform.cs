@@ -1,11 +1,14 @@
 // Stand-in for the phone's renderers: runs a Xamarin.Forms application on one main-thread loop, draws the current
 // screen as text after every change and takes typed commands (tap, type, toggle, pick, set, back, show, wait, quit).
+// Pages are drawn with their toolbar items, a master-detail page's menu, tabs, popups on top and a loading line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace Xamarin.Forms.Platform
@@ -63,6 +66,11 @@ namespace Xamarin.Forms.Platform
         private readonly TextWriter _output;
         private readonly MainThreadContext _context = new MainThreadContext();
         private readonly List<object> _interactive = new List<object>();
+        private readonly Dictionary<object, string> _captions = new Dictionary<object, string>();
+        private List<Page> _appeared = new List<Page>();
+        private bool _inert;
+        private string _lastText;
+        private volatile string _loading;
         private readonly object _screenLock = new object();
         private volatile bool _dirty = true;
         private volatile bool _running = true;
@@ -92,8 +100,22 @@ namespace Xamarin.Forms.Platform
 
         public Application Application { get; private set; }
 
+        /// <summary>The picture the camera takes next, named by the 'photo' command.</summary>
+        public static string PhotoFile { get; private set; }
+
+        /// <summary>The title of the open loading dialog ("" for none), null while none is open.</summary>
+        public string Loading
+        {
+            get => _loading;
+            set
+            {
+                _loading = value;
+                _dirty = true;
+            }
+        }
+
         public static string Help =>
-            "Commands: tap X | type X <text> | toggle X | pick X <item> | set X <value> | back | show | wait \"<text>\" [seconds] | quit" +
+            "Commands: tap X | type X <text> | toggle X | pick X <item> | set X <value> | photo <file> | back | show | wait \"<text>\" [seconds] | quit" +
             Environment.NewLine + "X is the number of an element or its quoted text, e.g. tap 3 or tap \"Sign in\".";
 
         /// <summary>Starts the main-thread loop on its own thread and creates the application there.</summary>
@@ -174,11 +196,11 @@ namespace Xamarin.Forms.Platform
             }
         }
 
-        /// <summary>Waits until the main thread has nothing to do and the screen is drawn.</summary>
+        /// <summary>Waits until the main thread has nothing to do, no loading dialog blocks the screen and it is drawn.</summary>
         public void Settle(int milliseconds = 3000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (DateTime.UtcNow < end && (_context.Pending > 0 || _dirty || _idleRounds < 3))
+            while (DateTime.UtcNow < end && (_context.Pending > 0 || _dirty || _idleRounds < 3 || _loading != null))
             {
                 Thread.Sleep(10);
             }
@@ -226,6 +248,9 @@ namespace Xamarin.Forms.Platform
                 case "back":
                     Invoke(Back);
                     break;
+                case "photo":
+                    PhotoFile = rest.Trim('"');
+                    return;
                 case "tap":
                 case "type":
                 case "toggle":
@@ -284,14 +309,14 @@ namespace Xamarin.Forms.Platform
                 ?? _interactive.FirstOrDefault(e => CaptionOf(e)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
-        private static string CaptionOf(object element)
+        private string CaptionOf(object element)
         {
             switch (element)
             {
                 case Button button: return button.Text;
                 case Picker picker: return picker.Title;
                 case Entry entry: return entry.Placeholder;
-                default: return null;
+                default: return _captions.TryGetValue(element, out var caption) ? caption : null;
             }
         }
 
@@ -312,8 +337,55 @@ namespace Xamarin.Forms.Platform
                     }
                     button.SendClicked();
                     return;
+                case ("tap", View view) when view.IsTappable:
+                    foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    {
+                        recognizer.SendTapped(view);
+                    }
+                    return;
+                case ("tap", Row row):
+                    row.List.SendItemTapped(row.Item);
+                    return;
+                case ("tap", ToolbarItem item):
+                    item.Activate();
+                    return;
+                case ("tap", MasterDetailPage master):
+                    master.IsPresented = !master.IsPresented;
+                    return;
+                case ("tap", Page tab) when tab.Parent is TabbedPage tabbed:
+                    tabbed.CurrentPage = tab;
+                    return;
                 case ("type", Entry entry):
-                    entry.Text = value;
+                    if (!entry.IsEnabled)
+                    {
+                        Write("type: the entry is disabled");
+                        return;
+                    }
+                    entry.Text = value.Length > entry.MaxLength ? value.Substring(0, entry.MaxLength) : value;
+                    return;
+                case ("toggle", Switch toggle):
+                    if (!toggle.IsEnabled)
+                    {
+                        Write("toggle: the switch is disabled");
+                        return;
+                    }
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return;
+                case ("set", Slider slider):
+                    if (!double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number))
+                    {
+                        Write($"set: {value} is not a number");
+                        return;
+                    }
+                    slider.Value = Math.Min(slider.Maximum, Math.Max(slider.Minimum, number));
+                    return;
+                case ("set", TimePicker picker):
+                    if (!TimeSpan.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, out var time))
+                    {
+                        Write($"set: {value} is not a time (hh:mm)");
+                        return;
+                    }
+                    picker.Time = time;
                     return;
                 case ("pick", Picker picker):
                     var items = picker.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
@@ -331,9 +403,12 @@ namespace Xamarin.Forms.Platform
 
         private void Back()
         {
-            if (Application?.ModalPages.Count > 0 && !Application.ModalPages.Last().SendBackButtonPressed())
+            if (Application?.ModalPages.Count > 0)
             {
-                Application.PopModal();
+                if (!Application.ModalPages.Last().SendBackButtonPressed())
+                {
+                    Application.PopModal();
+                }
                 return;
             }
             var page = Application?.MainPage;
@@ -343,17 +418,47 @@ namespace Xamarin.Forms.Platform
             }
         }
 
+        /// <summary>
+        /// Draws the last full page and the popups on top of it (the page under a popup takes no input), then tells
+        /// the pages that came into view or went out of it.
+        /// </summary>
         private void Draw(bool always)
         {
             var builder = new StringBuilder();
             _interactive.Clear();
-            var page = Application?.ModalPages.LastOrDefault() ?? Application?.MainPage;
-            if (page != null)
+            _captions.Clear();
+            _lastText = null;
+            var pages = Application == null ? new List<Page>() : new[] { Application.MainPage }.Concat(Application.ModalPages).Where(p => p != null).ToList();
+            var first = Math.Max(0, pages.FindLastIndex(p => !p.IsPopup));
+            var appeared = new List<Page>();
+            for (var i = first; i < pages.Count; i++)
             {
-                var shown = Visible(page);
-                builder.AppendLine($"== {(string.IsNullOrEmpty(shown.Title) ? shown.GetType().Name : shown.Title)} ==");
-                DrawElement(shown, builder);
+                if (i == first)
+                {
+                    var shown = pages[i].Leaf;
+                    builder.AppendLine($"== {(string.IsNullOrEmpty(shown.Title) ? shown.GetType().Name : shown.Title)} ==");
+                }
+                else
+                {
+                    builder.AppendLine("-- popup --");
+                }
+                _inert = i < pages.Count - 1;
+                DrawPage(pages[i], builder, appeared);
             }
+            _inert = false;
+            if (_loading != null)
+            {
+                builder.AppendLine(("Loading… " + _loading).TrimEnd());
+            }
+            foreach (var page in _appeared.Except(appeared).Reverse())
+            {
+                _context.Post(_ => page.SendDisappearing(), null);
+            }
+            foreach (var page in appeared.Except(_appeared))
+            {
+                _context.Post(_ => page.SendAppearing(), null);
+            }
+            _appeared = appeared;
             var text = builder.ToString();
             bool changed;
             lock (_screenLock)
@@ -367,19 +472,64 @@ namespace Xamarin.Forms.Platform
             }
         }
 
-        private static Page Visible(Page page)
+        /// <summary>"[n] " for an element the user can reach (remembering the caption it is found by), else "".</summary>
+        private string Tag(object element, string caption = null)
         {
-            while (page is NavigationPage navigationPage && navigationPage.CurrentPage != null)
+            if (_inert)
             {
-                page = navigationPage.CurrentPage;
+                return "";
             }
-            return page;
+            _interactive.Add(element);
+            if (caption != null)
+            {
+                _captions[element] = caption;
+            }
+            return $"[{_interactive.Count}] ";
         }
 
-        private int Number(object element)
+        private void DrawPage(Page page, StringBuilder builder, List<Page> appeared)
         {
-            _interactive.Add(element);
-            return _interactive.Count;
+            appeared.Add(page);
+            foreach (var item in page.ToolbarItems)
+            {
+                builder.AppendLine($"{Tag(item, item.Text)}Toolbar: {item.Text}");
+            }
+            switch (page)
+            {
+                case NavigationPage navigationPage:
+                    if (navigationPage.CurrentPage != null)
+                    {
+                        DrawPage(navigationPage.CurrentPage, builder, appeared);
+                    }
+                    return;
+                case MasterDetailPage masterDetail:
+                    // The menu button shows while the detail is at its first page (a pushed page shows a back button).
+                    if (masterDetail.IsPresented || !(masterDetail.Detail is NavigationPage { Stack.Count: > 1 }))
+                    {
+                        builder.AppendLine($"{Tag(masterDetail, "Menu")}Menu");
+                    }
+                    if (masterDetail.IsPresented && masterDetail.Master != null)
+                    {
+                        builder.AppendLine("-- menu --");
+                        DrawPage(masterDetail.Master, builder, appeared);
+                    }
+                    else if (masterDetail.Detail != null)
+                    {
+                        DrawPage(masterDetail.Detail, builder, appeared);
+                    }
+                    return;
+                case TabbedPage tabbed:
+                    foreach (var tab in tabbed.Children)
+                    {
+                        builder.AppendLine($"{Tag(tab, tab.Title)}Tab: {tab.Title}{(tab == tabbed.CurrentPage ? " (selected)" : "")}");
+                    }
+                    if (tabbed.CurrentPage != null)
+                    {
+                        DrawPage(tabbed.CurrentPage, builder, appeared);
+                    }
+                    return;
+            }
+            DrawElement(page, builder);
         }
 
         private void DrawElement(Element element, StringBuilder builder)
@@ -388,30 +538,146 @@ namespace Xamarin.Forms.Platform
             {
                 return;
             }
+            string disabled = element is VisualElement { IsEnabled: false } ? " (disabled)" : "";
             switch (element)
             {
                 case Label label:
                     if (!string.IsNullOrEmpty(label.Text))
                     {
                         builder.AppendLine(label.Text);
+                        _lastText = label.Text;
                     }
                     return;
                 case Button button:
-                    builder.AppendLine($"[{Number(button)}] Button: {button.Text}{(button.IsEnabled ? "" : " (disabled)")}");
+                    builder.AppendLine($"{Tag(button)}Button: {button.Text}{disabled}");
                     return;
                 case Entry entry:
                     var text = entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "****" : entry.Text;
-                    builder.AppendLine($"[{Number(entry)}] Entry \"{entry.Placeholder}\": {text}");
+                    builder.AppendLine($"{Tag(entry)}Entry \"{entry.Placeholder}\": {text}{disabled}");
                     return;
                 case Picker picker:
                     var items = picker.ItemsSource?.Cast<object>().Select(picker.DisplayText) ?? Enumerable.Empty<string>();
-                    builder.AppendLine($"[{Number(picker)}] Picker \"{picker.Title}\": {picker.DisplayText(picker.SelectedItem)} ({string.Join("|", items)})");
+                    builder.AppendLine($"{Tag(picker)}Picker \"{picker.Title}\": {picker.DisplayText(picker.SelectedItem)} ({string.Join("|", items)})");
+                    return;
+                case Switch toggle:
+                    var caption = LabelBeside(toggle);
+                    builder.AppendLine($"{Tag(toggle, caption)}Switch \"{Short(caption)}\": {(toggle.IsToggled ? "on" : "off")}{disabled}");
+                    return;
+                case Slider slider:
+                    caption = LabelBeside(slider);
+                    builder.AppendLine(FormattableString.Invariant($"{Tag(slider, caption)}Slider \"{Short(caption)}\": {slider.Value:0.##} ({slider.Minimum:0.##}..{slider.Maximum:0.##}){disabled}"));
+                    return;
+                case TimePicker picker:
+                    caption = LabelBeside(picker);
+                    builder.AppendLine($"{Tag(picker, caption)}Time \"{Short(caption)}\": {picker.Time:hh\\:mm}{disabled}");
+                    return;
+                case Image image:
+                    if (image.IsTappable)
+                    {
+                        builder.AppendLine($"{Tag(image, image.Source?.ToString())}Image: {image.Source}");
+                    }
+                    return;
+                case WebView web:
+                    builder.AppendLine($"Web: {WebText(web.Source)}");
+                    return;
+                case ListView list:
+                    foreach (var (item, cell) in list.Rows)
+                    {
+                        if (HasInteractive(cell))
+                        {
+                            DrawElement(cell, builder);
+                        }
+                        else
+                        {
+                            caption = Caption(cell);
+                            builder.AppendLine($"{Tag(new Row(list, item), caption)}Row: {caption}");
+                        }
+                    }
+                    return;
+                case View view when view.IsTappable && !HasInteractive(view):
+                    // The whole view is one tap target: its first line carries the number.
+                    var inert = _inert;
+                    var inner = new StringBuilder();
+                    _inert = true;
+                    DrawChildren(view, inner);
+                    _inert = inert;
+                    if (inner.Length > 0)
+                    {
+                        builder.Append(Tag(view, Caption(view))).Append(inner);
+                    }
                     return;
             }
-            foreach (var child in element.LogicalChildren.ToList())
+            DrawChildren(element, builder);
+        }
+
+        private void DrawChildren(Element element, StringBuilder builder)
+        {
+            var children = element.LogicalChildren.ToList();
+            if (element is Grid)
+            {
+                children = children.OrderBy(c => Grid.GetRow(c)).ThenBy(c => Grid.GetColumn(c)).ToList();
+            }
+            foreach (var child in children)
             {
                 DrawElement(child, builder);
             }
         }
+
+        /// <summary>The label beside a switch, slider or time picker (just before it, else just after it), else the text drawn last.</summary>
+        private string LabelBeside(Element element)
+        {
+            var siblings = element.Parent?.LogicalChildren.ToList() ?? new List<Element>();
+            var index = siblings.IndexOf(element);
+            var label = (index > 0 ? siblings[index - 1] : null) as Label ?? siblings.ElementAtOrDefault(index + 1) as Label;
+            return string.IsNullOrEmpty(label?.Text) ? _lastText : label.Text;
+        }
+
+        private static string Short(string text) => text == null || text.Length <= 40 ? text : text.Substring(0, 40) + "…";
+
+        private static bool IsInteractive(Element element) =>
+            element is Button || element is Picker || element is Switch || element is Slider || element is TimePicker || element is ListView
+            || element is Entry { IsEnabled: true } || element is View { IsTappable: true };
+
+        private static bool HasInteractive(Element element) =>
+            element.LogicalChildren.Any(c => !(c is VisualElement { IsVisible: false }) && (IsInteractive(c) || HasInteractive(c)));
+
+        /// <summary>The texts shown inside an element (labels, entries), which name it as a whole.</summary>
+        private static string Caption(Element element)
+        {
+            var texts = new List<string>();
+            void Collect(Element e)
+            {
+                if (e is VisualElement { IsVisible: false })
+                {
+                    return;
+                }
+                texts.Add((e as Label)?.Text ?? (e as Entry)?.Text);
+                foreach (var child in e.LogicalChildren)
+                {
+                    Collect(child);
+                }
+            }
+            Collect(element);
+            return string.Join(" ", texts.Where(t => !string.IsNullOrEmpty(t)));
+        }
+
+        /// <summary>A web page as text: its address, or its HTML without markup, shortened.</summary>
+        private static string WebText(WebViewSource source)
+        {
+            switch (source)
+            {
+                case UrlWebViewSource url:
+                    return url.Url;
+                case HtmlWebViewSource html when html.Html != null:
+                    var text = Regex.Replace(html.Html, @"<(head|style|script)\b.*?</\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                    text = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", " ")), @"\s+", " ").Trim();
+                    return text.Length > 200 ? text.Substring(0, 200) + "…" : text;
+                default:
+                    return "";
+            }
+        }
+
+        /// <summary>A row of a list view, as the user taps it.</summary>
+        private sealed record Row(ListView List, object Item);
     }
 }

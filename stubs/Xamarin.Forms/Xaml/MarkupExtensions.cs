@@ -126,6 +126,26 @@ namespace Xamarin.Forms.Xaml
         }
     }
 
+    /// <summary>The value for the platform the app runs on (the console plays Android).</summary>
+    public class OnPlatformExtension : IMarkupExtension
+    {
+        public object Android { get; set; }
+
+        public object iOS { get; set; }
+
+        public object UWP { get; set; }
+
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            switch (Device.RuntimePlatform)
+            {
+                case Device.iOS: return iOS;
+                case Device.UWP: return UWP;
+                default: return Android;
+            }
+        }
+    }
+
     [ContentProperty("Name")]
     public class ReferenceExtension : IMarkupExtension
     {

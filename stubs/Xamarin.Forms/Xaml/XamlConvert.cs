@@ -91,6 +91,22 @@ namespace Xamarin.Forms
                 var n = Numbers(text);
                 return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
             }
+            if (type == typeof(GridLength))
+            {
+                if (text.Equals("Auto", StringComparison.OrdinalIgnoreCase))
+                {
+                    return GridLength.Auto;
+                }
+                return text.EndsWith("*")
+                    ? new GridLength(text.Length == 1 ? 1 : double.Parse(text.TrimEnd('*'), CultureInfo.InvariantCulture), GridUnitType.Star)
+                    : new GridLength(double.Parse(text, CultureInfo.InvariantCulture), GridUnitType.Absolute);
+            }
+            if (type == typeof(RowDefinitionCollection))
+            {
+                var rows = new RowDefinitionCollection();
+                rows.AddRange(text.Split(',').Select(p => new RowDefinition { Height = (GridLength)FromString(p.Trim(), typeof(GridLength)) }));
+                return rows;
+            }
             if (type == typeof(LayoutOptions))
             {
                 return typeof(LayoutOptions).GetField(text, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null);

@@ -184,7 +184,8 @@ namespace Xamarin.Forms.Xaml
                 namespaces = new[] { clr };
             }
             var assemblies = AppDomain.CurrentDomain.GetAssemblies().ToList();
-            foreach (var reference in _assembly.GetReferencedAssemblies())
+            var named = xmlns.Split(';').Select(p => p.Trim()).Where(p => p.StartsWith("assembly=")).Select(p => new AssemblyName(p.Substring(9)));
+            foreach (var reference in _assembly.GetReferencedAssemblies().Concat(named))
             {
                 try
                 {

@@ -19,6 +19,7 @@ using ObreNex.Enums;
 using ObreNex.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace ObreNex.ViewDTO
 {
@@ -585,7 +586,7 @@ namespace ObreNex.ViewDTO
                     }
                     else
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioStartMower, AppLanguage.OptmowStartMowerMalformedPincode,
+                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioStartMower, AppLanguage.RenvovioStartMowerMalformedPincode,
                             DialogType.Error);
                         return;
                     }

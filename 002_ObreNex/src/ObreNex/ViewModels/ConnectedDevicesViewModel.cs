@@ -17,7 +17,6 @@ using ApplicationModels.Translation;
 using ObreNex.Constants;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.Models;
 using ObreNex.Repository;
 using ObreNex.ViewDTO;
 using ObreNex.ViewModels.Generic.Infrastructure;
@@ -28,7 +27,6 @@ using Rg.Plugins.Popup.Contracts;
 using Xamarin.Forms;
 using static ObreNex.ViewDTO.CellDeviceItem;
 using static ObreNex.ViewDTO.DeviceItem;
-using DependencyServices = ObreNex.Constants.DependencyServices;
 using Device = Xamarin.Forms.Device;
 using BleAgent;
 using Xamarin.Essentials;
@@ -192,7 +190,7 @@ namespace ObreNex.ViewModels
             {
                 using (UserDialogs.Instance.Loading())
                 {
-                    List<ViewDTO.CellDeviceItem> devices = new List<ViewDTO.CellDeviceItem>();
+                    List<CellDeviceItem> devices = new List<CellDeviceItem>();
 
                     devicesDic.Clear();
                     CleanupOldList();
@@ -255,7 +253,7 @@ namespace ObreNex.ViewModels
                         }
                     }
 
-                    DeviceList = new ObservableCollection<ViewDTO.CellDeviceItem>(devices);
+                    DeviceList = new ObservableCollection<CellDeviceItem>(devices);
                 }
                 if (devicesDic.Count > 0)
                 {

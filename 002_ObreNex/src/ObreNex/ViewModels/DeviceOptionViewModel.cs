@@ -3,7 +3,6 @@ using ObreNex.Constants;
 using Prism.Commands;
 using Prism.Navigation;
 using Xamarin.Forms;
-using DependencyServices = ObreNex.Constants.DependencyServices;
 using ObreNex.ViewModels.Generic;
 using ApplicationModels.Translation;
 

@@ -1,5 +1,7 @@
 #region Using Directives
 
+using ObreNex.Constants;
+using ObreNex.ViewModels.ViewDTO;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Forms;
@@ -52,6 +54,16 @@ namespace ObreNex.ViewModels.Generic
         protected async void NavigateNewRootAsync(string page)
         {
             await pw.NavigateAsync($"/MainMenu/NavigationPage/{page}");
+        }
+
+        /// <summary>Opens the page of a main menu item as the new root.</summary>
+        protected void NavigateNewRootAsync(MenuItem item)
+        {
+            if (item.MenuTitle == MenuItemConstants.HomeTitle) NavigateNewRootAsync(PageNames.ConnectedDevicesPage);
+            else if (item.MenuTitle == MenuItemConstants.AccountTitle) NavigateNewRootAsync(PageNames.AccountPage);
+            else if (item.MenuTitle == MenuItemConstants.WizardTitle) NavigateNewRootAsync(PageNames.TellavioInstallationWizardPage);
+            else if (item.MenuTitle == MenuItemConstants.AboutTitle) NavigateNewRootAsync(PageNames.AboutAppPage);
+            else if (item.MenuTitle == MenuItemConstants.LogoutTitle) NavigateNewRootAsync(PageNames.LogoutPage);
         }
 
         /// <summary>Back to the start page, where the user signs in.</summary>

@@ -20,7 +20,6 @@ using Prism.Navigation;
 using Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static Xamarin.Essentials.Permissions;
 
 
 
@@ -141,7 +140,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 return;
             }
 
-            var corp = _storage.Get(PickedEnvironment)?.CompanyId;
+            var corp = _storage.Get(_userRepository.CurrentEnvironment)?.CompanyId;
             var loginModel = new UserAuthRequest
             {
                 corpId = corp,

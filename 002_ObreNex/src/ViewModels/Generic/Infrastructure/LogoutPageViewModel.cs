@@ -5,8 +5,6 @@ using BleAgent;
 using ObreNex.ViewModels.ViewDTO;
 using Prism.Navigation;
 using Services;
-using Services.Repositories;
-using Services.Rest;
 using ApplicationInterfaces.Brandings;
 using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;

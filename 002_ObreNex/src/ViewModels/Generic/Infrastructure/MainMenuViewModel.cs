@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using ApplicationInterfaces.Brandings;
 using ApplicationInterfaces.Repositories;
 using ApplicationModels.Translation;
-using ObreNex.Themes.Generic;
 using Xamarin.Forms;
 
 #endregion

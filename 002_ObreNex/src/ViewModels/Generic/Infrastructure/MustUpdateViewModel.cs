@@ -9,7 +9,8 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
 {
     public class MustUpdateViewModel : BaseViewModel, INavigatedAware
     {
-        public string AppUpdateText { get; set; }
+        private string _appUpdateText;
+        public string AppUpdateText { get => _appUpdateText; set => SetProperty(ref _appUpdateText, value); }
         public MustUpdateViewModel(INavigationService navigationService,
             IUserRepository userRepository, IBrandDesign brandDesign) : base(navigationService)
         {
@@ -31,6 +32,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
 
         public void OnNavigatedTo(INavigationParameters parameters)
         {
+            if (parameters.TryGetValue("Version", out Version version)) AppUpdateText = string.Format(AppLanguage.MustUpdateApp, version);
         }
     }
 }

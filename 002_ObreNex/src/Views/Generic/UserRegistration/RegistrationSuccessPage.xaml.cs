@@ -5,7 +5,6 @@ using Prism.Mvvm;
 using Prism.Unity;
 using Prism.Services;
 using Prism.Navigation;
-using Prism.Events;
 
 using Acr.UserDialogs;
 

@@ -2,7 +2,6 @@ using ApplicationInterfaces.PairingDevice;
 using ApplicationInterfaces.Repositories;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.ViewModels.Generic.Tellavio.MowerProps;
 using Prism.Commands;
 using Prism.Navigation;
 

@@ -1,6 +1,5 @@
 using ApplicationInterfaces.Brandings;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Navigation;
 using Xamarin.Forms;
 

@@ -17,7 +17,6 @@ using Prism.Commands;
 using Prism.Navigation;
 using Services.ModelValidator;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace ObreNex.ViewModels.Generic.UserRegistration
 {

@@ -1,7 +1,4 @@
-using ObreNex.Models.Generic.Mowat;
-using ObreNex.Models.Generic.Tellavio;
 using ObreNex.ViewModels;
-using ObreNex.ViewModels.Generic.Global;
 using Prism.Navigation;
 using Xamarin.Forms;
 

@@ -5,7 +5,7 @@ using ApplicationModels.DataResult;
 using ApplicationModels.Translation;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.Services.ModelValidator;
+using Services.ModelValidator;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -112,6 +112,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 {
                     _userRepository.AccessToken = response.Data.accessToken;
                     _userRepository.RefreshToken = response.Data.refreshToken;
+                    _userRepository.Password = PasswordText;
                 }
             }
             catch (System.Exception e)

@@ -16,7 +16,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
     using ApplicationModels.DataResult;
     using ApplicationModels.Enums;
     using ApplicationModels.Translation;
-    using ViewDTO;
+    using ObreNex.ViewDTO;
 
     
     /// <summary>

@@ -15,7 +15,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
     using Prism.Commands;
     using Prism.Navigation;
     using Xamarin.Forms;
-    using ViewDTO;
+    using ObreNex.ViewDTO;
     
     public class TellavioInformationSettingsViewModel : BaseViewModel, IActiveAware, INavigationAware
     {

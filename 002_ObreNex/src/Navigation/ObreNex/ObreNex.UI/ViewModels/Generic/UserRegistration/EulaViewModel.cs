@@ -8,7 +8,6 @@ using ApplicationModels.Translation;
 using ObreNex.Enums;
 using ObreNex.Helpers;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Navigation;
 using Xamarin.Forms;
 

@@ -15,7 +15,6 @@ using BleAgent.Models;
 using BleAgent.Scan;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.Services;
 using ObreNex.ViewModels.Generic.Ble.DataPoint;
 using ObreNex.ViewModels.Generic.Ble.Models;
 using Prism.Commands;

@@ -4,7 +4,6 @@ using ApplicationInterfaces.Services;
 using ApplicationModels.Translation;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.ViewModels.Popup.Pin;
 using Prism.Commands;
 using Prism.Navigation;
 using Xamarin.Forms;

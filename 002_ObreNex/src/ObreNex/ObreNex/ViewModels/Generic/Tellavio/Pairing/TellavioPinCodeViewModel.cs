@@ -2,7 +2,7 @@ using ApplicationInterfaces.Services;
 using ApplicationModels.Translation;
 using ObreNex.Enums;
 using ObreNex.Helpers;
-using ObreNex.Services.ModelValidator;
+using Services.ModelValidator;
 using Prism.Commands;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;

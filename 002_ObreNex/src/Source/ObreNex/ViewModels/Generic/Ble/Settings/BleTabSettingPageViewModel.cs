@@ -12,9 +12,6 @@ using BleAgent.Models;
 using Rg.Plugins.Popup.Extensions;
 using ObreNex.Constants;
 using ObreNex.Helpers;
-using ObreNex.ViewModels.Generic.Ble.ModelOptions;
-using ObreNex.ViewModels.Generic.Ble.SettingPIN;
-using ObreNex.ViewModels.Generic.Ble.SettingPIN.inputPINViews;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Navigation;
@@ -27,7 +24,6 @@ using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.Enums;
 using Rg.Plugins.Popup.Extensions;
 using ObreNex.Enums;
-using ObreNex.ViewModels.Generic.Dialogs;
 using ObreNex.ViewDTO.BleDeviceItem;
 
 namespace ObreNex.ViewModels.Generic.Ble.Settings

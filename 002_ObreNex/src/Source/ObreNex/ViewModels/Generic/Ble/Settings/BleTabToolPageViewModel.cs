@@ -3,8 +3,6 @@ using ApplicationInterfaces.Repositories;
 using ApplicationModels.Translation;
 using BleAgent;
 using BleAgent.Models;
-using ObreNex.ViewModels.Generic.Ble.SettingPIN;
-using ObreNex.ViewModels.Generic.Ble.SettingPIN.inputPINViews;
 using Prism.Commands;
 using Prism.Navigation;
 using Xamarin.Essentials;

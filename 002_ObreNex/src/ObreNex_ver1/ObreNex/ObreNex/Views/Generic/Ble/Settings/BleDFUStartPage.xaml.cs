@@ -1,5 +1,4 @@
 using ObreNex.ViewModels.Generic.Ble.Settings;
-using ObreNex.Views.BaseItems;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

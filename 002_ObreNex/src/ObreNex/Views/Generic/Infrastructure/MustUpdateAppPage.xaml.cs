@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObreNex.Views.Generic.Infrastructure
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MustUpdateAppPage : ContentPage
+    {
+        public MustUpdateAppPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
