@@ -25,6 +25,8 @@ using ObreNex.ViewModels.Popup;
 using ObreNex.Views.Generic.UserRegistration;
 using ObreNex.Views.Generic.Tellavio;
 using ObreNex.Views.Popup;
+using ObreNex.Views.Generic.Tellavio.Pairing;
+using ObreNex.ViewModels.Generic.Tellavio.Pairing;
 
 namespace ObreNex
 {
@@ -122,6 +124,15 @@ namespace ObreNex
             containerRegistry.RegisterForNavigation<MustUpdateAppPage, MustUpdateViewModel>();
             containerRegistry.RegisterForNavigation<ConnectedDevicesPage, ConnectedDevicesViewModel>();
             containerRegistry.RegisterForNavigation<TellavioInstallationWizardPage, TellavioInstallationGuideViewModel>();
+            containerRegistry.RegisterForNavigation<DeviceOptionPage, DeviceOptionViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioPairingInformationPage, TellavioPairingInformationViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioChoosePairingMethodPage, TellavioChoosePairingMethodViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioPairCodePage, TellavioPairCodeViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioScanQrCode, TellavioScanQrCodeViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioPairByPinCodePage, TellavioPairByPinCodeViewModel>();
+            containerRegistry.RegisterForNavigation<ProtectYourDevicePage, ProtectYourDeviceViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioPairSuccessPage, TellavioPairSuccessViewModel>();
+            containerRegistry.RegisterForNavigation<PinCodePopupPage, PinCodePopupViewModel>();
         }
 
         private void SetStylingResources()

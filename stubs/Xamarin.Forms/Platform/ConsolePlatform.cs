@@ -1,5 +1,5 @@
 // Stand-in for the phone's renderers: runs a Xamarin.Forms application on one main-thread loop, draws the current
-// screen as text after every change and takes typed commands (tap, type, toggle, pick, set, back, show, wait, quit).
+// screen as text after every change and takes typed commands (tap, type, toggle, pick, set, scan, back, show, wait, quit).
 // Pages are drawn with their toolbar items, a master-detail page's menu, tabs, popups on top and a loading line.
 using System;
 using System.Collections.Concurrent;
@@ -13,6 +13,14 @@ using System.Threading;
 
 namespace Xamarin.Forms.Platform
 {
+    /// <summary>A camera view that reads codes: 'scan' hands it the text of one.</summary>
+    public interface IScannable
+    {
+        void Scan(string text);
+
+        bool IsScanningNow { get; }
+    }
+
     /// <summary>The main thread: a queue of work that one thread runs in order.</summary>
     public sealed class MainThreadContext : SynchronizationContext
     {
@@ -115,7 +123,7 @@ namespace Xamarin.Forms.Platform
         }
 
         public static string Help =>
-            "Commands: tap X | type X <text> | toggle X | pick X <item> | set X <value> | photo <file> | back | show | wait \"<text>\" [seconds] | quit" +
+            "Commands: tap X | type X <text> | toggle X | pick X <item> | set X <value> | scan X <text> | photo <file> | back | show | wait \"<text>\" [seconds] | quit" +
             Environment.NewLine + "X is the number of an element or its quoted text, e.g. tap 3 or tap \"Sign in\".";
 
         /// <summary>Starts the main-thread loop on its own thread and creates the application there.</summary>
@@ -256,6 +264,7 @@ namespace Xamarin.Forms.Platform
                 case "toggle":
                 case "pick":
                 case "set":
+                case "scan":
                     var (target, value) = TakeArgument(rest);
                     Invoke(() => Act(verb, target, value));
                     break;
@@ -386,6 +395,13 @@ namespace Xamarin.Forms.Platform
                         return;
                     }
                     picker.Time = time;
+                    return;
+                case ("scan", IScannable scanner):
+                    if (!scanner.IsScanningNow)
+                    {
+                        Write("scan: the scanner is paused");
+                    }
+                    scanner.Scan(value);
                     return;
                 case ("pick", Picker picker):
                     var items = picker.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
@@ -576,6 +592,9 @@ namespace Xamarin.Forms.Platform
                     {
                         builder.AppendLine($"{Tag(image, image.Source?.ToString())}Image: {image.Source}");
                     }
+                    return;
+                case IScannable scanner:
+                    builder.AppendLine($"{Tag(scanner, "Scanner")}Scanner: {(scanner.IsScanningNow ? "scanning" : "paused")}");
                     return;
                 case WebView web:
                     builder.AppendLine($"Web: {WebText(web.Source)}");
