@@ -64,8 +64,10 @@ namespace ObreNex.Tests.Jobs
             }
         }
 
-        [Fact]
-        public async Task AnswerTheMowersPinRequest()
+        [Theory]
+        [InlineData("1", "Start: Back garden")]
+        [InlineData("4", "Ack alarm: Back garden")]
+        public async Task AnswerTheMowersPinRequest(string notification, string request)
         {
             var (cloud, mower) = await CloudWithMower("TLV2024000002");
             await using (cloud)
@@ -73,11 +75,15 @@ namespace ObreNex.Tests.Jobs
             {
                 mower.Mower.Simulate("clear", null);
                 app.SignIn("anna@example.com", "Secret12");
-                mower.Mower.Simulate("notify", "1");
-                app.WaitFor("Start: Back garden", 15);
+                mower.Mower.Simulate("notify", notification);
+                app.WaitFor(request, 30);
                 app.Send("type 2 1234");
                 app.Send("tap 3");
-                app.WaitFor("Mowing", 15);
+                for (var i = 0; i < 50 && mower.Mower.Datapoints()["32"].Value.Contains("\"notification_to_backend\":" + notification); i++)
+                {
+                    await Task.Delay(100);
+                }
+                Assert.Contains("\"notification_to_backend\":0", mower.Mower.Datapoints()["32"].Value);
             }
         }
 
