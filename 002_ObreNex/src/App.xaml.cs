@@ -27,6 +27,14 @@ using ObreNex.Views.Generic.Tellavio;
 using ObreNex.Views.Popup;
 using ObreNex.Views.Generic.Tellavio.Pairing;
 using ObreNex.ViewModels.Generic.Tellavio.Pairing;
+using ObreNex.Views.Generic.Tellavio.Settings;
+using ObreNex.ViewModels.Generic.Tellavio.Settings;
+using ObreNex.Views.Generic.Ble.Pairing;
+using ObreNex.ViewModels.Generic.Ble.Pairing;
+using ObreNex.Views.Generic.Ble.Settings;
+using ObreNex.ViewModels.Generic.Ble.Settings;
+using ObreNex.Views.Generic.Developer;
+using ObreNex.ViewModels.Generic.Developer;
 
 namespace ObreNex
 {
@@ -106,6 +114,13 @@ namespace ObreNex
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<StartupPage, StartupViewModel>();
+            containerRegistry.RegisterForNavigation<CommandPage, CommandViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioBatteryPage, TellavioBatteryViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioMowingCyclePage, TellavioMowingCycleViewModel>();
+            containerRegistry.RegisterForNavigation<RegistrationSummaryPage, RegistrationSummaryViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioPinCodePage, TellavioPinCodeViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioEnterPinCodePage, TellavioEnterPinCodeViewModel>();
+            containerRegistry.RegisterForNavigation<PopupView>();
             containerRegistry.RegisterForNavigation<MainMenu, MainMenuViewModel>();
             containerRegistry.RegisterForNavigation<PopUpDialogPage, PopUpDialogViewModel>();
             containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
@@ -123,6 +138,9 @@ namespace ObreNex
             containerRegistry.RegisterForNavigation<LogoutPage, LogoutPageViewModel>();
             containerRegistry.RegisterForNavigation<MustUpdateAppPage, MustUpdateViewModel>();
             containerRegistry.RegisterForNavigation<ConnectedDevicesPage, ConnectedDevicesViewModel>();
+            containerRegistry.RegisterForNavigation<BatteryPairingPage, BatteryPairingPageViewModel>();
+            containerRegistry.RegisterForNavigation<BleSettingsPage, BleSettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<BleDFUStartPage, BleDFUStartPageViewModel>();
             containerRegistry.RegisterForNavigation<TellavioInstallationWizardPage, TellavioInstallationGuideViewModel>();
             containerRegistry.RegisterForNavigation<DeviceOptionPage, DeviceOptionViewModel>();
             containerRegistry.RegisterForNavigation<TellavioPairingInformationPage, TellavioPairingInformationViewModel>();
@@ -133,6 +151,13 @@ namespace ObreNex
             containerRegistry.RegisterForNavigation<ProtectYourDevicePage, ProtectYourDeviceViewModel>();
             containerRegistry.RegisterForNavigation<TellavioPairSuccessPage, TellavioPairSuccessViewModel>();
             containerRegistry.RegisterForNavigation<PinCodePopupPage, PinCodePopupViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioSettingsPage, TellavioSettingsViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioScheduleSettingsPage, TellavioScheduleSettingsViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioGpsSettingsPage, TellavioGpsSettingsViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioSettingsTabPage, TellavioSettingsTabViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioInformationSettingsPage, TellavioInformationSettingsViewModel>();
+            containerRegistry.RegisterForNavigation<TellavioSecuritySettingsPage, TellavioSecuritySettingsViewModel>();
+            containerRegistry.RegisterForNavigation<GeofencingPage, GeofencingViewModel>();
         }
 
         private void SetStylingResources()

@@ -1,5 +1,5 @@
 // Stand-in for Acr.UserDialogs: loading dialogs. While one is open the console platform shows a "Loading…" line with
-// the title of the dialog opened last.
+// the title of the dialog opened last; hiding any of them hides it, as the phone's one loading HUD.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +61,10 @@ namespace Acr.UserDialogs
                 if (open)
                 {
                     _open.Add(dialog);
+                }
+                else
+                {
+                    _open.Clear();
                 }
                 if (ConsolePlatform.Current != null)
                 {

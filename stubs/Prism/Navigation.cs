@@ -211,7 +211,7 @@ namespace Prism.Navigation
             return result;
         }
 
-        internal static void Aware<T>(Page page, Action<T> action) where T : class
+        internal static void Aware<T>(Page page, Action<T> action, bool allTabs = true) where T : class
         {
             if (page == null)
             {
@@ -225,9 +225,9 @@ namespace Prism.Navigation
             {
                 action(viewModelAware);
             }
-            foreach (var tab in (page as TabbedPage)?.Children ?? Enumerable.Empty<Page>())
+            foreach (var tab in (page as TabbedPage)?.Children.Where(t => allTabs || t == ((TabbedPage)page).CurrentPage) ?? Enumerable.Empty<Page>())
             {
-                Aware(tab, action);
+                Aware(tab, action, allTabs);
             }
         }
 
@@ -329,7 +329,9 @@ namespace Prism.Navigation
             {
                 Aware<INavigatedAware>(Leaf(leftPage), a => a.OnNavigatedFrom(parameters));
             }
-            Aware<INavigatedAware>(Shown(), a => a.OnNavigatedTo(parameters));
+            // the page shown again hears it as Prism 7.1 tells it (OnNavigatingTo too); of a tabbed page, only the selected tab
+            Aware<INavigatingAware>(Shown(), a => a.OnNavigatingTo(parameters), false);
+            Aware<INavigatedAware>(Shown(), a => a.OnNavigatedTo(parameters), false);
         }
 
         internal string UriPath()

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Maps: a map view with its region, type and pins (the console shows the pins).
 using System.Collections.ObjectModel;
+using Xamarin.Forms.Platform;
 
 namespace Xamarin.Forms.Maps
 {
@@ -63,7 +64,7 @@ namespace Xamarin.Forms.Maps
         public override string ToString() => $"{Label} ({Position})";
     }
 
-    public class Map : View
+    public class Map : View, ITextView
     {
         public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
 
@@ -83,6 +84,8 @@ namespace Xamarin.Forms.Maps
         }
 
         public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
+
+        string ITextView.Text => $"Map ({MapType}): {string.Join(", ", Pins)}";
 
         public MapSpan VisibleRegion { get; private set; }
 

@@ -197,8 +197,7 @@ namespace Xamarin.Forms
             }
             OnPropertyChanging(property.PropertyName);
             _values[property] = value;
-            property.PropertyChanged?.Invoke(this, oldValue, value);
-            OnPropertyChanged(property.PropertyName);
+            // the source of a two-way binding has the new value before the element's own change handlers run
             if (_bindings.TryGetValue(property, out var binding))
             {
                 var mode = binding.Mode == BindingMode.Default ? property.DefaultBindingMode : binding.Mode;
@@ -213,6 +212,8 @@ namespace Xamarin.Forms
                     _bindings.Remove(property);
                 }
             }
+            property.PropertyChanged?.Invoke(this, oldValue, value);
+            OnPropertyChanged(property.PropertyName);
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)

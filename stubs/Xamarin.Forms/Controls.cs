@@ -484,6 +484,7 @@ namespace Xamarin.Forms
 
     public abstract class WebViewSource : BindableObject
     {
+        public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
     }
 
     public class UrlWebViewSource : WebViewSource

@@ -29,6 +29,7 @@ namespace XlinkCloud
         public string LatestAppVersion { get; set; }
         public int TokenLifetimeSeconds { get; set; } = 7200;
         public string MowersFile { get; set; } = "Mower/mowers.json";
+        public string FirmwareUrl { get; set; }
     }
 
     public sealed class CloudHost : IAsyncDisposable
@@ -65,10 +66,6 @@ namespace XlinkCloud
                 ContentRootPath = AppContext.BaseDirectory,
                 ApplicationName = typeof(CloudServer).Assembly.GetName().Name
             });
-            if (url != null)
-            {
-                builder.WebHost.UseUrls(url);
-            }
             builder.Services.Configure<JsonOptions>(o =>
             {
                 o.SerializerOptions.PropertyNamingPolicy = null;
@@ -76,6 +73,8 @@ namespace XlinkCloud
             });
             var options = builder.Configuration.GetSection("XlinkCloud").Get<CloudOptions>() ?? new CloudOptions();
             configure?.Invoke(options);
+            // the firmware is served over HTTPS too, with the development certificate (see make-cert)
+            builder.WebHost.UseUrls(url ?? builder.Configuration["Urls"], options.FirmwareUrl);
             var state = new CloudState(options, AppContext.BaseDirectory);
             var app = builder.Build();
             var gate = new SemaphoreSlim(1);

@@ -258,7 +258,7 @@ namespace XlinkCloud
                 return Results.Json(new
                 {
                     id = file, product_id = pid, name = file, from_version = current, target_version = (int)task["target_version"],
-                    target_version_url = $"{Base(c.Request)}/v2/firmware/{file}", target_version_md5 = CloudState.Md5(bytes),
+                    target_version_url = $"{o.FirmwareUrl ?? Base(c.Request)}/v2/firmware/{file}", target_version_md5 = CloudState.Md5(bytes),
                     target_version_size = bytes.Length, status = 1, type, identify
                 });
             });

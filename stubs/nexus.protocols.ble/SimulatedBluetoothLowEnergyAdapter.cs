@@ -15,6 +15,8 @@ namespace nexus.protocols.ble
     {
         private readonly List<SimulatedBattery> _batteries = SimulatedBattery.Load();
 
+        public IReadOnlyList<SimulatedBattery> Batteries => _batteries;
+
         public IAdapterState CurrentState { get; } = new AdapterState();
 
         public bool AdapterCanBeEnabled => true;

@@ -21,6 +21,12 @@ namespace Xamarin.Forms.Platform
         bool IsScanningNow { get; }
     }
 
+    /// <summary>A view the console shows as one line of text (a map: its pins).</summary>
+    public interface ITextView
+    {
+        string Text { get; }
+    }
+
     /// <summary>The main thread: a queue of work that one thread runs in order.</summary>
     public sealed class MainThreadContext : SynchronizationContext
     {
@@ -592,6 +598,9 @@ namespace Xamarin.Forms.Platform
                     {
                         builder.AppendLine($"{Tag(image, image.Source?.ToString())}Image: {image.Source}");
                     }
+                    return;
+                case ITextView textView:
+                    builder.AppendLine(textView.Text);
                     return;
                 case IScannable scanner:
                     builder.AppendLine($"{Tag(scanner, "Scanner")}Scanner: {(scanner.IsScanningNow ? "scanning" : "paused")}");

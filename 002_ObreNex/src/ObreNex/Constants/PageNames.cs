@@ -24,7 +24,7 @@ namespace ObreNex.Constants
         public const string ForgotPasswordPage = nameof(Views.Generic.Infrastructure.ForgotPasswordPage);
         public const string ForgotPasswordSuccessfulPage = nameof(Views.Generic.Infrastructure.ForgotPasswordSuccessfulPage);
         public const string CountryCodesPage = nameof(Views.Generic.UserRegistration.CountryCodesPage);
-        public const string CommandPage = "CommandPage";
+        public const string CommandPage = nameof(Views.Generic.Developer.CommandPage);
         public const string AccountPage = nameof(Views.AccountPage);
         public const string LogoutPage = nameof(Views.Generic.Infrastructure.LogoutPage);
         public const string TellavioSettingsPage = nameof(Views.Generic.Tellavio.Settings.TellavioSettingsPage);

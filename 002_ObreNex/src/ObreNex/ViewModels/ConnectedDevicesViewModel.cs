@@ -394,7 +394,7 @@ namespace ObreNex.ViewModels
         }
         void ConnStateCallback(MyConnectionProgress progress, string deviceAddress)
         {
-            if (progress == MyConnectionProgress.Disconnected || progress == MyConnectionProgress.CentralDisconnect)
+            if (progress == MyConnectionProgress.Disconnected || progress == MyConnectionProgress.CentralDisconnect || progress == MyConnectionProgress.ConnectSuccessFul)
             {
                 BLEWrapper.GetInstance().ClearScanedDevice();
                 StartScan();

@@ -66,7 +66,8 @@ namespace ObreNex.Views.ReusableControls
                  returnType: typeof(Position),
                  declaringType: typeof(CustomMap),
                  defaultValue: new Position(47.9007182, 106.8553586),
-                 defaultBindingMode: BindingMode.TwoWay);
+                 defaultBindingMode: BindingMode.TwoWay,
+                 propertyChanged: (map, oldValue, newValue) => ((CustomMap)map).OnMovePinAndCircle((Position)newValue));
 
 
        public Position PinPosition

@@ -13,7 +13,7 @@ namespace ObreNex.Helpers
         {
             foreach (IdentifyCode bic in list)
             {
-                IdentifyCodeDic.Add(bic.identificationCode, bic);
+                IdentifyCodeDic[bic.identificationCode] = bic;
             }
         }
 

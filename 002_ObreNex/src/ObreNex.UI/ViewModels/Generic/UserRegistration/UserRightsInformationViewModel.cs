@@ -18,6 +18,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         #region Private
         private readonly IAccountService _accountService;
         private readonly IBrandDesign _branding;
+        private readonly IRegistrationRepository _registrationRepository;
         private bool _isAccepted;
         #endregion
 
@@ -40,11 +41,12 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         #endregion
 
         #region Ctor
-        public UserRightsInformationViewModel(INavigationService navigationService, IAccountService accountService, IBrandDesign branding) : base(navigationService)
+        public UserRightsInformationViewModel(INavigationService navigationService, IAccountService accountService, IBrandDesign branding, IRegistrationRepository registrationRepository) : base(navigationService)
         {
             pw = navigationService;
             _accountService = accountService;
             _branding = branding;
+            _registrationRepository = registrationRepository;
             HeaderColor = _branding.HeaderColor;
             NextButtonCommand = new DelegateCommand(NextClick);
             PageTitle = AppLanguage.UserRightsPageHeader;
@@ -70,6 +72,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         {
             if (IsAcceptedAll)
             {
+                _registrationRepository.AcceptUserInformation = true;
                 NavigateAsync("ConsentPage");
             }
         }

@@ -143,6 +143,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         /// </summary>
         /// <value>The center on device.</value>
         public DelegateCommand CenterOnDevice { get; }
+        public DelegateCommand<Position> MapTapped { get; }
         private bool _isLoading = true;
 
         /// <summary>
@@ -164,6 +165,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             TypeOfMap = MapType.Satellite;
             PageTitle = "Geofence";
             CenterOnDevice = new DelegateCommand(SetGeofenceData);
+            MapTapped = new DelegateCommand<Position>(async position =>
+            {
+                if (!_isLoading)
+                    await MovePinAndCircle(position);
+            });
         }
 
         private async void SetGeofenceData()

@@ -141,7 +141,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
            using (UserDialogs.Instance.Loading())
            {
                 var res = await _deviceService.SetFactorySettingResetAsync(DeviceId,pinCode);
-                if (res.Type != ApplicationModels.DataResult.ResultType.Ok)
+                if (res.Type != ApplicationModels.DataResult.ResultType.Ok || res.Data != ReturnCode.Ok)
                 {
                     await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
                         AppLanguage.SettingResetUserSettingsError, DialogType.Error,

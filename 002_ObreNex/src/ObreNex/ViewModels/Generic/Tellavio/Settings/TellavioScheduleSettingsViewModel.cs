@@ -104,6 +104,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             {
                 WeekTimers.Add(timer);
             }
+            WeekTimers = new ObservableCollection<TellavioTimerDay>(WeekTimers);
         }
 
 
@@ -175,6 +176,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ErrorGettingTimers);
                     
                 }
+                WeekTimers = new ObservableCollection<TellavioTimerDay>(WeekTimers);
 
                 await GetClock(deviceId);
                 SaveButtonVisible = true;

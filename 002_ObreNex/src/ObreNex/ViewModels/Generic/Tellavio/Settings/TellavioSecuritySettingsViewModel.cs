@@ -133,8 +133,8 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 {
                     IsPinProtection = IsBitSet((byte)res.Data, 0);
                     IsGeofenceProtection = IsBitSet((byte)res.Data, 3);
-                    if (IsPinProtection == false) _initPinSetting = true;
-                    if (IsGeofenceProtection == false) _initGeofenseSetting = true;
+                    _initPinSetting = true;
+                    _initGeofenseSetting = true;
                 }
                 else
                 {

@@ -69,6 +69,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         {
             if (IsAccepted)
             {
+                _registrationRepository.AcceptEula = true;
                 RegistrationDto regDto = _registrationRepository.RegistrationInfo;
                 if(regDto == null)
                 {

@@ -408,7 +408,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
             }
             connTimer.Elapsed -= ConnTimerFire;
             connTimer.Elapsed += ConnTimerFire;
-            connTimer.AutoReset = true;
+            connTimer.AutoReset = false;
             connTimer.Enabled = true;
             connTimer.Start();
         }

@@ -14,6 +14,8 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
     {
         private readonly IPairDeviceService _deviceService;
         public DelegateCommand LaunchPopupCommand => new DelegateCommand(OnLaunchPopupCommandExecuted);
+        public DelegateCommand<string> NavigateCommand => new DelegateCommand<string>(path => pw.NavigateAsync(path));
+        public string Message { get; set; }
         private async void OnLaunchPopupCommandExecuted()
         {
             await pw.NavigateAsync("PopupView");

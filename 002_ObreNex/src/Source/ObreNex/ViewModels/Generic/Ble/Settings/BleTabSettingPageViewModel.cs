@@ -227,9 +227,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 return false;
             }
 
-            var connState = BLEWrapper.GetInstance().GetDeviceConnStatus(device.MacAddress);
-
-            if (connState != MyConnectionProgress.Connected)
+            if (!BLEWrapper.GetInstance().IsDeviceConnected(device.MacAddress))
             {
                 await PopupDialogHelper.ShowModal(this.NavigationService, 
                     AppLanguage.BleTabSettingErrorDialogHeadText,

@@ -249,7 +249,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             using (UserDialogs.Instance.Loading())
             {
                 var res = await _deviceService.SetNewReadomLoopCodeAsync(DeviceId, pinCode);
-                if (res.Type != ResultType.Success)
+                if (res.Type != ResultType.Success || res.Data != ReturnCode.Success)
                 {
                     await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.SettingSetNewLoopCodeError,
                         DialogType.Error);
@@ -402,7 +402,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             }
             else if ((SettingsType)parameter == SettingsType.MaxDistFromGuide)
             {
-                if (_sliderLoadCount < 2)
+                if (_sliderLoadCount < 1)
                 {
                     _sliderLoadCount++;
                     return;

@@ -1,0 +1,16 @@
+using Prism.Commands;
+using Prism.Navigation;
+
+namespace ObreNex.ViewModels.Popup
+{
+    public class PopupViewModel : Generic.BaseViewModel
+    {
+        public PopupViewModel(INavigationService navigationService) : base(navigationService)
+        {
+            NavigateBackCommand = new DelegateCommand(() => pw.GoBackAsync());
+        }
+
+        public string Message { get; set; }
+        public DelegateCommand NavigateBackCommand { get; }
+    }
+}
