@@ -1,6 +1,5 @@
 // Stand-in for Rg.Plugins.Popup: the popup page, shown on top of the page under it (Prism navigates to popup pages
 // and back). The app also imports the services, contracts and extensions namespaces, of which it calls nothing.
-using Rg.Plugins.Popup.Contracts;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -34,11 +33,6 @@ namespace Rg.Plugins.Popup.Services
 {
     public static class PopupNavigation
     {
-        public static IPopupNavigation Instance { get; } = new PopupStack();
-
-        private sealed class PopupStack : IPopupNavigation
-        {
-        }
     }
 }
 

@@ -11,7 +11,7 @@ namespace ObreNex.Tests.Jobs
     /// <summary>The garden shed and mower pairing, against the cloud stand-in and its simulated mowers.</summary>
     public class GardenShedTests
     {
-        private static async Task<CloudHost> CloudWithUser(params string[] subscribedMowers)
+        internal static async Task<CloudHost> CloudWithUser(params string[] subscribedMowers)
         {
             var cloud = await CloudServer.StartAsync(AccountTests.CloudUrl);
             var user = cloud.State.AddUser("anna@example.com", "Secret12", new JsonObject());

@@ -13,10 +13,8 @@ namespace ObreNex.Tests.Jobs
     {
         private static async Task<(CloudHost Cloud, CloudDevice Mower)> CloudWithMower(string serialNumber)
         {
-            var cloud = await CloudServer.StartAsync(AccountTests.CloudUrl);
-            var mower = cloud.State.Devices.Single(d => d.Sn == serialNumber);
-            cloud.State.AddUser("anna@example.com", "Secret12", new JsonObject()).DeviceIds.Add(mower.Id);
-            return (cloud, mower);
+            var cloud = await GardenShedTests.CloudWithUser(serialNumber);
+            return (cloud, cloud.State.Devices.Single(d => d.Sn == serialNumber));
         }
 
         [Fact]
