@@ -100,6 +100,8 @@ namespace ObreNex.Tests.Jobs
             app.Send("tap \"Elvelin 2C:02\"");
             app.WaitFor("Could not connect to the battery.", 40);
             app.Send("tap \"OK\"");
+            // the page searches afresh after the dialog
+            app.WaitFor("[1] Button: Lanvovo 2C:01");
             app.Send("tap \"Lanvovo 2C:01\"");
             app.WaitFor("Battery 2C01");
             Assert.Equal(Device(cloud, Lanvovo).Id, cloud.State.FindUser(Anna).DeviceIds.Single());
