@@ -14,6 +14,14 @@ namespace XlinkCloud
     {
         private static readonly string[] ProfileKeys = { "nickname", "remark", "tags", "avatar", "country", "province", "city", "gender", "age" };
 
+        // the user the request names in its company; else the cloud's error for an unknown company or user
+        private static IResult FindCompanyUser(CloudState s, JsonNode b, out CloudUser user)
+        {
+            user = s.FindUser(Str(b, "email"));
+            return Str(b, "corp_id") != s.Options.CompanyId ? Error(4041010, "corp not exists")
+                : user == null ? Error(4041011, "user not exists") : null;
+        }
+
         public static void Map(WebApplication app, RouteGroupBuilder api, CloudState s)
         {
             app.MapPost("/v2/user_register", async (HttpRequest r) =>
@@ -44,14 +52,10 @@ namespace XlinkCloud
             app.MapPost("/v2/user_auth", async (HttpRequest r) =>
             {
                 var b = await Body(r);
-                if (Str(b, "corp_id") != s.Options.CompanyId)
+                var error = FindCompanyUser(s, b, out var user);
+                if (error != null)
                 {
-                    return Error(4041010, "corp not exists");
-                }
-                var user = s.FindUser(Str(b, "email"));
-                if (user == null)
-                {
-                    return Error(4041011, "user not exists");
+                    return error;
                 }
                 if (user.Password != Str(b, "password"))
                 {
@@ -80,14 +84,10 @@ namespace XlinkCloud
             app.MapPost("/v2/user/password/forgot", async (HttpRequest r) =>
             {
                 var b = await Body(r);
-                if (Str(b, "corp_id") != s.Options.CompanyId)
+                var error = FindCompanyUser(s, b, out var user);
+                if (error != null)
                 {
-                    return Error(4041010, "corp not exists");
-                }
-                var user = s.FindUser(Str(b, "email"));
-                if (user == null)
-                {
-                    return Error(4041011, "user not exists");
+                    return error;
                 }
                 s.PasswordMails.Add(user.Email);
                 return Results.Ok();
