@@ -18,6 +18,7 @@ namespace XlinkCloud
         public string Password { get; set; }
         public JsonObject Profile { get; set; }
         public List<int> DeviceIds { get; } = new List<int>();
+        public Dictionary<int, JsonNode> Privacy { get; } = new Dictionary<int, JsonNode>();
     }
 
     public class CloudToken
@@ -63,6 +64,11 @@ namespace XlinkCloud
             foreach (var mower in SimulatedMower.Load(Path.Combine(folder, options.MowersFile)))
             {
                 AddDevice(options.MowerProductId, mower.Mac, mower.SerialNumber, mower.Name).Mower = mower;
+            }
+            // The simulated batteries (the battery stand-in's seed): the model is the device's name, as the app reads it.
+            foreach (var battery in Load(Environment.GetEnvironmentVariable("BLE_SIM_DEVICES") ?? "batteries.json").AsArray())
+            {
+                AddDevice(options.BleProductId, ((string)battery["address"]).Replace(":", ""), (string)battery["serial"], (string)battery["model"]);
             }
         }
 

@@ -1,4 +1,4 @@
-// Stands in for the Xlink IoT cloud: accounts, tokens, user info, geography lists and the app version record.
+// Stands in for the Xlink IoT cloud: accounts, tokens, user info, privacy settings, geography lists and the app version record.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -121,6 +121,16 @@ namespace XlinkCloud
                 }
                 return Results.Ok();
             });
+
+            // the user's privacy settings in an app: the items as the app sent them
+            api.MapPost("/v2/privacy/{appId:int}/user/settings", async (HttpContext c, int appId) =>
+            {
+                User(c).Privacy[appId] = (await Body(c.Request))["List"]?.DeepClone() ?? new JsonArray();
+                return Results.Ok();
+            });
+
+            api.MapGet("/v2/privacy/{appId:int}/user/settings", (HttpContext c, int appId) =>
+                Results.Json(new JsonObject { ["List"] = User(c).Privacy.TryGetValue(appId, out var list) ? list.DeepClone() : new JsonArray() }));
 
             api.MapPut("/v2/user/password/reset", async (HttpContext c) =>
             {

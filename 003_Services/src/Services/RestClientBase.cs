@@ -28,6 +28,7 @@ namespace Services.RestClient
         protected string BaseAddressApiServerLayer2;
         protected string AndroidId;
         protected string iOSId;
+        protected int PrivacyAppId;
 
         public RestClientBase(IUserRepository userRepository, IEnvironmentStorage storage)
         {
@@ -46,6 +47,7 @@ namespace Services.RestClient
                 BaseAddressApiServerLayer2 = env.BaseAddressApiServerLayer2;
                 AndroidId = env.AppIdAndroid;
                 iOSId = env.AppIdiOS;
+                PrivacyAppId = env.PrivacyAppId;
             }
         }
 

@@ -18,6 +18,7 @@ namespace ApplicationModels.StorageDto
         public string CompanyId { set; get; }
         public string AppIdAndroid { set; get; }
         public string AppIdiOS { set; get; }
+        public int PrivacyAppId { set; get; }
         public string BaseAddressApiServer { set; get; }
 
         public string BaseBatteryToolsAddressApiServer { set; get; }

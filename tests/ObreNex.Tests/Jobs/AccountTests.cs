@@ -42,7 +42,12 @@ namespace ObreNex.Tests.Jobs
                 app.WaitFor("== StartupPage ==");
 
                 app.SignIn("anna@example.com", "Secret12");
-                Assert.Contains("mobilenumber|701234567", cloud.State.FindUser("anna@example.com").Profile.ToJsonString());
+                var user = cloud.State.FindUser("anna@example.com");
+                Assert.Contains("mobilenumber|701234567", user.Profile.ToJsonString());
+                // the consent's answers (marketing, device improvement, agreement) as the user's privacy settings
+                Assert.Equal(new[] { false, false, true }, user.Privacy[1001].AsArray().Select(item => (bool)item["can_used"]));
+                app.Send("tap \"Menu\"");
+                app.WaitFor("Anna");
             }
         }
 

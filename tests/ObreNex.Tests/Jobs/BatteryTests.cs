@@ -63,19 +63,19 @@ namespace ObreNex.Tests.Jobs
             using (var app = new AppSession())
             {
                 var user = cloud.State.AddUser(Anna, "Secret12", new JsonObject());
-                user.DeviceIds.AddRange(batteries.Select(m => cloud.State.AddDevice(cloud.State.Options.BleProductId, m, null, null).Id));
+                user.DeviceIds.AddRange(batteries.Select(m => Device(cloud, m).Id));
                 job(cloud, app);
             }
         }
 
-        // the Lanvovo's settings at a tab, once its card is live
-        private static Task InSettings(string tab, Action<CloudHost, AppSession> job) => Signed((cloud, app) =>
+        // a battery's settings (the Lanvovo's unless named) at a tab, once its card is live
+        private static Task InSettings(string tab, Action<CloudHost, AppSession> job, string battery = Lanvovo) => Signed((cloud, app) =>
         {
             app.SignIn(Anna, "Secret12");
-            Until(() => Device(cloud, Lanvovo).Geography != null, "the card tells the cloud where the phone is");
+            Until(() => Device(cloud, battery).Geography != null, "the card tells the cloud where the phone is");
             OpenSettings(app, tab);
             job(cloud, app);
-        }, Lanvovo);
+        }, battery);
 
         private static void OpenSettings(AppSession app, string tab)
         {
@@ -178,6 +178,8 @@ namespace ObreNex.Tests.Jobs
         {
             Assert.Contains("Firmware version\n6\n", app.Screen);
             Assert.Contains("Charge cycles\n37\n", app.Screen);
+            Assert.Contains("LB40-4.0", app.Screen);
+            Assert.Contains("LV2411171025241112345610", app.Screen);
         });
 
         [Fact]
@@ -223,13 +225,15 @@ namespace ObreNex.Tests.Jobs
             app.WaitFor("Date:");
         });
 
-        [Fact]
-        public Task FindToolsForTheBattery() => InSettings("Settings", (cloud, app) =>
+        [Theory]
+        [InlineData(Lanvovo, "LB40-4.0", "LT40-HT")]
+        [InlineData(Elvelin, "EB50-2.5", "LT50-LB")]
+        public Task FindToolsForTheBattery(string battery, string model, string tool) => InSettings("Settings", (cloud, app) =>
         {
-            app.WaitFor("LT40-HT.png");
-            app.Send("tap \"LT40-HT.png\"");
+            app.WaitFor(tool + ".png");
+            app.Send($"tap \"{tool}.png\"");
             app.WaitFor("Tab: Tools (selected)");
-            app.WaitFor("/v1/Home/ShowToolsList?modelNumber=&toolsModelNumber=LT40-HT&brand=Lanvovo");
-        });
+            app.WaitFor($"/v1/Home/ShowToolsList?modelNumber={model}&toolsModelNumber={tool}&brand=Lanvovo");
+        }, battery);
     }
 }

@@ -41,8 +41,15 @@ namespace ObreNex.Tests.Jobs
                 app.SignIn("anna@example.com", "Secret12");
                 app.WaitFor("Front lawn");
                 app.WaitFor("Battery: 87%");
-                cloud.State.Devices.Single(d => d.Sn == "TLV2024000001").Mower.Simulate("battery", "50");
+                var mower = cloud.State.Devices.Single(d => d.Sn == "TLV2024000001").Mower;
+                mower.Simulate("battery", "50");
                 app.WaitFor("Battery: 50%", 15);
+
+                // back on a new garden shed (menu Home), the status is read again
+                app.Send("tap \"Menu\"");
+                app.Send("tap \"Home\"");
+                mower.Simulate("battery", "30");
+                app.WaitFor("Battery: 30%", 15);
             }
         }
 

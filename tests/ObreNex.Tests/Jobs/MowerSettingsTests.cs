@@ -33,7 +33,7 @@ namespace ObreNex.Tests.Jobs
 
         private static Task Open(string tab, Action<AppSession, CloudDevice> job, string sn = "TLV2024000002", string simulate = "online") => Run(sn, simulate, (app, mower) =>
         {
-            Send(app, "tap \"Schedule, GPS and settings\"", "wait \"Save schedule\" 15", $"tap \"{tab}\"");
+            Send(app, "wait \"Schedule, GPS and settings\"", "tap \"Schedule, GPS and settings\"", "wait \"Save schedule\" 15", $"tap \"{tab}\"");
             job(app, mower);
             return Task.CompletedTask;
         });

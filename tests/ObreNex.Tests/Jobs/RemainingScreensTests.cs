@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ObreNex.Tests.Jobs
 {
-    /// <summary>The developer command page and the screens nothing in the app navigates to, opened by their names.</summary>
+    /// <summary>The developer command page, from the main menu, and the screens nothing in the app navigates to, opened by their names.</summary>
     public class RemainingScreensTests
     {
         private static void Open(AppSession app, string name)
@@ -26,12 +26,13 @@ namespace ObreNex.Tests.Jobs
                 var user = cloud.State.AddUser("anna@example.com", "Secret12", new JsonObject());
                 user.DeviceIds.Add(cloud.State.Devices.Single(d => d.Sn == "TLV2024000001").Id);
                 app.SignIn("anna@example.com", "Secret12");
-                Open(app, "CommandPage");
+                app.Send("tap \"Menu\"");
+                app.Send("tap \"Developer\"");
                 app.WaitFor("Picker \"Device\":  (Front lawn)");
                 app.Send("tap \"Send\"");
                 app.WaitFor("You must choose a device!");
                 app.Send("tap \"OK\"");
-                app.Send("pick 1 Front lawn");
+                app.Send("pick \"Device\" Front lawn");
                 app.Send("type \"Payload\" E4000400000000");
                 app.Send("tap \"Send\"");
                 app.WaitFor("Response: 200");
@@ -43,21 +44,20 @@ namespace ObreNex.Tests.Jobs
         }
 
         [Theory]
-        [InlineData("CommandPage", "Developer tools", "Refresh state")]
-        [InlineData("TellavioBatteryPage", null, "Battery & charge history")]
-        [InlineData("TellavioMowingCyclePage", null, "01/3 - 8h")]
-        [InlineData("RegistrationSummaryPage", null, "Create account (disabled)")]
-        [InlineData("TellavioPinCodePage", null, "Launch Popup")]
-        [InlineData("TellavioEnterPinCodePage", null, "Set PIN code (disabled)")]
-        [InlineData("PopupView", null, "Navigate Back")]
-        public void EachScreenOpensFromItsName(string name, string title, string shown)
+        [InlineData("TellavioBatteryPage", "Battery & charge history")]
+        [InlineData("TellavioMowingCyclePage", "01/3 - 8h")]
+        [InlineData("RegistrationSummaryPage", "Create account (disabled)")]
+        [InlineData("TellavioPinCodePage", "Launch Popup")]
+        [InlineData("TellavioEnterPinCodePage", "Set PIN code (disabled)")]
+        [InlineData("PopupView", "Navigate Back")]
+        public void EachScreenOpensFromItsName(string name, string shown)
         {
             using (var app = new AppSession())
             {
                 app.WaitFor("== StartupPage ==");
                 Open(app, name);
                 app.WaitFor(shown);
-                Assert.StartsWith($"== {title ?? name} ==", app.Screen);
+                Assert.StartsWith($"== {name} ==", app.Screen);
                 Assert.DoesNotContain("navigation:", app.Output.ToString());
             }
         }

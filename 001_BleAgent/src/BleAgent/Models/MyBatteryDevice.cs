@@ -15,6 +15,8 @@ namespace BleAgent.Models
             MacAddress = device.mac;
             DeviceID = device.id;
             DeviceName = device.name;
+            ModelNumber = device.name;
+            Serial_num = device.sn;
         }
 
         #region cloud
@@ -73,6 +75,8 @@ namespace BleAgent.Models
             if (other.DeviceName != null)
             {
                 DeviceName = other.DeviceName;
+                ModelNumber = other.ModelNumber;
+                Serial_num = other.Serial_num;
             }
         }
     }

@@ -9,6 +9,7 @@ namespace ObreNex.Constants
         public static string AccountTitle => AppLanguage.MenuAccount;
         public static string WizardTitle => AppLanguage.InstallationWizardHeading;
         public static string AboutTitle => AppLanguage.MenuAbout;
+        public static string DeveloperTitle => AppLanguage.MenuDeveloper;
         public static string LogoutTitle => AppLanguage.MenuLogout;
     }
 }

@@ -63,6 +63,7 @@ namespace ObreNex.ViewModels.Generic
             else if (item.MenuTitle == MenuItemConstants.AccountTitle) NavigateNewRootAsync(PageNames.AccountPage);
             else if (item.MenuTitle == MenuItemConstants.WizardTitle) NavigateNewRootAsync(PageNames.TellavioInstallationWizardPage);
             else if (item.MenuTitle == MenuItemConstants.AboutTitle) NavigateNewRootAsync(PageNames.AboutAppPage);
+            else if (item.MenuTitle == MenuItemConstants.DeveloperTitle) NavigateNewRootAsync(PageNames.CommandPage);
             else if (item.MenuTitle == MenuItemConstants.LogoutTitle) NavigateNewRootAsync(PageNames.LogoutPage);
         }
 

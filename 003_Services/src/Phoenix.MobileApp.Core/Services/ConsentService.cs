@@ -7,6 +7,7 @@ using ApplicationModels.StorageDto;
 using Refit;
 using Services.RestClient;
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -29,7 +30,21 @@ namespace Services
 
         public async Task<bool> SetConsentInformationAsync(ConsentDto consent, int userId)
         {
-            return true;
+            // The user's answers as privacy items 1 to 3: marketing and offers, device improvement, the consent agreement.
+            var answers = new[] { consent.MarketingAndOffers, consent.DeviceImprovement, consent.ConsentAgreement };
+            var request = new UserSettingConfigurationItemRequest
+            {
+                List = answers.Select((answer, i) => new PrivacyItem { PrivacyId = i + 1, CanUsed = answer, CanStored = answer }).ToList()
+            };
+            try
+            {
+                await _api.ConfigureUserSettingsPrivacy(PrivacyAppId, GetAccessToken(), request);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public Task<ConsentDto> GetConsentInformationAsync(int userId)

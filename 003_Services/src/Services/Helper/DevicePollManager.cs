@@ -106,6 +106,7 @@ namespace Services.Helper
         public void StartPoll()
         {
             _timerElapasedCount = 0;  // => start with fast poll
+            _pause = false;
             _timer.Start();
         }
 

@@ -31,6 +31,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
     {
         private IAccountService _accountService;
         private IUserService _userService;
+        private IConsentService _consentService;
         private readonly IUserRepository _userRepository;
         private readonly IRegistrationRepository _registrationRepository;
         private readonly IEnvironmentStorage _storage;
@@ -55,6 +56,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         {
             _accountService = new AccountService(_userRepository, _storage);
             _userService = new UserService(_userRepository, _storage);
+            _consentService = new ConsentService(_userRepository, _storage);
         }
 
         public List<string> Environments
@@ -71,6 +73,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         public LoginPageViewModel(INavigationService navigationService,
             IAccountService accountService,
             IUserService userService,
+            IConsentService consentService,
             IUserRepository userRepository,
             IRegistrationRepository registrationRepository,
             IBrandDesign branding,
@@ -81,6 +84,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             pw = navigationService;
             _accountService = accountService;
             _userService = userService;
+            _consentService = consentService;
             _userRepository = userRepository;
             _registrationRepository = registrationRepository;
             _storage = storage;
@@ -191,6 +195,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         private async Task StoreConsentInformationAsync()
         {
             var consent = _registrationRepository.ConsentInfo;
+            await _consentService.SetConsentInformationAsync(consent, _userRepository.Uid);
         }
 
         private async Task StoreRegisterInformationInBackendAsync()
@@ -211,6 +216,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 if(regRes.Data)
                 {
                     _registrationRepository.UserInfoStoredInBackend = true;
+                    _userRepository.Name = user.Name;
                 }
             }
         }

@@ -98,6 +98,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 new MenuItem(MenuItemConstants.AccountTitle,"Account_b.png"),
                 new MenuItem(MenuItemConstants.WizardTitle,"Wizard_b.png"),
                 new MenuItem(MenuItemConstants.AboutTitle,"About_b.png"),
+                new MenuItem(MenuItemConstants.DeveloperTitle,""),
                 new MenuItem(MenuItemConstants.LogoutTitle,"")
             };
         }
