@@ -4,9 +4,11 @@ using System.IO;
 using System.Threading;
 using ApplicationInterfaces.DependencyServices;
 using nexus.protocols.ble;
+using ObreNex.Views.ReusableControls;
 using Prism;
 using Prism.Ioc;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 using Xamarin.Forms.Platform;
 
 [assembly: Dependency(typeof(ObreNex.Host.Localize))]
@@ -26,6 +28,12 @@ namespace ObreNex.Host
         {
             var dataFolder = Environment.GetEnvironmentVariable("OBRENEX_DATA")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ObreNex");
+            // what the map renderer does: a tap on the map at a place ("latitude,longitude") goes to the map
+            ConsolePlatform.RegisterTap<CustomMap>((map, place) =>
+            {
+                var parts = place.Split(',');
+                map.OnTap(new Position(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture)));
+            });
             new ConsolePlatform(Console.Out).Run(() => new App(new AndroidInitializer(), Adapter), dataFolder, Console.In);
         }
     }

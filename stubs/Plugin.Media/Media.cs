@@ -73,10 +73,16 @@ namespace Plugin.Media
             {
                 var folder = Path.Combine(Path.GetTempPath(), options.Directory ?? "Pictures");
                 Directory.CreateDirectory(folder);
-                var path = Path.Combine(folder, options.Name ?? $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}.jpg");
+                var name = options.Name ?? $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}.jpg";
+                var path = Path.Combine(folder, name);
+                // each photo gets its own file: a taken name is numbered
+                for (var i = 1; File.Exists(path); i++)
+                {
+                    path = Path.Combine(folder, $"{Path.GetFileNameWithoutExtension(name)}_{i}{Path.GetExtension(name)}");
+                }
                 if (File.Exists(ConsolePlatform.PhotoFile))
                 {
-                    File.Copy(ConsolePlatform.PhotoFile, path, true);
+                    File.Copy(ConsolePlatform.PhotoFile, path);
                 }
                 else
                 {

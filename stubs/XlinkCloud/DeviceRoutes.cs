@@ -125,7 +125,7 @@ namespace XlinkCloud
                 }
                 return Reply(s.Device(User(c), pid, did), d =>
                 {
-                    d.Geography = new JsonObject { ["device_id"] = d.Id.ToString(), ["update_time"] = Iso(DateTime.UtcNow) };
+                    d.Geography = new JsonObject { ["device_id"] = d.Id.ToString(), ["update_time"] = ChinaTime(DateTime.UtcNow) };
                     foreach (var key in GeographyKeys)
                     {
                         d.Geography[key] = b[key]?.DeepClone();
@@ -211,15 +211,7 @@ namespace XlinkCloud
                 {
                     user.DeviceIds.Add(device.Id);
                 }
-                return Results.Json(new { return_code = 0, auth_result = 1, pin_code_status = 0 });
-            });
-
-            api.MapGet("/v2/fota/{sn}/result", (HttpContext c, string sn) =>
-            {
-                var device = s.Mower(sn);
-                return device == null || !User(c).DeviceIds.Contains(device.Id)
-                    ? NoDevice()
-                    : Results.Json(new { ApplicationResponse = new Dictionary<string, object>() });
+                return Results.Json(new { return_code = 0, auth_result = 1, pin_code_status = device.Mower.HasPin ? 1 : 0 });
             });
 
             api.MapPost("/v2/xfile/upload", async (HttpContext c, string content) =>
@@ -328,5 +320,8 @@ namespace XlinkCloud
                 && (string.IsNullOrEmpty(toolsModelNumber) || Str(t, "ToolsModelNumber") == toolsModelNumber));
 
         private static string Iso(DateTime time) => time.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+
+        // a position's time in China time (UTC+8) with a "Z", the way the app reads it
+        private static string ChinaTime(DateTime utc) => Iso(utc.AddHours(8));
     }
 }

@@ -92,10 +92,15 @@ namespace Xamarin.Forms.Platform
         private int _idleRounds;
         private Thread _thread;
 
+        private static readonly Dictionary<Type, Action<View, string>> TapsAt = new Dictionary<Type, Action<View, string>>();
+
         public ConsolePlatform(TextWriter output)
         {
             _output = output;
         }
+
+        /// <summary>What the platform's renderer of a view type does with a tap at a place ('tap X <place>'), e.g. a map's.</summary>
+        public static void RegisterTap<T>(Action<T, string> tapAt) where T : View => TapsAt[typeof(T)] = (view, place) => tapAt((T)view, place);
 
         /// <summary>The platform the application runs on now.</summary>
         public static ConsolePlatform Current { get; private set; }
@@ -129,7 +134,7 @@ namespace Xamarin.Forms.Platform
         }
 
         public static string Help =>
-            "Commands: tap X | type X <text> | toggle X | pick X <item> | set X <value> | scan X <text> | photo <file> | back | show | wait \"<text>\" [seconds] | quit" +
+            "Commands: tap X | tap X <place> (a map) | type X <text> | toggle X | pick X <item> | set X <value> | scan X <text> | photo <file> | back | show | wait \"<text>\" [seconds] | quit" +
             Environment.NewLine + "X is the number of an element or its quoted text, e.g. tap 3 or tap \"Sign in\".";
 
         /// <summary>Starts the main-thread loop on its own thread and creates the application there.</summary>
@@ -351,6 +356,9 @@ namespace Xamarin.Forms.Platform
                         Write("tap: the button is disabled");
                     }
                     button.SendClicked();
+                    return;
+                case ("tap", View view) when TapsAt.TryGetValue(view.GetType(), out var tapAt):
+                    tapAt(view, value);
                     return;
                 case ("tap", View view) when view.IsTappable:
                     foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
@@ -600,7 +608,7 @@ namespace Xamarin.Forms.Platform
                     }
                     return;
                 case ITextView textView:
-                    builder.AppendLine(textView.Text);
+                    builder.AppendLine((TapsAt.ContainsKey(element.GetType()) ? Tag(element, textView.Text) : "") + textView.Text);
                     return;
                 case IScannable scanner:
                     builder.AppendLine($"{Tag(scanner, "Scanner")}Scanner: {(scanner.IsScanningNow ? "scanning" : "paused")}");
