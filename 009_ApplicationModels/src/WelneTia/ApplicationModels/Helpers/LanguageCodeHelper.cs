@@ -19,6 +19,7 @@ namespace ApplicationModels.Helpers
                 case "nl": return "nl";
                 case "it": return "it";
                 case "fi": return "fi";
+                case "nb":
                 case "no": return "no";
                 case "pl": return "pl";
                 case "es": return "es";

@@ -6,7 +6,7 @@ namespace ApplicationModels.Models.Device
 
     public class DeviceInfo
     {
-        [JsonProperty(PropertyName = "is_active")]
+        [JsonProperty(PropertyName = "device_id")]
         public string deviceId { get; set; }
         public SubscribedInfo info { get; set; }
     }
