@@ -55,7 +55,7 @@ namespace ObreNex.Tests.BleAgent
         [InlineData("FF", true)]
         public void RunFrame_GivesLockStateAndMaskedBatteryValues(string lockByte, bool locked)
         {
-            var device = Parse($"AA 04 8D 02 83 D5 28 {lockByte} 05 64 00 2C 01 10 0E 24 07 00 00 00");
+            var device = Parse($"AA 04 8D 02 83 D5 28 {lockByte} 05 64 00 2C 01 10 0E 00 00 24 07 00");
 
             Assert.Equal(locked, device.Is_battery_lock);
             Assert.Equal((13, 2, 3, 85, 40, 5), (device.Battery_serial, device.Battery_and, device.Battery_status, device.Battery_soc, device.Current_max_temp, device.Battery_mcu_version));

@@ -398,7 +398,7 @@ namespace BleAgent.Command.ReadCommand
             int battery_mcuversion = readBuffer.ReadInt();
             int i_sum = readBuffer.ReadBytes2Int(2);
             int battery_left_time = readBuffer.ReadBytes2Int(2);
-            int v_sum = readBuffer.ReadBytes2Int(2);
+            int v_sum = readBuffer.ReadBytes2Int(4);
             int battery_vol = readBuffer.ReadInt();
             int batteryType = readBuffer.ReadInt();
 
