@@ -84,6 +84,21 @@ namespace ObreNex.Tests.BleAgent
             Notified("AA 86 4F 4B 00");
         }
 
+        // batteries that connect at once open their notifications from their own threads while the queue runs
+        [Fact]
+        public void RequestsQueuedFromTwoThreadsAtOnce_AreAllSent()
+        {
+            Parallel.For(0, 2, _ =>
+            {
+                for (var i = 0; i < 500; i++)
+                {
+                    _queue.AddCommand(CommandRequest.NewNotifyRequest(_operator));
+                }
+            });
+
+            Assert.Equal(1000, _gatt.Log.Count(entry => entry == "notify 6e400003"));
+        }
+
         private class RecordingGattServer : IBleGattServerConnection
         {
             private readonly List<string> _log = new List<string>();

@@ -97,10 +97,13 @@ namespace BleAgent.Command.CommandQueue
         /// <param name="request"></param>
         public void AddCommand(CommandRequest request)
         {
-            myCommandList.AddLast(request);
-            if (myCommandList.Count == 1)
+            lock (locker)
             {
-                NextRequest();
+                myCommandList.AddLast(request);
+                if (myCommandList.Count == 1)
+                {
+                    NextRequest();
+                }
             }
         }
 
@@ -112,35 +115,38 @@ namespace BleAgent.Command.CommandQueue
         {
             if (type != BLEDeviceOperator.CommandType.Nodify)
                 return;
-            CommandRequest request = myCommandList?.First?.Value;
-            if (request == null)
-                return;
-
-            try
+            lock (locker)
             {
-                byte command = request.Command[1];
-                byte dataHead = data[1];
-                if (command == 0x10)
-                {
-                    if (dataHead == 0x1f)
-                    {
-                        CommandSentResult(true);
-                    }
-
+                CommandRequest request = myCommandList?.First?.Value;
+                if (request == null)
                     return;
-                }
-                else
+
+                try
                 {
-                    if (command == dataHead)
+                    byte command = request.Command[1];
+                    byte dataHead = data[1];
+                    if (command == 0x10)
                     {
-                        CommandSentResult(true);
+                        if (dataHead == 0x1f)
+                        {
+                            CommandSentResult(true);
+                        }
+
                         return;
                     }
+                    else
+                    {
+                        if (command == dataHead)
+                        {
+                            CommandSentResult(true);
+                            return;
+                        }
+                    }
                 }
-            }
-            catch (Exception)
-            {
-                Debug.WriteLine("Notified data error");
+                catch (Exception)
+                {
+                    Debug.WriteLine("Notified data error");
+                }
             }
         }
 
@@ -163,21 +169,24 @@ namespace BleAgent.Command.CommandQueue
                         await Task.Delay(DfuPackageWaitTimeAndroid);
                     }
                 }
-                StopCheckTimer();
-                if (isSuccessful)
+                lock (locker)
                 {
-                    myCommandList?.RemoveFirst();
+                    StopCheckTimer();
+                    if (isSuccessful)
+                    {
+                        myCommandList?.RemoveFirst();
+                        NextRequest();
+                        return;
+                    }
+
+                    CommandRequest request = myCommandList?.First?.Value;
+                    if (request != null && request.SentTime >= MaxFailTimes)
+                    {
+                        myCommandList?.RemoveFirst();
+                    }
+
                     NextRequest();
-                    return;
                 }
-
-                CommandRequest request = myCommandList?.First?.Value;
-                if (request == null || (request.SentTime >= MaxFailTimes))
-                {
-                    myCommandList?.RemoveFirst();
-                }
-
-                NextRequest();
             }
             catch (Exception e)
             {
