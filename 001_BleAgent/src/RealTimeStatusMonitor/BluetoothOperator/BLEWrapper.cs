@@ -210,6 +210,7 @@ namespace BleAgent
         #endregion
         public void SendData2Device(string macAddress, byte[] data, CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Write, CommandQueue.CommandRequest.PhonePlatformType pLATFORM_TYPE = CommandQueue.CommandRequest.PhonePlatformType.iOS)
         {
+            macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
                 CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewWriteRequest(value, data, type, pLATFORM_TYPE));
@@ -219,6 +220,7 @@ namespace BleAgent
         public async Task<byte[]> ReadDeviceInfo(string macAddress)
         {
             BLEDeviceOperator m_operator;
+            macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out m_operator))
             {
                 var version = await m_operator.Read(BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleVersionCharUuid);
@@ -229,6 +231,7 @@ namespace BleAgent
 
         public void NotifyDeviceInfo(string macAddress,CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Notify)
         {
+            macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
                 CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewNotifyRequest(value,type));
@@ -241,6 +244,7 @@ namespace BleAgent
             {
                 return BLEDeviceOperator.MyConnectionProgress.Disconnected;
             }
+            macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
                 return value.connState;
@@ -370,6 +374,7 @@ namespace BleAgent
             {
                 return;
             }
+            macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
                 value.CloseConnection(true);
