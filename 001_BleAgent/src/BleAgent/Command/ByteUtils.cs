@@ -49,10 +49,12 @@ namespace BleAgent.Command
                 catch (OverflowException)
                 {
                     Console.WriteLine("{0} is outside the range of the Int32 type.", s);
+                    throw;
                 }
                 catch (FormatException)
                 {
                     Console.WriteLine("The {0} value '{1}' is not in a recognizable format.", s.GetType().Name, s);
+                    throw;
                 }
                 finalByte.Add((byte)(decNum & 0xFF));
             }
@@ -65,9 +67,9 @@ namespace BleAgent.Command
             for (int i = 0; i < bs.Length; i++)
             {
                 if (i == bs.Length - 1)
-                    str += String.Format("{0,2:X}", bs[i]);
+                    str += String.Format("{0:X2}", bs[i]);
                 else
-                    str = str + String.Format("{0,2:X}", bs[i]) + re;
+                    str = str + String.Format("{0:X2}", bs[i]) + re;
             }
             return str;
         }

@@ -123,6 +123,10 @@ namespace BleAgent
                 StopScanTimer();
                 if (connState == MyConnectionProgress.ConnectFail)
                 {
+                    if (_connection.IsSuccessful())
+                    {
+                        await _connection.GattServer.Disconnect();
+                    }
                     return;
                 }
                 if (_connection.IsSuccessful())
@@ -141,6 +145,7 @@ namespace BleAgent
             {
             }
 
+            StopScanTimer();
             CloseConnection(true);
         }
 

@@ -28,6 +28,7 @@ namespace BleAgent.Scan
         {
             try
             {
+                m_scanCancel?.Cancel();
                 m_scanCancel = new CancellationTokenSource(TimeSpan.FromSeconds(scanTimeOut));
 
                 var mScanMode = new ScanSettings
