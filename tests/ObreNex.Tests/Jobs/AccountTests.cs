@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -42,6 +43,8 @@ namespace ObreNex.Tests.Jobs
                 app.WaitFor("== StartupPage ==");
 
                 app.SignIn("anna@example.com", "Secret12");
+                // what the user entered while registering, password included, is kept in the secure storage
+                Assert.DoesNotContain("Secret12", File.ReadAllText(Path.Combine(Xamarin.Forms.Application.DataFolder, "properties.json")));
                 var user = cloud.State.FindUser("anna@example.com");
                 Assert.Contains("mobilenumber|701234567", user.Profile.ToJsonString());
                 // the consent's answers (marketing, device improvement, agreement) as the user's privacy settings
@@ -73,6 +76,8 @@ namespace ObreNex.Tests.Jobs
                 app.Send("tap 3");
                 app.WaitFor("== My garden shed ==");
                 app.WaitFor("You have no devices yet.");
+                // the password that signs the user in again is kept in the secure storage, not in the app's properties
+                Assert.DoesNotContain("Secret12", File.ReadAllText(Path.Combine(Xamarin.Forms.Application.DataFolder, "properties.json")));
 
                 app.Restart();
                 app.WaitFor("== My garden shed ==");

@@ -2,6 +2,7 @@ using ApplicationInterfaces.Repositories;
 using ApplicationModels.StorageDto;
 using ObreNex.Constants;
 using ObreNex.Repository.FormsPersistence;
+using Xamarin.Essentials;
 
 namespace ObreNex.Repository
 {
@@ -13,8 +14,8 @@ namespace ObreNex.Repository
     {
         public RegistrationDto RegistrationInfo
         {
-            get => StorageHelper.DeserializeFromJson<RegistrationDto>(XamFormsStorage.GetPersistentValue(StorageConstants.RegistrationInfo, ""));
-            set => XamFormsStorage.SetPersistentValue(StorageConstants.RegistrationInfo, StorageHelper.SerializeToJson(value));
+            get => StorageHelper.DeserializeFromJson<RegistrationDto>(SecureStorage.GetAsync(StorageConstants.RegistrationInfo).Result ?? "");
+            set => SecureStorage.SetAsync(StorageConstants.RegistrationInfo, StorageHelper.SerializeToJson(value));
         }
 
         public bool AcceptUserInformation

@@ -2,6 +2,7 @@ using System;
 using ApplicationInterfaces.Repositories;
 using ObreNex.Constants;
 using ObreNex.Repository.FormsPersistence;
+using Xamarin.Essentials;
 
 namespace ObreNex.Repository
 {
@@ -137,8 +138,8 @@ namespace ObreNex.Repository
         /// </value>
         public string Password
         {
-            get => XamFormsStorage.GetPersistentValue(StorageConstants.PrefPassword, "");
-            set => XamFormsStorage.SetPersistentValue(StorageConstants.PrefPassword, value);
+            get => SecureStorage.GetAsync(StorageConstants.PrefPassword).Result ?? "";
+            set => SecureStorage.SetAsync(StorageConstants.PrefPassword, value);
         }
 
         #endregion
