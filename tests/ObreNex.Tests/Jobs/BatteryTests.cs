@@ -124,6 +124,24 @@ namespace ObreNex.Tests.Jobs
         }, Lanvovo, Elvelin);
 
         [Fact]
+        public Task TheCardsStayLiveAfterTheShedIsReadAgain() => Signed((cloud, app) =>
+        {
+            cloud.State.FindUser(Anna).DeviceIds.Add(cloud.State.Mower("TLV2024000002").Id);
+            TakenByAnotherPhone(Elvelin).Wait();
+            app.SignIn(Anna, "Secret12");
+            // a renamed mower: back on the garden shed, the devices are read again
+            foreach (var command in new[] { "wait \"Schedule, GPS and settings\"", "tap \"Schedule, GPS and settings\"", "wait \"Save schedule\" 15",
+                "tap \"Settings\"", "type 5 Lawn two", "tap 6", "back" })
+            {
+                app.Send(command);
+            }
+            app.WaitFor("Lawn two");
+            // the other phone lets the battery go: the garden shed connects to it and its card shows it
+            OtherPhones.ForEach(p => p.Disconnect());
+            app.WaitFor("24%", 40);
+        }, Elvelin);
+
+        [Fact]
         public Task RenameABattery() => InSettings("Settings", (cloud, app) =>
         {
             app.WaitFor("Entry \"Enter a name\": Battery 2C01");

@@ -262,6 +262,10 @@ namespace ObreNex.ViewModels
             }
             catch (Exception ex)
             {
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
+                });
             }
         }
 
@@ -345,6 +349,7 @@ namespace ObreNex.ViewModels
                 else if (parameters.ContainsKey("refresh"))
                 {
                     GetConnectedDevices();
+                    AddOrRemoveConnDataEvent(true);
                     return; // Do not execute further automatic operations
                 }
 
@@ -435,6 +440,7 @@ namespace ObreNex.ViewModels
             scanTimer.Elapsed -= ScanTimerFire;
             scanTimer.Stop();
             scanTimer.Close();
+            scanTimer = null;
         }
         private void ScanTimerFire(object source, ElapsedEventArgs e)
         {
