@@ -11,6 +11,7 @@ using ObreNex.Host;
 using ObreNex.ViewDTO.BleDeviceItem;
 using ObreNex.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using XlinkCloud;
 using Xunit;
 
@@ -55,6 +56,15 @@ namespace ObreNex.Tests.Jobs
                 Thread.Sleep(100);
             }
             Assert.True(condition(), what);
+        }
+
+        // the dialogs shown one over another, each closed with its OK
+        private static void CloseDialogs(AppSession app)
+        {
+            for (var i = 0; i < 3 && app.Screen.Contains("-- popup --"); i++)
+            {
+                app.Send("tap \"OK\"");
+            }
         }
 
         private static async Task Signed(Action<CloudHost, AppSession> job, params string[] batteries)
@@ -163,6 +173,23 @@ namespace ObreNex.Tests.Jobs
             Until(() => !Battery(Lanvovo).Locked && Property(cloud, "lock_account") == "", "unlocked");
         });
 
+        [Fact]
+        public Task ANameOrLockTheCloudRefusesIsNotTaken() => InSettings("Settings", (cloud, app) =>
+        {
+            // the battery was removed from the account on another phone: the cloud refuses its changes
+            cloud.State.FindUser(Anna).DeviceIds.Clear();
+            app.Send("type 5 Shed battery");
+            app.Send("tap 6");
+            app.WaitFor("Could not change the name.");
+            CloseDialogs(app);
+            Assert.Contains("[6] Button: OK\n", app.Screen);
+            app.Send("toggle 7");
+            app.WaitFor("-- popup --");
+            CloseDialogs(app);
+            app.WaitFor("[7] Switch \"Lock battery\": off");
+            Assert.False(Battery(Lanvovo).Locked);
+        });
+
         [Theory]
         [InlineData("bob@example.com", "This battery is locked by another account.")]
         [InlineData(Anna, "The battery is not connected. Connect to it and try again.")]
@@ -198,6 +225,16 @@ namespace ObreNex.Tests.Jobs
             Assert.Contains("Charge cycles\n37\n", app.Screen);
             Assert.Contains("LB40-4.0", app.Screen);
             Assert.Contains("LV2411171025241112345610", app.Screen);
+            // the info page's moving box stops once the page is left
+            var box = ((TabbedPage)((NavigationPage)((MasterDetailPage)app.Platform.Application.MainPage).Detail).CurrentPage).CurrentPage.FindByName<View>("translatebox");
+            app.Send("back");
+            app.WaitFor("== My garden shed ==");
+            Thread.Sleep(2500);
+            Assert.Single(Enumerable.Range(0, 8).Select(i =>
+            {
+                Thread.Sleep(300);
+                return box.TranslationX;
+            }).Distinct());
         });
 
         [Fact]

@@ -124,10 +124,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         private void ShowMapView()
         {
             Task.Run(async () => {
-                var result = await _deviceService.GetDeviceGeography(device.DeviceID);
+                var result = device == null ? null : await _deviceService.GetDeviceGeography(device.DeviceID);
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if(result.Type != ApplicationModels.DataResult.ResultType.Success)
+                    if(result?.Type != ApplicationModels.DataResult.ResultType.Success)
                     {
                         SetDefaultMap();
                     }

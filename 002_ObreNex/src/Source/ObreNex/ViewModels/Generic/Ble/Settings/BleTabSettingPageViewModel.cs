@@ -195,7 +195,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
 
         async void DoChangeName()
         {
-            await SaveDeviceSettings(SettingsType.Name, false);
+            if (!await SaveDeviceSettings(SettingsType.Name, false))
+            {
+                return;
+            }
             _oldName = BleDeviceName;
             device.DeviceName = BleDeviceName;
             IsOkBtnEnabled = false;
@@ -237,6 +240,12 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 return false;
             }
 
+            var result = await SaveDeviceSettings(SettingsType.Lock,false);
+            if (!result)
+            {
+                return false;
+            }
+
             if (device.Is_battery_lock)
             {
                 var command0x81 = new WriteCommand().Get0x81Command().GetBytes();
@@ -248,7 +257,6 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 BLEWrapper.GetInstance().SendData2Device(device.MacAddress, command0x82, CommandRequest.Type.OneTime);
             }
 
-            var result = await SaveDeviceSettings(SettingsType.Lock,false);
             if (result)
             {
                 device.Is_battery_lock = !device.Is_battery_lock;
