@@ -212,6 +212,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
             {
                 scanTimer = new Timer(TimerTriggeredTime);
             }
+            ScanTimes = 0;
             scanTimer.Elapsed -= ScanTimerFire;
             scanTimer.Elapsed += ScanTimerFire;
             scanTimer.AutoReset = true;
@@ -226,6 +227,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
                 scanTimer.Elapsed -= ScanTimerFire;
                 scanTimer.Stop();
                 scanTimer.Close();
+                scanTimer = null;
             }
         }
 
@@ -420,6 +422,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
                 connTimer.Elapsed -= ConnTimerFire;
                 connTimer.Stop();
                 connTimer.Close();
+                connTimer = null;
             }
         }
 

@@ -6,6 +6,7 @@ namespace ObreNex.Views.Generic.Ble.Pairing {
     public partial class BatteryPairingPage : ContentPage {
 
         private bool isScaling = true;
+        private bool isShown;
 
         public BatteryPairingPage() {
             InitializeComponent();
@@ -16,7 +17,9 @@ namespace ObreNex.Views.Generic.Ble.Pairing {
             if (!isCancelled) {
                 await image.ScaleTo(1, 1);
             }
-            ScaleImage(image);
+            if (!isCancelled && isShown) {
+                ScaleImage(image);
+            }
         }
 
         private async void FadeImage(Image image) {
@@ -24,7 +27,9 @@ namespace ObreNex.Views.Generic.Ble.Pairing {
             if (!isCancelled) {
                 await image.FadeTo(1, 1);
             }
-            FadeImage(image);
+            if (!isCancelled && isShown) {
+                FadeImage(image);
+            }
         }
 
         private async void InitImageScaleAndFade() {
@@ -43,6 +48,7 @@ namespace ObreNex.Views.Generic.Ble.Pairing {
 
         protected override void OnAppearing() {
             base.OnAppearing();
+            isShown = true;
             if (isScaling) {
                 isScaling = false;
                 InitImageScaleAndFade();
@@ -51,6 +57,8 @@ namespace ObreNex.Views.Generic.Ble.Pairing {
 
         protected override void OnDisappearing() {
             base.OnDisappearing();
+            isShown = false;
+            isScaling = true;
         }
     }
 }
