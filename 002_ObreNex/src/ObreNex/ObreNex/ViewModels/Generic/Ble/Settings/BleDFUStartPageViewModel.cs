@@ -278,7 +278,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 var macAddress = (string)parameters["macAddress"];
                 device = DeviceManager.GetInstance().GetDevice(macAddress);
-                BleBatteryImg = BleDeviceItem.SetBatteryImage(device.ModelNumber, _branding);
+                BleBatteryImg = BleDeviceItem.SetBatteryImage(device?.ModelNumber, _branding);
                 DeviceName = device?.DeviceName;
                 DeviceCurrentVersion = SetVersionString(device?.Battery_mcu_version.ToString(), true);
             }
@@ -343,6 +343,8 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                         CheckDFUTaskSuccess(isUpToDate: false); //target version is higher
                         return;
                     }
+                    CheckDFUTaskSuccess(isUpToDate: true); // the device has the target version or a later one
+                    return;
                 }
             }
             catch (Exception ex)
@@ -406,6 +408,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             dfuTimer.Elapsed -= DFUMaxTimerFire;
             dfuTimer.Stop();
             dfuTimer.Close();
+            dfuTimer = null;
         }
 
         private void DFUMaxTimerFire(object source, ElapsedEventArgs e)
