@@ -201,7 +201,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
                 
                 if (response.Result.Type != ApplicationModels.DataResult.ResultType.Success)
                 {
-                    BleDeviceName = defaultName;
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => BleDeviceName = defaultName);
                     return;
                 }
                 

@@ -9,7 +9,7 @@ namespace ObreNex.Views.ReusableControls
     public class BindableStackLayout : StackLayout
     {
         public static readonly BindableProperty ItemSourceProperty =BindableProperty.Create("ItemSource", typeof(IEnumerable<object>), typeof(BindableStackLayout), null, BindingMode.TwoWay, propertyChanged: (bindable, o, v) => ((BindableStackLayout)bindable).PopulateItems());
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create("ItemTemplate", typeof(DataTemplate), typeof(BindableStackLayout), null, BindingMode.OneWay);
+        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create("ItemTemplate", typeof(DataTemplate), typeof(BindableStackLayout), null, BindingMode.OneWay, propertyChanged: (bindable, o, v) => ((BindableStackLayout)bindable).PopulateItems());
 
         public IEnumerable<object> ItemSource
         {
@@ -30,11 +30,11 @@ namespace ObreNex.Views.ReusableControls
 
         private void PopulateItems()
         {
-            if (ItemSource == null)
+            Children.Clear();
+            if (ItemSource == null || ItemTemplate == null)
             {
                 return;
             }
-            Children.Clear();
 
             foreach (var value in ItemSource)
             {

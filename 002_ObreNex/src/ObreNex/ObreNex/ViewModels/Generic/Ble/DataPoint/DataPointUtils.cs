@@ -68,7 +68,6 @@ namespace ObreNex.ViewModels.Generic.Ble.DataPoint
             datapoints.Add(GetOneDataPoint(BatteryID, bleDevice.Battery_id));
             datapoints.Add(GetOneDataPoint(BatteryFirmwareVersion, bleDevice.Battery_mcu_version));
 			datapoints.Add(GetOneDataPoint(RemainLife, bleDevice.Battery_left_time));
-			datapoints.Add(GetOneDataPoint(RemainLife, bleDevice.Battery_left_time));
 
 			return GetJsonFromList(datapoints, bleDevice.MacAddress);
         }
