@@ -11,6 +11,7 @@ using ObreNex.Host;
 using ObreNex.ViewDTO.BleDeviceItem;
 using ObreNex.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using XlinkCloud;
 using Xunit;
 
@@ -55,6 +56,15 @@ namespace ObreNex.Tests.Jobs
                 Thread.Sleep(100);
             }
             Assert.True(condition(), what);
+        }
+
+        // the dialogs shown one over another, each closed with its OK
+        private static void CloseDialogs(AppSession app)
+        {
+            for (var i = 0; i < 3 && app.Screen.Contains("-- popup --"); i++)
+            {
+                app.Send("tap \"OK\"");
+            }
         }
 
         private static async Task Signed(Action<CloudHost, AppSession> job, params string[] batteries)
@@ -124,6 +134,24 @@ namespace ObreNex.Tests.Jobs
         }, Lanvovo, Elvelin);
 
         [Fact]
+        public Task TheCardsStayLiveAfterTheShedIsReadAgain() => Signed((cloud, app) =>
+        {
+            cloud.State.FindUser(Anna).DeviceIds.Add(cloud.State.Mower("TLV2024000002").Id);
+            TakenByAnotherPhone(Elvelin).Wait();
+            app.SignIn(Anna, "Secret12");
+            // a renamed mower: back on the garden shed, the devices are read again
+            foreach (var command in new[] { "wait \"Schedule, GPS and settings\"", "tap \"Schedule, GPS and settings\"", "wait \"Save schedule\" 15",
+                "tap \"Settings\"", "type 5 Lawn two", "tap 6", "back" })
+            {
+                app.Send(command);
+            }
+            app.WaitFor("Lawn two");
+            // the other phone lets the battery go: the garden shed connects to it and its card shows it
+            OtherPhones.ForEach(p => p.Disconnect());
+            app.WaitFor("24%", 40);
+        }, Elvelin);
+
+        [Fact]
         public Task RenameABattery() => InSettings("Settings", (cloud, app) =>
         {
             app.WaitFor("Entry \"Enter a name\": Battery 2C01");
@@ -143,6 +171,23 @@ namespace ObreNex.Tests.Jobs
             app.WaitFor("[7] Switch \"Lock battery\": on");
             app.Send("toggle 7");
             Until(() => !Battery(Lanvovo).Locked && Property(cloud, "lock_account") == "", "unlocked");
+        });
+
+        [Fact]
+        public Task ANameOrLockTheCloudRefusesIsNotTaken() => InSettings("Settings", (cloud, app) =>
+        {
+            // the battery was removed from the account on another phone: the cloud refuses its changes
+            cloud.State.FindUser(Anna).DeviceIds.Clear();
+            app.Send("type 5 Shed battery");
+            app.Send("tap 6");
+            app.WaitFor("Could not change the name.");
+            CloseDialogs(app);
+            Assert.Contains("[6] Button: OK\n", app.Screen);
+            app.Send("toggle 7");
+            app.WaitFor("-- popup --");
+            CloseDialogs(app);
+            app.WaitFor("[7] Switch \"Lock battery\": off");
+            Assert.False(Battery(Lanvovo).Locked);
         });
 
         [Theory]
@@ -180,6 +225,16 @@ namespace ObreNex.Tests.Jobs
             Assert.Contains("Charge cycles\n37\n", app.Screen);
             Assert.Contains("LB40-4.0", app.Screen);
             Assert.Contains("LV2411171025241112345610", app.Screen);
+            // the info page's moving box stops once the page is left
+            var box = ((TabbedPage)((NavigationPage)((MasterDetailPage)app.Platform.Application.MainPage).Detail).CurrentPage).CurrentPage.FindByName<View>("translatebox");
+            app.Send("back");
+            app.WaitFor("== My garden shed ==");
+            Thread.Sleep(2500);
+            Assert.Single(Enumerable.Range(0, 8).Select(i =>
+            {
+                Thread.Sleep(300);
+                return box.TranslationX;
+            }).Distinct());
         });
 
         [Fact]
