@@ -85,6 +85,34 @@ namespace ObreNex.Tests.Jobs
             }
         }
 
+        // digits of an Arabic keyboard fill the PIN field; the mower reads only 0-9, so the PIN is wrong and asked for again
+        [Fact]
+        public async Task AnswerTheAlarmAfterAPinTheMowerCannotRead()
+        {
+            var (cloud, mower) = await CloudWithMower("TLV2024000002");
+            await using (cloud)
+            using (var app = new AppSession())
+            {
+                mower.Mower.Simulate("clear", null);
+                app.SignIn("anna@example.com", "Secret12");
+                mower.Mower.Simulate("notify", "4");
+                app.WaitFor("Ack alarm: Back garden", 30);
+                app.Send("type 2 \u0661\u0662\u0663\u0664");
+                app.Send("tap 3");
+                app.WaitFor("Wrong PIN code.", 15);
+                app.Send("tap \"OK\"");
+                app.WaitFor("Ack alarm: Back garden", 30);
+                app.Send("type 2 1234");
+                app.Send("tap 3");
+                for (var i = 0; i < 50 && mower.Mower.Datapoints()["32"].Value.Contains("\"notification_to_backend\":4"); i++)
+                {
+                    await Task.Delay(100);
+                }
+                Assert.Contains("\"notification_to_backend\":0", mower.Mower.Datapoints()["32"].Value);
+                Assert.DoesNotContain("error:", app.Output.ToString());
+            }
+        }
+
         [Fact]
         public async Task ReadTheMowersError()
         {

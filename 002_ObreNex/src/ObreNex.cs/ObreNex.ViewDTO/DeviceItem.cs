@@ -260,7 +260,7 @@ namespace ObreNex.ViewDTO
         {
             IsWorking = true;
             // Timer for State unknown in 20 sec
-            var timer = new System.Threading.Timer(o =>
+            Device.StartTimer(TimeSpan.FromSeconds(20), () =>
             {
                 if (CurrentStatus == State.Unknown || CurrentStatus == State.Offline)
                 {
@@ -268,7 +268,8 @@ namespace ObreNex.ViewDTO
                 }
 
                 IsWorking = false;
-            }, null, 20000, -1);
+                return false;
+            });
         }
 
         private void RefreshMowerState()
@@ -458,7 +459,9 @@ namespace ObreNex.ViewDTO
 
         private async void AuthenticateByPin(string pinCode)
         {
-            var res = await _deviceService.GetAlarmSetting(DeviceId, ushort.Parse(pinCode));
+            var res = ushort.TryParse(pinCode, out var pin)
+                ? await _deviceService.GetAlarmSetting(DeviceId, pin)
+                : new Result<bool>(ResultType.PinInWrongFormat, AppLanguage.WrongPinCode);
             
             if (res.Type != ResultType.Ok)
             {
