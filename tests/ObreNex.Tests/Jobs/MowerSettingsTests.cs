@@ -128,6 +128,14 @@ namespace ObreNex.Tests.Jobs
         });
 
         [Fact]
+        public Task StartPointsThatDoNotReachTheMowerShowAnError() => Open("Settings", (app, mower) =>
+        {
+            mower.Mower.Simulate("offline", "0");
+            Send(app, "pick 11 Starting point 1", "set 17 30", "tap \"Save starting points\"");
+            app.WaitFor("Could not save the starting points.", 15);
+        });
+
+        [Fact]
         public Task GenerateANewLoopCode() => Open("Settings", (app, mower) =>
         {
             Send(app, "tap \"Set new loop code\"", "type 2 9999", "tap 3", "wait \"Could not set the new loop code.\"", "tap \"OK\"");

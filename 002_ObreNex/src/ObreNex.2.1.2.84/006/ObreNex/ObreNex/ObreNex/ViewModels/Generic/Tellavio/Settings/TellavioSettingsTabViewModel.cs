@@ -521,6 +521,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     DialogType.Error);
                 return;
             }
+            var saved = true;
             using (UserDialogs.Instance.Loading(AppLanguage.SavingSettings))
             {
                 SaveStartPoint(_oldStartPoint);
@@ -531,49 +532,53 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     if (info.Enabled)
                         enabled = 1;
                     else enabled = 0;
-                    await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 1, enabled);
-                    await _deviceService.SetStartPointSettingsAsync(DeviceId, 1, (byte)info.How,
-                        (ushort)info.Distance, (ushort)info.HowOften);
+                    saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 1, enabled)).Type == ResultType.Success;
+                    saved &= (await _deviceService.SetStartPointSettingsAsync(DeviceId, 1, (byte)info.How,
+                        (ushort)info.Distance, (ushort)info.HowOften)).Type == ResultType.Success;
                 }
                 if (_startPointDictionary.TryGetValue(SettingsType.StartPoint2, out info))
                 {
                     if (info.Enabled)
                         enabled = 1;
                     else enabled = 0;
-                    await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 2, enabled);
-                    await _deviceService.SetStartPointSettingsAsync(DeviceId, 2, (byte) info.How,
-                        (ushort) info.Distance, (ushort) info.HowOften);
+                    saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 2, enabled)).Type == ResultType.Success;
+                    saved &= (await _deviceService.SetStartPointSettingsAsync(DeviceId, 2, (byte) info.How,
+                        (ushort) info.Distance, (ushort) info.HowOften)).Type == ResultType.Success;
                 }
                 if (_startPointDictionary.TryGetValue(SettingsType.StartPoint3, out info))
                 {
                     if (info.Enabled)
                         enabled = 1;
                     else enabled = 0;
-                    await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 3, enabled);
-                    await _deviceService.SetStartPointSettingsAsync(DeviceId, 3, (byte) info.How,
-                        (ushort) info.Distance, (ushort) info.HowOften);
+                    saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 3, enabled)).Type == ResultType.Success;
+                    saved &= (await _deviceService.SetStartPointSettingsAsync(DeviceId, 3, (byte) info.How,
+                        (ushort) info.Distance, (ushort) info.HowOften)).Type == ResultType.Success;
                 }
                 if (_startPointDictionary.TryGetValue(SettingsType.StartPoint4, out info))
                 {
                     if (info.Enabled)
                         enabled = 1;
                     else enabled = 0;
-                    await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 4, enabled);
-                    await _deviceService.SetStartPointSettingsAsync(DeviceId, 4, (byte) info.How,
-                        (ushort) info.Distance, (ushort) info.HowOften);
+                    saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 4, enabled)).Type == ResultType.Success;
+                    saved &= (await _deviceService.SetStartPointSettingsAsync(DeviceId, 4, (byte) info.How,
+                        (ushort) info.Distance, (ushort) info.HowOften)).Type == ResultType.Success;
                 }
                 if (_startPointDictionary.TryGetValue(SettingsType.StartPoint5, out info))
                 {
                     if (info.Enabled)
                         enabled = 1;
                     else enabled = 0;
-                    await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 5, enabled);
+                    saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 5, enabled)).Type == ResultType.Success;
                     var tjo = await _deviceService.SetStartPointSettingsAsync(DeviceId, 5, (byte) info.How,
                         (ushort) info.Distance, (ushort) info.HowOften);
                     if (tjo.Type == ResultType.Success)
                         response = tjo.Data;
+                    else saved = false;
                 }
             }
+            if (!saved)
+                await PopupDialogHelper.ShowModal(pw, AppLanguage.SaveStartPoints, AppLanguage.SettingStartPointError,
+                    DialogType.Error);
         }
 
         private void LoadStartPoint(GetStartPointResponse data)
