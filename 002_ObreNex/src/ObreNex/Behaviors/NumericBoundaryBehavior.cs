@@ -1,6 +1,7 @@
 using System.Linq;
 using Xamarin.Forms;
 using System;
+using System.Globalization;
 namespace ObreNex.Behaviors
 {
     public class NumericBoundaryBehavior : Behavior<Entry>
@@ -19,14 +20,13 @@ namespace ObreNex.Behaviors
         }
         private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
-            var text = "00";
+            var text = Math.Max(Lower, 0).ToString("00");
             if (!string.IsNullOrWhiteSpace(args.NewTextValue))
             {
                 var isValid = args.NewTextValue.ToCharArray().All(x => Char.IsDigit(x));
                 if (isValid)
                 {
-                    var value = int.Parse(args.NewTextValue);
-                    if (value < Lower || value > Upper)
+                    if (!int.TryParse(args.NewTextValue, NumberStyles.None, CultureInfo.InvariantCulture, out var value) || value < Lower || value > Upper)
                         isValid = false;
                 }
                 text = isValid ? args.NewTextValue: args.NewTextValue.Remove(args.NewTextValue.Length - 1);

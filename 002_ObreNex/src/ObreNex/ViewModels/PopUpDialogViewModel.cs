@@ -32,7 +32,7 @@ namespace ObreNex.ViewModels.Popup
         public string SubHeaderText { get => _subHeaderText; set => SetProperty(ref _subHeaderText, value); }
         public string BtnOkText { get => _btnOkText; set => SetProperty(ref _btnOkText, value); }
         public string BtnCancelText { get; }
-        public bool IsBtnCancelVisible { get => _isBtnCancelVisible; set => SetProperty(ref _isBtnCancelVisible, value); }
+        public bool IsBtnCancelVisible { get => _isBtnCancelVisible; set { if (SetProperty(ref _isBtnCancelVisible, value)) RaisePropertyChanged(nameof(IsHeadBtnCancelVisible)); } }
         public bool IsHeadBtnCancelVisible => IsBtnCancelVisible;
         public ImageSource CloseImageSource { get; }
         public ImageSource DialogImage { get => _dialogImage; set => SetProperty(ref _dialogImage, value); }

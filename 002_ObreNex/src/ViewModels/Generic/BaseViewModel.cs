@@ -57,7 +57,7 @@ namespace ObreNex.ViewModels.Generic
         }
 
         /// <summary>Opens the page of a main menu item as the new root.</summary>
-        protected void NavigateNewRootAsync(MenuItem item)
+        protected void NavigateNewRootAsync(ViewDTO.MenuItem item)
         {
             if (item.MenuTitle == MenuItemConstants.HomeTitle) NavigateNewRootAsync(PageNames.ConnectedDevicesPage);
             else if (item.MenuTitle == MenuItemConstants.AccountTitle) NavigateNewRootAsync(PageNames.AccountPage);

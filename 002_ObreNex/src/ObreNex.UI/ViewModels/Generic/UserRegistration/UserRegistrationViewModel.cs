@@ -207,7 +207,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
 
         private async void GetSmsCode()
         {
-            string res = await _accountService.SendSmsVerificationAsync(PhoneNumber, "+46");
+            string res = await _accountService.SendSmsVerificationAsync(PhoneNumber, CountryCode);
         }
 
         private async void GetEmailCode()

@@ -157,15 +157,16 @@ namespace ObreNex.ViewModels.Generic.Developer
             var token = _userRepository.AccessToken;
             var result = await _deviceService.GetUserSubscribeDevices(userId, map);
             if (result.Type != ResultType.Success) return;
-            Devices = new List<DeviceItem>();
+            var devices = new List<DeviceItem>();
             foreach (var device in result.Data.list)
             {
                 var item = new DeviceItem(_deviceService, null, pw, _branding, _mowerStateRepository, _fotaService)
                 {
                     DeviceId = device.id, Name = device.name, ProductId = device.productId, Sn = device.sn
                 };
-                Devices.Add(item);
+                devices.Add(item);
             }
+            Devices = devices;
         }
 
         public async void PassCommand()

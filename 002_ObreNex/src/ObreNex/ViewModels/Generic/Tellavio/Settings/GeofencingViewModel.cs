@@ -276,6 +276,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
                     AppLanguage.SettingSetGeofenceCenterPointError, DialogType.Error,
                     "OK", null, true);
+                return false;
             }
 
             return true;

@@ -208,7 +208,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         private string GetTimezoneDisplay(int timeZoneOffset)
         {
             ReadOnlyCollection<TimeZoneInfo> localZones = TimeZoneInfo.GetSystemTimeZones();
-            var timeZones = localZones.Where(x => (int) x.BaseUtcOffset.TotalSeconds == timeZoneOffset).ToList();
+            var timeZones = localZones.Where(x => (int) x.GetUtcOffset(DateTime.UtcNow).TotalSeconds == timeZoneOffset).ToList();
             TimeZoneInfo singleZone;
             if (timeZones.Count > 1)
             {
@@ -231,6 +231,8 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
         private async void SaveTimers()
         {
+            if (WeekTimers == null || WeekTimers.Count < 7)
+                return;
             using (UserDialogs.Instance.Loading(AppLanguage.SavingTimers))
             {
                 var week = new WeekTimers();

@@ -206,7 +206,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 parameters.TryGetValue("operation", out string operation);
                 if (operation=="changePinOperation")
                 {
-                    SaveNewPinCode((string)parameters["PinCode"]);
+                    await SaveNewPinCode((string)parameters["PinCode"]);
                 }
                 else if (operation=="changePinOperationMessage")
                 {

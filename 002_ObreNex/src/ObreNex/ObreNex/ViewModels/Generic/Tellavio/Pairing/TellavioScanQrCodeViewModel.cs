@@ -93,11 +93,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 IsPairCommandEnabled = true;
                 PairCmd.CanExecute();
             }
-            var timer = new System.Threading.Timer((obj) =>
+            Device.StartTimer(System.TimeSpan.FromSeconds(3), () =>
             {
                 IsScanning = true;
-
-            }, null, 3000, -1);
+                return false;
+            });
         }
         
         public void StartPairing()
