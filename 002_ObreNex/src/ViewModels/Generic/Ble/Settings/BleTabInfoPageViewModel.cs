@@ -312,13 +312,13 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                                 return;
                             }
 
-                            WebClient client = new WebClient();
-                            var stream = client.OpenRead(this.ReceiptPictureUrl);
-
-
-                            WarrantyReceiptImg = ImageSource.FromStream(() => {
-                                return stream;
-                            });
+                            using (WebClient client = new WebClient())
+                            {
+                                var receipt = client.DownloadData(this.ReceiptPictureUrl);
+                                WarrantyReceiptImg = ImageSource.FromStream(() => {
+                                    return new MemoryStream(receipt);
+                                });
+                            }
                             IsVisibleWarrantyReceipt = true;
                         }
                     }
