@@ -208,7 +208,7 @@ namespace Services
           
             try
             {
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     BaseAddress = new Uri(BaseAddressApiServerLayer2),
                     Timeout = TimeSpan.FromSeconds(25),
@@ -262,7 +262,7 @@ namespace Services
         {
             try
             {
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     BaseAddress = new Uri(BaseAddressApiServerLayer2),
                     Timeout = TimeSpan.FromSeconds(25),
@@ -276,7 +276,7 @@ namespace Services
             }
             catch (ApiException e)
             {
-                var errModel = JsonConvert.DeserializeObject<ErrorModel>(e.Content);
+                var errModel = ReadError(e);
                 if (errModel.error.code == 4041005) //no product with this id
                 {
                     return new Result<SerialNumberSubscribeResponse>(ResultType.GeneralFail, "Product id doesn't exist");

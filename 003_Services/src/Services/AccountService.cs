@@ -51,7 +51,7 @@ namespace Services
 			}
 			catch (ApiException ex)
 			{
-				var jsonError = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
+				var jsonError = ReadError(ex);
 
 				if (jsonError.error.code == 4041010)
 					return new Result<EmailRegisterResponse>(ResultType.Error, AppLanguage.CompanyNotExist);
@@ -82,7 +82,7 @@ namespace Services
 			}
 			catch (ApiException ex)
 			{
-				var jsonError = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
+				var jsonError = ReadError(ex);
 				if (jsonError.error.code == 4001001)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, AppLanguage.WrongPassword);

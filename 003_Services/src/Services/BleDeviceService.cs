@@ -43,7 +43,7 @@ namespace Services
             }
             catch (ApiException apiEx)
             {
-                ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(apiEx.Content);
+                ErrorModel err = ReadError(apiEx);
                 if (err.error.code == 4041008)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
@@ -67,7 +67,7 @@ namespace Services
             }
             catch (ApiException apiEx)
             {
-                ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(apiEx.Content);
+                ErrorModel err = ReadError(apiEx);
                 if (err.error.code == 4041008)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
@@ -295,11 +295,11 @@ namespace Services
 			}
 			catch (ApiException ex)
 			{
-				return new Result<string>(ex.Content);
+				return new Result<string>(ResultType.Error, ex.Content);
 			}
 			catch (Exception error)
 			{
-				return new Result<string>(error.Message);
+				return new Result<string>(ResultType.Error, error.Message);
 			}
 		}
 	}

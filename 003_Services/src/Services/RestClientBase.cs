@@ -66,6 +66,7 @@ namespace Services.RestClient
             var request = new TokenRefreshRequest { refreshToken = _userRepository.RefreshToken };
 
             var tokenResult = Task.Run(() => GetRefreshToken(request, token));
+            if (tokenResult.Result.Type != ResultType.Ok) return token;
 
             _userRepository.AccessToken = tokenResult.Result.Data.accessToken;
             _userRepository.TokenTime = int.Parse(tokenResult.Result.Data.expireIn);
@@ -108,12 +109,27 @@ namespace Services.RestClient
         protected Result<T> HandleXlinkException<T>(ApiException ax)
         {
 
-            var x = JsonConvert.DeserializeObject<ErrorModel>(ax.Content);
+            var x = ReadError(ax);
 
             var errorCode = x?.error.code ?? 0;
 
             return HandleXlinkException<T>(errorCode);
 
+        }
+
+        /// <summary>
+        /// The error of a failed call; an empty one (code 0) if its body is empty or not the error JSON
+        /// </summary>
+        protected static ErrorModel ReadError(ApiException ax)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<ErrorModel>(ax.Content) ?? new ErrorModel();
+            }
+            catch (Exception)
+            {
+                return new ErrorModel();
+            }
         }
     }
 }

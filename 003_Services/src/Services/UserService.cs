@@ -134,7 +134,7 @@ namespace Services
             }
             catch (ApiException ex)
             {
-                var err = JsonConvert.DeserializeObject<ApplicationModels.Models.ErrorModel>(ex.Content);
+                var err = ReadError(ex);
 
                 return new Result<bool>(ResultType.CredentialsNotValid, err.error.msg,false);
             }

@@ -61,6 +61,13 @@ namespace ObreNex.Tests.Services
                 Assert.Equal("Anna", (await app.Resolve<IUserService>().GetUserInfo(user.Uid)).Data.Name);
                 Assert.NotEqual(token, user.AccessToken);
                 Assert.Equal(7200, user.TokenTime);
+
+                // a refresh the cloud refuses keeps the token, which holds for its last two minutes
+                token = user.AccessToken;
+                user.TokenTime = 100;
+                user.RefreshToken = "refused";
+                Assert.Equal("Anna", (await app.Resolve<IUserService>().GetUserInfo(user.Uid)).Data.Name);
+                Assert.Equal(token, user.AccessToken);
             }
         }
     }
