@@ -3,6 +3,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;
+using ApplicationModels.Enums;
 using XlinkCloud;
 using Xunit;
 
@@ -145,6 +146,11 @@ namespace ObreNex.Tests.Jobs
                 await Becomes("\"mower_main_state\":4");
                 await devices.ParkMowerAsync(mower.Id);
                 await Becomes("\"mower_main_state\":2,\"next_start\":0,\"battery_status\":64,\"source_for_next_start\":4");
+
+                // a mower that stopped answering takes no command: pause and park say so
+                mower.Mower.Simulate("offline", null);
+                Assert.Equal(ReturnCode.ServerError, (await devices.StopMowerAsync(mower.Id)).Data);
+                Assert.Equal(ReturnCode.ServerError, (await devices.ParkMowerAsync(mower.Id)).Data);
             }
         }
     }

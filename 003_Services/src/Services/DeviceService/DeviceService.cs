@@ -116,7 +116,7 @@ namespace Services
             }
             catch (ApiException ex)
             {
-                ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
+                ErrorModel err = ReadError(ex);
                 if (err.error.code == 4001054)
                 {
                     return new Result<CommandResponse>(ResultType.ServerError, "Device is not connected");
@@ -274,8 +274,8 @@ namespace Services
         {
             string packet =
                 new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.StopMowerCommand, (ushort) 0);
-            SendCommandRawAsync(deviceId, packet);
-            return new Result<ReturnCode>();
+            Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
+            return CreateReturnCodeFromCommandResponse(response);
         }
 
         public async Task<Result<ReturnCode>> ParkMowerAsync(int deviceId, ushort minutesParkTime)
@@ -284,8 +284,8 @@ namespace Services
                 minutesParkTime = 65534;
             string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.ParkMowerCommand,
                 minutesParkTime);
-            SendCommandRawAsync(deviceId, packet);
-            return new Result<ReturnCode>();
+            Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
+            return CreateReturnCodeFromCommandResponse(response);
         }
 
 
@@ -312,7 +312,11 @@ namespace Services
                             return new Result<WeekTimers>(weekTimer);
                         }
                     }
+
+                    return new Result<WeekTimers>(ResultType.BadRequest, "Response was in unexpected format");
                 }
+
+                return new Result<WeekTimers>(response.Type, response.Errors);
             }
 
             return new Result<WeekTimers>(res.Type, res.Errors);
@@ -497,7 +501,7 @@ namespace Services
                 utcTime, timezoneOffset);
 
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet, 1);
-            return new Result<ReturnCode>(ReturnCode.Ok);
+            return CreateReturnCodeFromCommandResponse(response);
         }
 
         public async Task<Result<TimeResponse>> GetClockAsync(int deviceId)
@@ -529,6 +533,7 @@ namespace Services
                          return new Result<TimeResponse>(timeResponse);
                      }
 
+                     return new Result<TimeResponse>(ResultType.BadRequest, "Response was in unexpected format");
                 }
 
                 return new Result<TimeResponse>(realResponse.Type, realResponse.Errors);
@@ -732,7 +737,11 @@ namespace Services
                             return new Result<bool>(point.frost_sensor == 1);
                         }
                     }
+
+                    return new Result<bool>(ResultType.BadRequest, "Response was in unexpected format");
                 }
+
+                return new Result<bool>(response.Type, response.Errors);
             }
 
             return new Result<bool>(res.Type, res.Errors);
@@ -875,7 +884,7 @@ namespace Services
             }
             catch (ApiException ex)
             {
-                ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
+                ErrorModel err = ReadError(ex);
                 if (err.error.code == 4041008)
                     return new Result<string>(ResultType.TokenExpired, "Device Id doesn't exist");
                 return new Result<string>(ResultType.TokenExpired, ex.Message);
@@ -984,6 +993,8 @@ namespace Services
                 {
                     return new Result<ReturnCode>((ReturnCode)response.Data.Status);
                 }
+
+                return CreateReturnCodeFromCommandResponse(response);
             }
 
             return new Result<ReturnCode>(res.Type, res.Errors);
@@ -1017,6 +1028,8 @@ namespace Services
 
                     return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
                 }
+
+                return CreateReturnCodeFromCommandResponse(response);
             }
 
             return new Result<ReturnCode>(res.Type, res.Errors);
@@ -1038,6 +1051,8 @@ namespace Services
                 {
                     return new Result<ReturnCode>((ReturnCode) realResponse.Data.ReturnCode);
                 }
+
+                return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
             }
 
             return new Result<ReturnCode>(response.Type, response.Errors);
@@ -1058,6 +1073,8 @@ namespace Services
                 {
                     return new Result<ReturnCode>((ReturnCode) realResponse.Data.ReturnCode);
                 }
+
+                return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
             }
 
             return new Result<ReturnCode>(response.Type, response.Errors);
@@ -1088,7 +1105,11 @@ namespace Services
                     {
                         return new Result<ReturnCode>((ReturnCode) realResponse.Data.ReturnCode);
                     }
+
+                    return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
                 }
+
+                return CreateReturnCodeFromCommandResponse(response);
             }
 
             return new Result<ReturnCode>(res.Type, res.Errors);
@@ -1224,6 +1245,8 @@ namespace Services
                 {
                     return new Result<ReturnCode>((ReturnCode) realResponse.Data.ReturnCode);
                 }
+
+                return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
             }
 
             return new Result<ReturnCode>(response.Type, response.Errors);
@@ -1244,6 +1267,8 @@ namespace Services
                 {
                     return new Result<ReturnCode>((ReturnCode) realResponse.Data.ReturnCode);
                 }
+
+                return new Result<ReturnCode>(realResponse.Type, realResponse.Errors);
             }
 
             return new Result<ReturnCode>(response.Type, response.Errors);
