@@ -86,9 +86,8 @@ namespace Services
 
         private void OnPollManagerDataPointChanged(object sender, DataPointEventArgs eventArgs)
         {
-            if (eventArgs != null)
+            if (eventArgs != null && _callBacks.TryGetValue(eventArgs.DeviceId, out var callbackList))
             {
-                var callbackList = _callBacks[eventArgs.DeviceId];
                 foreach (var action in callbackList)
                 {
                     action.Invoke(this, eventArgs);
@@ -96,7 +95,7 @@ namespace Services
             }
         }
         /// <summary>
-        /// Removes all datapoints from poll list and they won't show up in callback until 
+        /// Removes the datapoints (all if none are given) from poll list and they won't show up in callback until 
         /// user calls <see cref="SubscribeDataPoints"/> method again
         /// </summary>
         /// <param name="deviceId">Device identifier</param>
@@ -107,8 +106,13 @@ namespace Services
             _pollManagers.TryGetValue(deviceId, out var ppm);
             if (ppm != null)
             {
+                var isPolling = false;
+                foreach (var index in datapointIndexes ?? new List<int>())
+                    isPolling = ppm.RemovePoint(index);
+                if (isPolling) return true;
                 ppm.StopPoll();
                 _pollManagers.Remove(deviceId);
+                _callBacks.Remove(deviceId);
                 return true;
             }
             else
@@ -127,6 +131,7 @@ namespace Services
             {
                 ppm?.StopPoll();
                 _pollManagers?.Remove(deviceId);
+                _callBacks.Remove(deviceId);
                 return true;
             }
             else

@@ -61,6 +61,14 @@ namespace Services.Helper
             return true;
         }
 
+        /// <returns>True while other datapoints are still polled</returns>
+        public bool RemovePoint(int dataPointIndex)
+        {
+            _requestDataPoints.RemoveAll(x => ParameterIndexMap.GetIndexForParameter(x) == dataPointIndex);
+            _responseDataPoints.Remove(dataPointIndex);
+            return _requestDataPoints.Any();
+        }
+
         private bool CheckDeviceId(int id)
         {
             if (_deviceId == -1)
@@ -137,7 +145,7 @@ namespace Services.Helper
             }
             finally
             {
-                if(!_pause) _timer.Enabled = true;
+                if(!_pause && _timer != null) _timer.Enabled = true;
             }
 
         }
