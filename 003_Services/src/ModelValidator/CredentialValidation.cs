@@ -13,7 +13,7 @@ namespace Services.ModelValidator
         {
             if (string.IsNullOrEmpty(email)) return new Result<bool>(ResultType.ValidationProblems, AppLanguage.EmailEmpty);
             email = email.Trim();
-            const string pattern = @"^[\w!#$%&'*+\-/=?\^_`{|}~]+(\.[\w!#$%&'*+\-/=?\^_`{|}~]+)*@((([\w]+([-\w]*[\w]+)*\.)+[a-zA-Z]+)|((([01]?[0-9]{1,2}|2[0-4][0-9]|25[0-5]).){3}[01]?[0-9]{1,2}|2[0-4][0-9]|25[0-5]))\z";
+            const string pattern = @"^[\w!#$%&'*+\-/=?\^_`{|}~]+(\.[\w!#$%&'*+\-/=?\^_`{|}~]+)*@((([\w]+([-\w]*[\w]+)*\.)+[a-zA-Z]+)|((([01]?[0-9]{1,2}|2[0-4][0-9]|25[0-5])\.){3}([01]?[0-9]{1,2}|2[0-4][0-9]|25[0-5])))\z";
             Regex reg = new Regex(pattern, RegexOptions.Compiled);
             if (!reg.IsMatch(email)) return new Result<bool>(ResultType.ValidationProblems, AppLanguage.EmailFormatInvalid);
             return new Result<bool>(true);

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using MQTTnet.Packets;
 using MQTTnet.Server;
 using Services.Mqtt;
 using Xunit;
@@ -21,27 +20,17 @@ namespace ObreNex.Tests.Services
             var options = new MqttServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointPort(port).Build();
             using (var broker = new MqttServerFactory().CreateMqttServer(options))
             {
-                var acknowledged = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-                broker.InterceptingOutboundPacketAsync += e =>
-                {
-                    if (e.Packet is MqttPubAckPacket)
-                    {
-                        acknowledged.TrySetResult(true);
-                    }
-                    return Task.CompletedTask;
-                };
                 await broker.StartAsync();
                 var received = new TaskCompletionSource<PayloadEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
                 var observer = new MessageObserver(null, error => received.TrySetException(error), (sender, message) => received.TrySetResult(message));
                 var client = new XlinkMqttClient();
 
                 Assert.True(await client.Subscribe("127.0.0.1", port, "app-1", "anna", "secret", "42", observer));
-                client.Send(42, "E400040000D204");
+                // Send ends once the broker has acknowledged the message
+                await client.Send(42, "E400040000D204").WaitAsync(TimeSpan.FromSeconds(10));
 
                 var payload = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 Assert.Equal(("42", "E400040000D204"), (payload.Topic, payload.Payload));
-                // Send does not wait for the broker: let it acknowledge the message before it shuts down
-                await acknowledged.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 await broker.StopAsync();
             }
         }

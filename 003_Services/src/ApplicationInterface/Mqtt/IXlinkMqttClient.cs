@@ -7,7 +7,7 @@ namespace Services.Mqtt
     public interface IXlinkMqttClient
     {
         Task<bool> Subscribe(string ip, int port, string clientId, string userName, string password, string topicFilter, IObserver<MqttApplicationMessage> observer);
-        void Unsubscribe(string[] topics);
-        void Send(int id, string payload);
+        Task Unsubscribe(string[] topics);
+        Task Send(int id, string payload);
     }
 }

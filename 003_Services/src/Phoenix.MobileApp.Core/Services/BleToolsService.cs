@@ -98,7 +98,7 @@ namespace Services
                 }
                 catch { }
 
-                return new Result<DeviceIdentifyCodesResponse>(ResultType.Unauthentificated, e.Message);
+                return new Result<DeviceIdentifyCodesResponse>(ResultType.Error, e.Message);
             }
             catch (TaskCanceledException)
             {
@@ -134,7 +134,7 @@ namespace Services
                 }
                 catch { }
 
-                return new Result<IdentifyCode>(ResultType.Unauthentificated, e.Message);
+                return new Result<IdentifyCode>(ResultType.Error, e.Message);
             }
             catch (TaskCanceledException)
             {

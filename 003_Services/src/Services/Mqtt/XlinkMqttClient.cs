@@ -40,13 +40,13 @@ namespace Services.Mqtt
         }
 
 
-        public async void Unsubscribe(string[] topics)
+        public async Task Unsubscribe(string[] topics)
         {
             if (_client.IsConnected) await _client.UnsubscribeAsync(topics);
         }
 
 
-        public async void Send(int id, string payload)
+        public async Task Send(int id, string payload)
 
         {
             if (_client.IsConnected)
