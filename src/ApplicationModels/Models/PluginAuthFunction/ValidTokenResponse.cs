@@ -17,7 +17,7 @@ namespace ApplicationModels.Models.PluginAuthFunction
         public int roleId { get; set; }
 
         [JsonProperty(PropertyName = "user_id")]
-        public int roleId1
+        public int userId
         {
             set
             {
@@ -26,7 +26,7 @@ namespace ApplicationModels.Models.PluginAuthFunction
         }
 
         [JsonProperty(PropertyName = "device_id")]
-        public int roleId2
+        public int deviceId
         {
             set
             {
@@ -34,7 +34,7 @@ namespace ApplicationModels.Models.PluginAuthFunction
             }
         }
         [JsonProperty(PropertyName = "dealer_id")]
-        public int roleId3
+        public int dealerId
         {
             set
             {
