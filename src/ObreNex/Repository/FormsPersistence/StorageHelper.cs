@@ -17,8 +17,7 @@ namespace ObreNex.Repository.FormsPersistence
         {
             try
             {
-                var serializedObj = JsonConvert.SerializeObject(obj);
-                return serializedObj;
+                return JsonConvert.SerializeObject(obj);
             }
             catch (Exception)
             {
@@ -36,8 +35,7 @@ namespace ObreNex.Repository.FormsPersistence
         {
             try
             {
-                var currObj = JsonConvert.DeserializeObject<T>(jsonObj);
-                return currObj;
+                return JsonConvert.DeserializeObject<T>(jsonObj);
             }
             catch (Exception)
             {
