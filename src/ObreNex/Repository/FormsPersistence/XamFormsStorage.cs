@@ -13,12 +13,12 @@ namespace ObreNex.Repository.FormsPersistence
         /// </summary>
         /// <returns>The persistent value.</returns>
         /// <param name="key">Key.</param>
-        /// <param name="defKey">Def key.</param>
-        public static dynamic GetPersistentValue(string key, object defKey)
+        /// <param name="defaultValue">Default value.</param>
+        public static dynamic GetPersistentValue(string key, object defaultValue)
         {
             if (Xamarin.Forms.Application.Current.Properties.TryGetValue(key, out var result))
                 return result;
-            return defKey;
+            return defaultValue;
         }
 
         /// <summary>
