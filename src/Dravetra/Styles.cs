@@ -17,7 +17,7 @@ namespace Dravetra
             if (Device.RuntimePlatform == Device.iOS)
                 boldfontTypeFace = "Helvetica Neue";
 
-            List<Style> styles = new List<Style>
+            return new List<Style>
             {
                 #region Label Styles
 
@@ -170,8 +170,6 @@ namespace Dravetra
 
                 #endregion
             };
-
-            return styles;
         }
 
         public string GetCssStyle()
