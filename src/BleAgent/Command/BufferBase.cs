@@ -17,9 +17,9 @@ namespace BleAgent.Command
             m_index = 0;
         }
 
-        public BufferBase(int paramInt)
+        public BufferBase(int size)
         {
-            m_buf = new byte[paramInt];
+            m_buf = new byte[size];
             m_index = 0;
         }
         /**
@@ -58,9 +58,9 @@ namespace BleAgent.Command
             m_index++;
         }
 
-        protected void AddIndex(int paramInt)
+        protected void AddIndex(int count)
         {
-            m_index += paramInt;
+            m_index += count;
         }
 
         public int GetIndex()

@@ -8,19 +8,19 @@ namespace BleAgent.Command
     public class ByteUtils
     {
         /**
-         * @param paramByte:the Target Byte
-         * @param index:the Target index in paramByte
+         * @param targetByte:the Target Byte
+         * @param index:the Target index in targetByte
          * @return the boolean value 
          * 
          */
-        public static Boolean GetspecifyBit(Byte paramByte, int index)
+        public static Boolean GetspecifyBit(Byte targetByte, int index)
         {
             if (index < 0 || index > 7)
             {
                 return false;
             }
             Byte pows = (byte)Math.Pow(2, index);
-            return ((byte)(paramByte & pows)).Equals(pows);
+            return ((byte)(targetByte & pows)).Equals(pows);
         }
 
         /**

@@ -5,40 +5,39 @@ namespace BleAgent.Command
 {
     public class WriteBuffer : BufferBase
     {
-        public WriteBuffer(int paramInt) : base(paramInt)
+        public WriteBuffer(int size) : base(size)
         {
         }
 
-        public void WriteByte(byte paramByte)
+        public void WriteByte(byte value)
         {
-            m_buf[m_index] = paramByte;
+            m_buf[m_index] = value;
             AddOneIndex();
         }
 
-        public void WriteInt(int paramInt) {
-            WriteByte((byte)((paramInt) & 0xFF));
+        public void WriteInt(int value) {
+            WriteByte((byte)((value) & 0xFF));
         }
 
-        public void WriteInt(int paramInt, int byteScopes)
+        public void WriteInt(int value, int byteScopes)
         {
             byte[] eachByte = new byte[byteScopes];
             for (int i = 0; i < byteScopes; i++)
             {
                 if (i == 0)
                 {
-                    eachByte[i] = (byte)((paramInt) & 0xFF);
+                    eachByte[i] = (byte)((value) & 0xFF);
                     continue;
                 }
-                byte pow = (byte)((int)(paramInt / (Math.Pow(256, i))) & 0xFF);
-                eachByte[i] = pow;
+                eachByte[i] = (byte)((int)(value / (Math.Pow(256, i))) & 0xFF);
             }
             WriteBytes(eachByte);
         }
 
-        public void WriteBytes(byte[] paramBytes)
+        public void WriteBytes(byte[] bytes)
         {
-            int num = paramBytes.Length;
-            Array.Copy(paramBytes, 0, m_buf, m_index, num);
+            int num = bytes.Length;
+            Array.Copy(bytes, 0, m_buf, m_index, num);
             AddIndex(num);
         }
 
