@@ -17,15 +17,15 @@ namespace BleAgent.Command.WriteCommand
 
         public readonly byte TYPE_GET_DATA_0X10 = 0x10;//读取配置数据
 
-        public readonly byte TYPE_SET_PSW_0X80 = unchecked((byte)0x80);//设置密码
+        public readonly byte TYPE_SET_PSW_0X80 = 0x80;//设置密码
 
-        public readonly byte TYPE_UNLOCK_0X81 = unchecked((byte)0x81);//解锁指令
-        public readonly byte TYPE_LOCK_0X82 = unchecked((byte)0x82);//加锁指令
-        public readonly byte TYPE_SET_ID_0X83 = unchecked((byte)0x83);//添加锁体
-        public readonly byte TYPE_CONFIRM_0X84 = unchecked((byte)0x84);//指令确认/心跳包
-        public readonly byte TYPE_DFU_0X85 = unchecked((byte)0x85);//DFU更新/鉴权指令
-        public readonly byte TYPE_NOTIFY_0X86 = unchecked((byte)0x86);//EN指令
-        public readonly byte TYPE_FIRMWARE_ID_0X87 = unchecked((byte)0x87);//固件id返回
+        public readonly byte TYPE_UNLOCK_0X81 = 0x81;//解锁指令
+        public readonly byte TYPE_LOCK_0X82 = 0x82;//加锁指令
+        public readonly byte TYPE_SET_ID_0X83 = 0x83;//添加锁体
+        public readonly byte TYPE_CONFIRM_0X84 = 0x84;//指令确认/心跳包
+        public readonly byte TYPE_DFU_0X85 = 0x85;//DFU更新/鉴权指令
+        public readonly byte TYPE_NOTIFY_0X86 = 0x86;//EN指令
+        public readonly byte TYPE_FIRMWARE_ID_0X87 = 0x87;//固件id返回
 
 
         /**
