@@ -81,9 +81,8 @@ namespace BleAgent.Command.WriteCommand
         {
             string addressMDstr = GetMD5Str(addressStr, GLB_CONFLICT_ID);
             //由于底层对16进制的数据不识别，所以这里通过编码转换只获取地址的后6位进行转换处理
-            string tempMD = addressMDstr.Substring(addressMDstr.Length - 12, 12);
-            byte[] md5Address = EncodingUtils.DecodeAsBase16(tempMD);
-            return md5Address;
+            string md5Tail = addressMDstr.Substring(addressMDstr.Length - 12, 12);
+            return EncodingUtils.DecodeAsBase16(md5Tail);
         }
 
         public string GetMD5Str(string addressStr, string productSecretKey = GLB_CONFLICT_ID)
@@ -94,9 +93,7 @@ namespace BleAgent.Command.WriteCommand
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(productSecretKey);
             stringBuilder.Append(addressStr);
-            string materialAfterMD5 = GetMd5Hash(MD5.Create(), stringBuilder.ToString());
-
-            return materialAfterMD5;
+            return GetMd5Hash(MD5.Create(), stringBuilder.ToString());
         }
     }
 }
