@@ -58,8 +58,7 @@ namespace BleAgent.Command.WriteCommand
 
         public WriteBuffer Get0x80Command()
         {
-            byte[] bytes = new byte[6];
-            return Get0x80Command(bytes);
+            return Get0x80Command(new byte[6]);
         }
 
         /**
@@ -87,8 +86,7 @@ namespace BleAgent.Command.WriteCommand
 
         public WriteBuffer Get0x81Command()
         {
-            byte[] bytes = new byte[6];
-            return Get0x81Command(bytes);
+            return Get0x81Command(new byte[6]);
         }
 
         /**
@@ -112,8 +110,7 @@ namespace BleAgent.Command.WriteCommand
 
         public WriteBuffer Get0x82Command()
         {
-            byte[] bytes = new byte[] { 0x01, 0x00, 0x00, 0x00, 0x00, 0x00 };
-            return Get0x82Command(bytes);
+            return Get0x82Command(new byte[] { 0x01, 0x00, 0x00, 0x00, 0x00, 0x00 });
         }
 
 
@@ -138,8 +135,7 @@ namespace BleAgent.Command.WriteCommand
 
         public WriteBuffer Get0x83Command()
         {
-            byte[] bytes = new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06 };
-            return Get0x83Command(bytes);
+            return Get0x83Command(new byte[] { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06 });
         }
 
         /**
