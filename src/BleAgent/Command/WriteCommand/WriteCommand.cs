@@ -139,12 +139,12 @@ namespace BleAgent.Command.WriteCommand
         }
 
         /**
-        * 指令: 0x02 TYPE_CONFIRM md5Address 0x00 0x0D 0x0A
+        * 指令: 0x02 type md5Address 0x00 0x0D 0x0A
         * @param md5Address
-        * @param TYPE_CONFIRM
+        * @param type
         * @return WriteBuffer TalberelCmd
         */
-        public WriteBuffer Get0x84_7Command(byte[] md5Address, byte TYPE_CONFIRM)
+        public WriteBuffer Get0x84_7Command(byte[] md5Address, byte type)
         {
             if (md5Address.Length != 6)
             {
@@ -153,7 +153,7 @@ namespace BleAgent.Command.WriteCommand
             WriteBuffer writeBuffer = new WriteBuffer(11);
             writeBuffer.WriteByte(COMMAND_HEADER_0X02);
 
-            writeBuffer.WriteByte(TYPE_CONFIRM);
+            writeBuffer.WriteByte(type);
             writeBuffer.WriteBytes(md5Address);
             writeBuffer.WriteByte(0x00);  // 为了和客户端保持一致，追加一个{0x00}
 
@@ -162,9 +162,9 @@ namespace BleAgent.Command.WriteCommand
         }
 
         // 获得 0x84/85/86/87  (Heart/DFU/Notify/Firmware_id) 指令
-        public WriteBuffer Get0x84_7Command(string addressStr, byte TYPE_CONFIRM)
+        public WriteBuffer Get0x84_7Command(string addressStr, byte type)
         {
-            return Get0x84_7Command(GetMD5Bytes(addressStr), TYPE_CONFIRM);
+            return Get0x84_7Command(GetMD5Bytes(addressStr), type);
         }
 
         // 获得 0x84 (Heart) 指令
