@@ -76,20 +76,17 @@ namespace BleAgent.Command.CommandQueue
 
         public static CommandRequest NewReadRequest(BLEDeviceOperator bleDeviceOperator)
         {
-            var request = new CommandRequest(Type.Read, bleDeviceOperator);
-            return request;
+            return new CommandRequest(Type.Read, bleDeviceOperator);
         }
 
         public static CommandRequest NewWriteRequest(BLEDeviceOperator bleDeviceOperator, byte[] command, Type type = Type.Write, PhonePlatformType platformType = PhonePlatformType.iOS)
         {
-            var request = new CommandRequest(type, bleDeviceOperator, command, platformType);
-            return request;
+            return new CommandRequest(type, bleDeviceOperator, command, platformType);
         }
 
         public static CommandRequest NewNotifyRequest(BLEDeviceOperator bleDeviceOperator, Type type = Type.Notify)
         {
-            var request = new CommandRequest(type, bleDeviceOperator);
-            return request;
+            return new CommandRequest(type, bleDeviceOperator);
         }
     }
 }
