@@ -154,11 +154,11 @@ namespace BleAgent.Command.CommandQueue
         /// The result of the response on the command request sent
         /// </summary>
         /// <param name="isSuccessful"></param>
-        private async void CommandSentResult(bool isSuccessful, bool wait200MiTime = false, CommandRequest.PhonePlatformType platformType = CommandRequest.PhonePlatformType.iOS)
+        private async void CommandSentResult(bool isSuccessful, bool waitDfuPackageTime = false, CommandRequest.PhonePlatformType platformType = CommandRequest.PhonePlatformType.iOS)
         {
             try
             {
-                if (wait200MiTime)
+                if (waitDfuPackageTime)
                 {
                     if (platformType == CommandRequest.PhonePlatformType.iOS)
                     {
