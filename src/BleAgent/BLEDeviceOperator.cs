@@ -84,9 +84,9 @@ namespace BleAgent
         public IBleGattServerConnection _gattServer;
         #endregion
         //Constructor
-        public BLEDeviceOperator(String _address, IBlePeripheral model)
+        public BLEDeviceOperator(String address, IBlePeripheral model)
         {
-            Address = _address;
+            Address = address;
             Model = model;
         }
         //Connection Timer
