@@ -117,10 +117,10 @@ namespace BleAgent
             CloseConnection(false);
             try
             {
-                StartScanTimer(timeOut + 5);
+                StartConnTimer(timeOut + 5);
                 _connection = await adapter.ConnectToDevice(Device, timeout: TimeSpan.FromSeconds(timeOut),
                                            progress: ConnProgress);
-                StopScanTimer();
+                StopConnTimer();
                 if (connState == MyConnectionProgress.ConnectFail)
                 {
                     if (_connection.IsSuccessful())
@@ -145,7 +145,7 @@ namespace BleAgent
             {
             }
 
-            StopScanTimer();
+            StopConnTimer();
             CloseConnection(true);
         }
 
@@ -337,7 +337,7 @@ namespace BleAgent
         #endregion
 
         #region 设置扫描超时
-        private void StartScanTimer(int timerTriggeredSecond)
+        private void StartConnTimer(int timerTriggeredSecond)
         {
 
             ConnTimerFireFlag = false;
@@ -352,7 +352,7 @@ namespace BleAgent
             timer.Start();
         }
 
-        private void StopScanTimer()
+        private void StopConnTimer()
         {
             if (timer == null) return;
             timer.Elapsed -= new System.Timers.ElapsedEventHandler(ConnTimerFire);
