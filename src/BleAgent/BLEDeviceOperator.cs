@@ -295,13 +295,13 @@ namespace BleAgent
             }
         }
         #endregion
-        public async void WriteDescriptorValue(byte[] command, string m_service = BleServiceUuid, string m_charac = BleWriteCharacteristicUuid, string m_descriptor = BleDescriptorCharUuid)
+        public async void WriteDescriptorValue(byte[] command, string serviceUuid = BleServiceUuid, string charaUuid = BleWriteCharacteristicUuid, string descriptorUuid = BleDescriptorCharUuid)
         {
             if (_gattServer == null) return;
             try
             {
                 byte[] writeResult;
-                writeResult = await _gattServer.WriteDescriptorValue(Guid.Parse(m_service), Guid.Parse(m_charac), Guid.Parse(m_descriptor), command);
+                writeResult = await _gattServer.WriteDescriptorValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), Guid.Parse(descriptorUuid), command);
                 DataHandler?.Invoke(writeResult, Address, CommandType.Write);
             }
             catch (GattException ex)
