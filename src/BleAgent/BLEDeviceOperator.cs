@@ -262,9 +262,7 @@ namespace BleAgent
             try
             {
                 //read, service and characterisic is from device or manual set
-                byte[] result;
-                result = await _gattServer.ReadCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid));
-                return result;
+                return await _gattServer.ReadCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid));
             }
             catch (GattException ex)
             {
@@ -318,7 +316,7 @@ namespace BleAgent
             try
             {
                 //open notification, service and characterisic is from device or manual set
-                IDisposable notify = _gattServer.NotifyCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), ShowReceivedValues,
+                _gattServer.NotifyCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), ShowReceivedValues,
                        null);
             }
             catch (GattException ex)
