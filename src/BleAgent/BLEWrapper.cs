@@ -208,12 +208,12 @@ namespace BleAgent
             DataHandler?.Invoke(data, deviceAddress, type);
         }
         #endregion
-        public void SendData2Device(string macAddress, byte[] data, CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Write, CommandQueue.CommandRequest.PhonePlatformType pLATFORM_TYPE = CommandQueue.CommandRequest.PhonePlatformType.iOS)
+        public void SendData2Device(string macAddress, byte[] data, CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Write, CommandQueue.CommandRequest.PhonePlatformType platformType = CommandQueue.CommandRequest.PhonePlatformType.iOS)
         {
             macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
-                CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewWriteRequest(value, data, type, pLATFORM_TYPE));
+                CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewWriteRequest(value, data, type, platformType));
             }
         }
 
