@@ -223,8 +223,7 @@ namespace BleAgent
             macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out m_operator))
             {
-                var version = await m_operator.Read(BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleVersionCharUuid);
-                return version;
+                return await m_operator.Read(BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleVersionCharUuid);
             }
             return null;
         }
