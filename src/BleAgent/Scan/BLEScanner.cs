@@ -31,11 +31,11 @@ namespace BleAgent.Scan
                 m_scanCancel?.Cancel();
                 m_scanCancel = new CancellationTokenSource(TimeSpan.FromSeconds(scanTimeOut));
 
-                var mScanMode = new ScanSettings
+                var scanSettings = new ScanSettings
                 {
                     Mode = ScanMode.LowLatency,
                 };
-                await adapter.ScanForBroadcasts(mScanMode, peripheral =>
+                await adapter.ScanForBroadcasts(scanSettings, peripheral =>
                 {
                     var deviceName = peripheral.Advertisement.DeviceName;
                     if (string.IsNullOrEmpty(deviceName))
@@ -63,9 +63,9 @@ namespace BleAgent.Scan
                     }
                     mScanDeviceMacSet.Add(deviceId);
 
-                    var jsonSerialize = new ScanDevice(peripheral);
+                    var scanDevice = new ScanDevice(peripheral);
 
-                    ScanHandler?.Invoke(this, jsonSerialize);
+                    ScanHandler?.Invoke(this, scanDevice);
                 }, m_scanCancel.Token);
             }
             catch (Exception e)
