@@ -293,46 +293,46 @@ namespace BleAgent.Command.ReadCommand
             }
 
             //Manufacturer code
-            byte[] data1 = readBuffer.ReadBytes(2);
+            byte[] manufacturerCode = readBuffer.ReadBytes(2);
 
             //Product number
-            byte[] data2 = readBuffer.ReadBytes(5);
+            byte[] productNumber = readBuffer.ReadBytes(5);
 
             //Year
-            byte[] data3 = readBuffer.ReadBytes(2);
+            byte[] year = readBuffer.ReadBytes(2);
 
             //Serial number
-            byte[] data4 = readBuffer.ReadBytes(3);
+            byte[] serialNumber = readBuffer.ReadBytes(3);
 
             //type
-            byte dataByte0 = readBuffer.ReadByte();
+            byte productType = readBuffer.ReadByte();
 
             //Battery pack voltage
-            byte dataByte1 = readBuffer.ReadByte();
+            byte packVoltage = readBuffer.ReadByte();
 
             //Battery flow
-            byte dataByte2 = readBuffer.ReadByte();
+            byte batteryFlow = readBuffer.ReadByte();
 
-            byte dataByte3 = readBuffer.ReadByte();
+            byte factoryCode = readBuffer.ReadByte();
 
-            if (dataByte0 == 0x00 && dataByte1 == 0x00 &&
-                dataByte2 == 0x00 && dataByte3 == 0x00
+            if (productType == 0x00 && packVoltage == 0x00 &&
+                batteryFlow == 0x00 && factoryCode == 0x00
                 )
             {
             }
             else
             {
-                bleDevice.Battery_vol = dataByte1;
-                bleDevice.Battery_flow = dataByte2;
-                bleDevice.Factory_code = dataByte3;
+                bleDevice.Battery_vol = packVoltage;
+                bleDevice.Battery_flow = batteryFlow;
+                bleDevice.Factory_code = factoryCode;
             }
 
-            var hexStr = ByteUtils.GetHexBinString(data2, "")
-                         + ByteUtils.GetHexBinString(data3, "")
-                         + ByteUtils.GetHexBinString(data4, "")
-                         + ByteUtils.GetHexBinString(new[] {dataByte0}, "");
+            var hexStr = ByteUtils.GetHexBinString(productNumber, "")
+                         + ByteUtils.GetHexBinString(year, "")
+                         + ByteUtils.GetHexBinString(serialNumber, "")
+                         + ByteUtils.GetHexBinString(new[] {productType}, "");
 
-            string idHead = Encoding.UTF8.GetString(data1, 0, data1.Length);
+            string idHead = Encoding.UTF8.GetString(manufacturerCode, 0, manufacturerCode.Length);
             if (is0x01Data)
             {
                 bleDevice.ChargerId = string.Format("{0}{1}", idHead.ToUpper(), hexStr);
@@ -343,7 +343,7 @@ namespace BleAgent.Command.ReadCommand
             }
 
             //判断电池是否是双电压
-            if (ByteUtils.GetspecifyBit(dataByte0, 0))
+            if (ByteUtils.GetspecifyBit(productType, 0))
             {
                 bleDevice.BatteryType = 7;
             }
