@@ -98,7 +98,7 @@ namespace BleAgent.DFU
                 {
                     State(DfuState.StartBootloader);
                     Send(new Command.WriteCommand.WriteCommand().Get0x85Command(_macAddress).GetBytes(), CommandRequest.Type.Write);
-                    var answer = await Expect(a => a.Length == 5 && a[0] == 0xAA && a[1] == 0x85);
+                    var answer = await Expect(a => a.Length == 5 && a[0] == ReadCommandBase.CommandHeader0xaa && a[1] == ReadCommandBase.TypeDfu0x85);
                     if (Encoding.ASCII.GetString(answer, 2, 2) != "OK")
                     {
                         throw new DfuException("[DFU]bootloader refused");
@@ -106,19 +106,19 @@ namespace BleAgent.DFU
                 }
 
                 State(DfuState.StartDfu);
-                Control(0x01, 0x04);
+                Control(DfuReadCommand.ROC_StartDFU, 0x04);
                 Send(new byte[8].Concat(BitConverter.GetBytes(_image.Length)).ToArray(), CommandRequest.Type.DfuWritePackage);
                 await Expect(DfuReadCommand.ROC_StartDFU);
 
                 State(DfuState.InitializeUpdateParameters);
-                Control(0x02, 0x00);
+                Control(DfuReadCommand.ROC_InitDfuParam, 0x00);
                 Send(_initPacket, CommandRequest.Type.DfuWritePackage);
-                Control(0x02, 0x01);
+                Control(DfuReadCommand.ROC_InitDfuParam, 0x01);
                 await Expect(DfuReadCommand.ROC_InitDfuParam);
 
                 State(DfuState.TransmitApplication);
                 Control(0x08, PacketsPerReceipt, 0x00);
-                Control(0x03);
+                Control(DfuReadCommand.ROC_ReceFirmwareImage);
                 Progress(0);
                 for (var sent = 0; sent < _image.Length;)
                 {
@@ -135,7 +135,7 @@ namespace BleAgent.DFU
                 Progress(1);
 
                 State(DfuState.ValidateFirmware);
-                Control(0x04);
+                Control(DfuReadCommand.ROC_ValidateFirmware);
                 await Expect(DfuReadCommand.ROC_ValidateFirmware);
 
                 State(DfuState.ActivateImageAndReset);
