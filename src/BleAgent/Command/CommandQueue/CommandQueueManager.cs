@@ -62,28 +62,28 @@ namespace BleAgent.Command.CommandQueue
             switch (request.CommandType)
             {
                 case CommandRequest.Type.Write:
-                    request.CommandOperator.Write(request.Command, "6e400001-b5a3-f393-e0a9-e50d13cbbc8a",
-                        "6e400002-b5a3-f393-e0a9-e50d13cbbc8a");
+                    request.CommandOperator.Write(request.Command, BLEDeviceOperator.BleServiceUuid,
+                        BLEDeviceOperator.BleWriteCharacteristicUuid);
                     break;
                 case CommandRequest.Type.Read:
-                    request.CommandOperator.ReadAsync("6e400001-b5a3-f393-e0a9-e50d13cbbc8a", "6e400003-b5a3-f393-e0a9-e50d13cbbc8a");
+                    request.CommandOperator.ReadAsync(BLEDeviceOperator.BleServiceUuid, BLEDeviceOperator.BleReadCharacteristicUuid);
                     break;
                 case CommandRequest.Type.Notify:
-                    request.CommandOperator.Notify("6e400001-b5a3-f393-e0a9-e50d13cbbc8a",
-                        "6e400003-b5a3-f393-e0a9-e50d13cbbc8a");
+                    request.CommandOperator.Notify(BLEDeviceOperator.BleServiceUuid,
+                        BLEDeviceOperator.BleReadCharacteristicUuid);
                     CommandSentResult(true);
                     break;
                 case CommandRequest.Type.DfuWriteControl:
-                    request.CommandOperator.Write(request.Command, "00001530-1212-EFDE-1523-785FEABCD123", "00001531-1212-EFDE-1523-785FEABCD123");
+                    request.CommandOperator.Write(request.Command, BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleControlPointCharUuid);
                     CommandSentResult(true, true);
                     break;
                 case CommandRequest.Type.DfuWritePackage:
-                    request.CommandOperator.Write(request.Command, "00001530-1212-EFDE-1523-785FEABCD123", "00001532-1212-EFDE-1523-785FEABCD123");
+                    request.CommandOperator.Write(request.Command, BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BlePackageCharUuid);
                     CommandSentResult(true, true, request.PlatformType);
                     break;
                 case CommandRequest.Type.DfuNotify:
-                    request.CommandOperator.Notify("00001530-1212-EFDE-1523-785FEABCD123",
-                        "00001531-1212-EFDE-1523-785FEABCD123");
+                    request.CommandOperator.Notify(BLEDeviceOperator.BleDfuServiceUuid,
+                        BLEDeviceOperator.BleControlPointCharUuid);
                     CommandSentResult(true, true);
                     break;
             }
