@@ -354,8 +354,8 @@ namespace BleAgent
         private bool ReceiveIdConfirmBackOK(byte[] data)
         {
             ReadBuffer buffer = new ReadBuffer(data);
-            var firstByte = buffer.ReadBytesForce(1, 1)[0];
-            if (firstByte != 0x84)
+            var type = buffer.ReadBytesForce(1, 1)[0];
+            if (type != ReadCommand.ReadCommandBase.TypeConfirm0x84)
                 return false;
             string secondPart = System.Text.Encoding.Default.GetString(buffer.ReadBytesForce(2, 2));
             if (secondPart.Equals("OK", StringComparison.OrdinalIgnoreCase))
