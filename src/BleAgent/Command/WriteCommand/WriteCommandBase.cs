@@ -45,19 +45,19 @@ namespace BleAgent.Command.WriteCommand
             return (byte)(checkSum + header + type);
         }
 
-        public byte GetCheckSum(byte header, byte type, byte[] writeBuffer)
+        public byte GetCheckSum(byte header, byte type, byte[] dataBytes)
         {
             byte checkSum = 0x0;
-            for (int j = 0; j < writeBuffer.Length; j++)
+            for (int j = 0; j < dataBytes.Length; j++)
             {
-                checkSum += writeBuffer[j];
+                checkSum += dataBytes[j];
             }
             return (byte)(checkSum + header + type);
         }
 
-        public byte GetCheckSum(byte header, byte type, byte writeBuffer)
+        public byte GetCheckSum(byte header, byte type, byte dataByte)
         {
-            return (byte)(writeBuffer + header + type);
+            return (byte)(dataByte + header + type);
         }
 
         // MD5 method copy from 
