@@ -334,7 +334,7 @@ namespace BleAgent
         }
         #endregion
 
-        #region 设置扫描超时
+        #region 设置连接超时
         private void StartConnTimer(int timerTriggeredSecond)
         {
 
