@@ -84,9 +84,9 @@ namespace BleAgent
         public IBleGattServerConnection _gattServer;
         #endregion
         //Constructor
-        public BLEDeviceOperator(String _address, IBlePeripheral model)
+        public BLEDeviceOperator(String address, IBlePeripheral model)
         {
-            Address = _address;
+            Address = address;
             Model = model;
         }
         //Connection Timer
@@ -117,10 +117,10 @@ namespace BleAgent
             CloseConnection(false);
             try
             {
-                StartScanTimer(timeOut + 5);
+                StartConnTimer(timeOut + 5);
                 _connection = await adapter.ConnectToDevice(Device, timeout: TimeSpan.FromSeconds(timeOut),
                                            progress: ConnProgress);
-                StopScanTimer();
+                StopConnTimer();
                 if (connState == MyConnectionProgress.ConnectFail)
                 {
                     if (_connection.IsSuccessful())
@@ -145,7 +145,7 @@ namespace BleAgent
             {
             }
 
-            StopScanTimer();
+            StopConnTimer();
             CloseConnection(true);
         }
 
@@ -262,9 +262,7 @@ namespace BleAgent
             try
             {
                 //read, service and characterisic is from device or manual set
-                byte[] result;
-                result = await _gattServer.ReadCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid));
-                return result;
+                return await _gattServer.ReadCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid));
             }
             catch (GattException ex)
             {
@@ -295,13 +293,13 @@ namespace BleAgent
             }
         }
         #endregion
-        public async void WriteDescriptorValue(byte[] command, string m_service = BleServiceUuid, string m_charac = BleWriteCharacteristicUuid, string m_descriptor = BleDescriptorCharUuid)
+        public async void WriteDescriptorValue(byte[] command, string serviceUuid = BleServiceUuid, string charaUuid = BleWriteCharacteristicUuid, string descriptorUuid = BleDescriptorCharUuid)
         {
             if (_gattServer == null) return;
             try
             {
                 byte[] writeResult;
-                writeResult = await _gattServer.WriteDescriptorValue(Guid.Parse(m_service), Guid.Parse(m_charac), Guid.Parse(m_descriptor), command);
+                writeResult = await _gattServer.WriteDescriptorValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), Guid.Parse(descriptorUuid), command);
                 DataHandler?.Invoke(writeResult, Address, CommandType.Write);
             }
             catch (GattException ex)
@@ -318,7 +316,7 @@ namespace BleAgent
             try
             {
                 //open notification, service and characterisic is from device or manual set
-                IDisposable notify = _gattServer.NotifyCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), ShowReceivedValues,
+                _gattServer.NotifyCharacteristicValue(Guid.Parse(serviceUuid), Guid.Parse(charaUuid), ShowReceivedValues,
                        null);
             }
             catch (GattException ex)
@@ -336,8 +334,8 @@ namespace BleAgent
         }
         #endregion
 
-        #region 设置扫描超时
-        private void StartScanTimer(int timerTriggeredSecond)
+        #region 设置连接超时
+        private void StartConnTimer(int timerTriggeredSecond)
         {
 
             ConnTimerFireFlag = false;
@@ -352,7 +350,7 @@ namespace BleAgent
             timer.Start();
         }
 
-        private void StopScanTimer()
+        private void StopConnTimer()
         {
             if (timer == null) return;
             timer.Elapsed -= new System.Timers.ElapsedEventHandler(ConnTimerFire);

@@ -208,12 +208,12 @@ namespace BleAgent
             DataHandler?.Invoke(data, deviceAddress, type);
         }
         #endregion
-        public void SendData2Device(string macAddress, byte[] data, CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Write, CommandQueue.CommandRequest.PhonePlatformType pLATFORM_TYPE = CommandQueue.CommandRequest.PhonePlatformType.iOS)
+        public void SendData2Device(string macAddress, byte[] data, CommandQueue.CommandRequest.Type type = CommandQueue.CommandRequest.Type.Write, CommandQueue.CommandRequest.PhonePlatformType platformType = CommandQueue.CommandRequest.PhonePlatformType.iOS)
         {
             macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out BLEDeviceOperator value))
             {
-                CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewWriteRequest(value, data, type, pLATFORM_TYPE));
+                CommandQueueManager.GetInstance().AddCommand(CommandQueue.CommandRequest.NewWriteRequest(value, data, type, platformType));
             }
         }
 
@@ -223,8 +223,7 @@ namespace BleAgent
             macAddress = macAddress.Replace(":", "").ToUpper();
             if (DeviceDic.TryGetValue(macAddress, out m_operator))
             {
-                var version = await m_operator.Read(BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleVersionCharUuid);
-                return version;
+                return await m_operator.Read(BLEDeviceOperator.BleDfuServiceUuid, BLEDeviceOperator.BleVersionCharUuid);
             }
             return null;
         }
@@ -355,8 +354,8 @@ namespace BleAgent
         private bool ReceiveIdConfirmBackOK(byte[] data)
         {
             ReadBuffer buffer = new ReadBuffer(data);
-            var firstByte = buffer.ReadBytesForce(1, 1)[0];
-            if (firstByte != 0x84)
+            var type = buffer.ReadBytesForce(1, 1)[0];
+            if (type != ReadCommand.ReadCommandBase.TypeConfirm0x84)
                 return false;
             string secondPart = System.Text.Encoding.Default.GetString(buffer.ReadBytesForce(2, 2));
             if (secondPart.Equals("OK", StringComparison.OrdinalIgnoreCase))

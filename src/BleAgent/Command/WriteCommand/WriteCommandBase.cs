@@ -17,15 +17,15 @@ namespace BleAgent.Command.WriteCommand
 
         public readonly byte TYPE_GET_DATA_0X10 = 0x10;//读取配置数据
 
-        public readonly byte TYPE_SET_PSW_0X80 = unchecked((byte)0x80);//设置密码
+        public readonly byte TYPE_SET_PSW_0X80 = 0x80;//设置密码
 
-        public readonly byte TYPE_UNLOCK_0X81 = unchecked((byte)0x81);//解锁指令
-        public readonly byte TYPE_LOCK_0X82 = unchecked((byte)0x82);//加锁指令
-        public readonly byte TYPE_SET_ID_0X83 = unchecked((byte)0x83);//添加锁体
-        public readonly byte TYPE_CONFIRM_0X84 = unchecked((byte)0x84);//指令确认/心跳包
-        public readonly byte TYPE_DFU_0X85 = unchecked((byte)0x85);//DFU更新/鉴权指令
-        public readonly byte TYPE_NOTIFY_0X86 = unchecked((byte)0x86);//EN指令
-        public readonly byte TYPE_FIRMWARE_ID_0X87 = unchecked((byte)0x87);//固件id返回
+        public readonly byte TYPE_UNLOCK_0X81 = 0x81;//解锁指令
+        public readonly byte TYPE_LOCK_0X82 = 0x82;//加锁指令
+        public readonly byte TYPE_SET_ID_0X83 = 0x83;//添加锁体
+        public readonly byte TYPE_CONFIRM_0X84 = 0x84;//指令确认/心跳包
+        public readonly byte TYPE_DFU_0X85 = 0x85;//DFU更新/鉴权指令
+        public readonly byte TYPE_NOTIFY_0X86 = 0x86;//EN指令
+        public readonly byte TYPE_FIRMWARE_ID_0X87 = 0x87;//固件id返回
 
 
         /**
@@ -45,19 +45,19 @@ namespace BleAgent.Command.WriteCommand
             return (byte)(checkSum + header + type);
         }
 
-        public byte GetCheckSum(byte header, byte type, byte[] writeBuffer)
+        public byte GetCheckSum(byte header, byte type, byte[] dataBytes)
         {
             byte checkSum = 0x0;
-            for (int j = 0; j < writeBuffer.Length; j++)
+            for (int j = 0; j < dataBytes.Length; j++)
             {
-                checkSum += writeBuffer[j];
+                checkSum += dataBytes[j];
             }
             return (byte)(checkSum + header + type);
         }
 
-        public byte GetCheckSum(byte header, byte type, byte writeBuffer)
+        public byte GetCheckSum(byte header, byte type, byte dataByte)
         {
-            return (byte)(writeBuffer + header + type);
+            return (byte)(dataByte + header + type);
         }
 
         // MD5 method copy from 
@@ -81,9 +81,8 @@ namespace BleAgent.Command.WriteCommand
         {
             string addressMDstr = GetMD5Str(addressStr, GLB_CONFLICT_ID);
             //由于底层对16进制的数据不识别，所以这里通过编码转换只获取地址的后6位进行转换处理
-            string tempMD = addressMDstr.Substring(addressMDstr.Length - 12, 12);
-            byte[] md5Address = EncodingUtils.DecodeAsBase16(tempMD);
-            return md5Address;
+            string md5Tail = addressMDstr.Substring(addressMDstr.Length - 12, 12);
+            return EncodingUtils.DecodeAsBase16(md5Tail);
         }
 
         public string GetMD5Str(string addressStr, string productSecretKey = GLB_CONFLICT_ID)
@@ -94,9 +93,7 @@ namespace BleAgent.Command.WriteCommand
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append(productSecretKey);
             stringBuilder.Append(addressStr);
-            string materialAfterMD5 = GetMd5Hash(MD5.Create(), stringBuilder.ToString());
-
-            return materialAfterMD5;
+            return GetMd5Hash(MD5.Create(), stringBuilder.ToString());
         }
     }
 }
