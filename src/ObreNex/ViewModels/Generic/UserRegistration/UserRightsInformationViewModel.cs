@@ -6,9 +6,6 @@ using ApplicationModels.Translation;
 using ObreNex.Helpers;
 using Prism.Commands;
 using Prism.Navigation;
-using ApplicationInterfaces.Brandings;
-using ApplicationInterfaces.Repositories;
-using ApplicationInterfaces.Services;
 using Xamarin.Forms;
 
 namespace ObreNex.ViewModels.Generic.UserRegistration

@@ -22,7 +22,6 @@ using ApplicationModels.Translation;
 using ApplicationModels.DataResult;
 using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.Enums;
-using Rg.Plugins.Popup.Extensions;
 using ObreNex.Enums;
 using ObreNex.ViewDTO.BleDeviceItem;
 
