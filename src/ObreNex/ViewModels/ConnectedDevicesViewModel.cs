@@ -66,32 +66,31 @@ namespace ObreNex.ViewModels
         private ImageSource _gardenShedImage;
         private string _versionInfo;
         private IMowerStateRepository _mowerStateRepository;
-        private readonly IEnvironmentStorage _environmentStoragestorage;
+        private readonly IEnvironmentStorage _environmentStorage;
         public ConnectedDevicesViewModel(
             INavigationService navigationService,
             IDeviceService deviceService,
             ISubscribeDataPointService subscribeDataPointService,
             IUserRepository userRepository,
             IBrandDesign branding,
-            IPairDeviceService _pair,
+            IPairDeviceService pairDeviceService,
             IApplicationService appService,
             IMowerStateRepository mowerStateRepository,
-            IEnvironmentStorage environmentStoragestorage,
+            IEnvironmentStorage environmentStorage,
             IBleDeviceService bleDeviceService,
             IBleBatteryRepository bleBatteryRepository,
             IMowerFotaService mowerFotaService,
             IBleToolsService bleToolsService
         ) : base(navigationService)
         {
-            var vNbr = string.Empty;
-            PageTitle = AppLanguage.MyGardenShed + vNbr;
+            PageTitle = AppLanguage.MyGardenShed;
             _deviceService = deviceService;
             _subscribeDataPointService = subscribeDataPointService;
             _userRepository = userRepository;
             _branding = branding;
             _appService = appService;
             _mowerStateRepository = mowerStateRepository;
-            _environmentStoragestorage = environmentStoragestorage;
+            _environmentStorage = environmentStorage;
             pw = navigationService;
             _bleBatteryRepository = bleBatteryRepository;
             _mowerFotaService = mowerFotaService;
@@ -155,8 +154,8 @@ namespace ObreNex.ViewModels
         {
             try
             {
-                Version verre = System.Reflection.Assembly.GetAssembly(typeof(App)).GetName().Version;
-                LatestAppInfoDto info = await _appService.GetUpdateAppInfoAsync(verre);
+                Version version = System.Reflection.Assembly.GetAssembly(typeof(App)).GetName().Version;
+                LatestAppInfoDto info = await _appService.GetUpdateAppInfoAsync(version);
                 if (info == null) return false;
 
                 if (info.MustUpgrade)
@@ -216,8 +215,8 @@ namespace ObreNex.ViewModels
 
                         GetBatteryDfuIdentifyCodes();
 
-                        string productIdMower = _environmentStoragestorage.Get(_userRepository.CurrentEnvironment)?.ProductIdRoboticLawnMower1;
-                        string productIdBattery = _environmentStoragestorage.Get(_userRepository.CurrentEnvironment)?.ProductIdBluetooth;
+                        string productIdMower = _environmentStorage.Get(_userRepository.CurrentEnvironment)?.ProductIdRoboticLawnMower1;
+                        string productIdBattery = _environmentStorage.Get(_userRepository.CurrentEnvironment)?.ProductIdBluetooth;
 
                         for (int i = 0; i < res.Data.list.Count; i++)
                         {
@@ -451,16 +450,16 @@ namespace ObreNex.ViewModels
         private void ScanResultCallBack(object sender, ScanDevice device)
         {
             if (!allowScanCallbackFlag) return;
-            string macTemp = device.DeviceAddress.Replace(":", "").ToUpper();
+            string macAddress = device.DeviceAddress.Replace(":", "").ToUpper();
 
-            if (BLEWrapper.GetInstance().IsDeviceDisconnect(macTemp) && BLEWrapper.GetInstance().CheckDeviceExist(macTemp)) // 设备mac在列表中而且没有连接，则发起连接
+            if (BLEWrapper.GetInstance().IsDeviceDisconnect(macAddress) && BLEWrapper.GetInstance().CheckDeviceExist(macAddress)) // 设备mac在列表中而且没有连接，则发起连接
             {
                 StopScan();
-                BLEWrapper.GetInstance().ConnectAsync(device.Model, macTemp);
+                BLEWrapper.GetInstance().ConnectAsync(device.Model, macAddress);
             }
-            else if (BLEWrapper.GetInstance().IsDeviceConnected(macTemp)) // 已连上，但不是我的设备，则断开
+            else if (BLEWrapper.GetInstance().IsDeviceConnected(macAddress)) // 已连上，但不是我的设备，则断开
             {
-                BLEWrapper.GetInstance().DisconnectSpecifyDevice(macTemp);
+                BLEWrapper.GetInstance().DisconnectSpecifyDevice(macAddress);
             }
         }
 
@@ -486,9 +485,9 @@ namespace ObreNex.ViewModels
                             App.Adapter = null;
                             adapter = null;
 
-                            var a = (nexus.protocols.ble.IBluetoothLowEnergyAdapter)Xamarin.Forms.DependencyService.Get<IBluetoothAdapter>().GetAdapter();
-                            App.Adapter = a;
-                            adapter = a;
+                            var newAdapter = (nexus.protocols.ble.IBluetoothLowEnergyAdapter)Xamarin.Forms.DependencyService.Get<IBluetoothAdapter>().GetAdapter();
+                            App.Adapter = newAdapter;
+                            adapter = newAdapter;
                             BLEWrapper.GetInstance().InitAsync(adapter);
                         }
                         StartScan();
