@@ -282,7 +282,7 @@ namespace ObreNex.ViewModels
             }
         }
 
-        private NavigationParameters SetProperties(DeviceItem selectedDevice)
+        private NavigationParameters CreateNavigationParameters(DeviceItem selectedDevice)
         {
             NavigationParameters param = new NavigationParameters();
             param.Add("DeviceItem", selectedDevice);

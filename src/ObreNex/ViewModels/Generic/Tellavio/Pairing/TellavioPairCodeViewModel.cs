@@ -60,11 +60,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
 
                 if (res.Result == PairResult.DeviceAlreadyBonded)
                 {
-                    NavigateAsync("ProtectYourDevicePage", SetProperties(res.DeviceId));
+                    NavigateAsync("ProtectYourDevicePage", CreateNavigationParameters(res.DeviceId));
                 }
                 else if (res.Result == PairResult.Success)
                 {
-                    NavigateAsync("ProtectYourDevicePage", SetProperties(res.DeviceId));
+                    NavigateAsync("ProtectYourDevicePage", CreateNavigationParameters(res.DeviceId));
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
             if (!parameters.ContainsKey("isCanceled")) await ShowWarning();
         }
 
-        private INavigationParameters SetProperties(int deviceId)
+        private INavigationParameters CreateNavigationParameters(int deviceId)
         {
             var parameters = new NavigationParameters();
             parameters.Add("DeviceId", deviceId);

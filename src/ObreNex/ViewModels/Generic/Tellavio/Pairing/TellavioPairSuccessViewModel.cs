@@ -40,7 +40,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
         public void OnNavigatedTo(INavigationParameters parameters)
         {
         }
-        private INavigationParameters SetProperties(int deviceId)
+        private INavigationParameters CreateNavigationParameters(int deviceId)
         {
             var parameters = new NavigationParameters();
             parameters.Add("deviceId", deviceId);

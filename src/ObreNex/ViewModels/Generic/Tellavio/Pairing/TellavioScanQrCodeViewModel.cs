@@ -114,11 +114,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 var res = await _deviceService.HandlePairingAsync(serialNumber, pairingCode, _userRepository.Uid);
                 if (res.Result == PairResult.DeviceAlreadyBonded)
                 {
-                            NavigateAsync("ProtectYourDevicePage", SetProperties(res.DeviceId));
+                            NavigateAsync("ProtectYourDevicePage", CreateNavigationParameters(res.DeviceId));
                 }
                 else if (res.Result == PairResult.Success)
                 {
-                            NavigateAsync("ProtectYourDevicePage", SetProperties(res.DeviceId));
+                            NavigateAsync("ProtectYourDevicePage", CreateNavigationParameters(res.DeviceId));
                 }
                 else
                 {
@@ -131,7 +131,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 }
             }
         }
-        private INavigationParameters SetProperties(int deviceId)
+        private INavigationParameters CreateNavigationParameters(int deviceId)
         {
             var parameters = new NavigationParameters();
             parameters.Add("DeviceId", deviceId);
