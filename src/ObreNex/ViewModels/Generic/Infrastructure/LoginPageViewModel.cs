@@ -232,9 +232,9 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             // check if must update app
             if (parameters.TryGetValue("MustUpdateApp", out bool mustUpdate)) 
             {
-                var ci = parameters.TryGetValue("Version", out Version ver) ? ver.ToString() : string.Empty;
+                var versionText = parameters.TryGetValue("Version", out Version ver) ? ver.ToString() : string.Empty;
                 PopupDialogHelper.ShowModal(pw, AppLanguage.ApplicationTitle,
-                    string.Format(AppLanguage.MustUpdateApp, ci), DialogType.Warning, AppLanguage.OK);
+                    string.Format(AppLanguage.MustUpdateApp, versionText), DialogType.Warning, AppLanguage.OK);
             }
             else
             {
