@@ -22,7 +22,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         }
 
 
-        private ObservableCollection<CountryCodeDto> _countryCodeListCode;
+        private ObservableCollection<CountryCodeDto> _countryCodeList;
         private List<CountryCodeDto> allCountryList;
         public CountryCodesViewModel(INavigationService navigationService) : base(navigationService)
         {
@@ -30,18 +30,18 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
             Device.BeginInvokeOnMainThread(GetCountryCodeData);
         }
 
-        private void Selected(CountryCodeDto obj)
+        private void Selected(CountryCodeDto countryCode)
         {
             NavigationParameters parameter = new NavigationParameters("CountryCode");
-            parameter.Add("CountryCode", obj);
+            parameter.Add("CountryCode", countryCode);
             pw.GoBackAsync(parameter);
         }
 
         public DelegateCommand<CountryCodeDto> SelectedCountryCodeCommand { get; set; }
         public ObservableCollection<CountryCodeDto> CountryCodeList
         {
-            get { return _countryCodeListCode; }
-            set { SetProperty(ref _countryCodeListCode, value); }
+            get { return _countryCodeList; }
+            set { SetProperty(ref _countryCodeList, value); }
         }
         private void GetCountryCodeData()
         {
