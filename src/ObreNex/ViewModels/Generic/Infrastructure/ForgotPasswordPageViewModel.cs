@@ -112,12 +112,12 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 return;
             }
 
-            var obj = new PasswordForgotRequest
+            var request = new PasswordForgotRequest
             {
                 email = email.Trim(),
                 corpId = _environmentStorage.Get(_userRepository.CurrentEnvironment).CompanyId
             };
-            var res = await _accountService.UserForgotPassword(obj);
+            var res = await _accountService.UserForgotPassword(request);
             if (res.Type == ResultType.Successful)
                 NavigateAsync("ForgotPasswordSuccessfulPage");
             else
