@@ -198,8 +198,8 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 TargetVersionUrl = TargetVersionUrl.Replace("http://172.30.20.10", baseAddress)
                     .Replace("https://172.30.20.10", baseAddress).Replace("http://", "https://");
 
-                Stream stream1 = HttpDownload(TargetVersionUrl);
-                if (stream1 == null)
+                Stream firmwareStream = HttpDownload(TargetVersionUrl);
+                if (firmwareStream == null)
                 {
                     ShowAlertDialog(AppLanguage.BleDfuFwDownloadError);
                     return;
@@ -215,7 +215,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 DfuServiceInitiator.GetInstance(device.MacAddress).PlatFormType = phonePlatformType;
 
                 AddDfuStateAndProgressEvent(true);
-                DfuServiceInitiator.GetInstance(device.MacAddress).SetFirmWareFile(stream1);
+                DfuServiceInitiator.GetInstance(device.MacAddress).SetFirmWareFile(firmwareStream);
                 DfuServiceInitiator.GetInstance(device.MacAddress).StartDfu();
             });
         }
@@ -363,9 +363,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 var request = WebRequest.Create(url) as System.Net.HttpWebRequest;
                 var response = request.GetResponse() as HttpWebResponse;
-                var stream = response.GetResponseStream();
-
-                return stream;
+                return response.GetResponseStream();
             }
             catch (Exception e)
             {
