@@ -150,16 +150,15 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
 
         async Task<MediaFile> GetMediaFile()
         {
-            IMedia m = CrossMedia.Current;
-            StoreCameraMediaOptions o = new StoreCameraMediaOptions()
+            IMedia media = CrossMedia.Current;
+            StoreCameraMediaOptions options = new StoreCameraMediaOptions()
             {
                 AllowCropping = true,
                 PhotoSize = PhotoSize.Medium,
                 Directory = "myReceiptPhoto",
                 Name = "warrantyReceipt.jpg",
             };
-            MediaFile myMediaFile = await m.TakePhotoAsync(o);
-            return myMediaFile;
+            return await media.TakePhotoAsync(options);
         }
 
         async void TakeWarrantyReceiptPhoto()
@@ -254,8 +253,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                         }
                         WarrantyReceiptImg = ImageSource.FromStream(() =>
                         {
-                            var stream = mediaFile.GetStream();
-                            return stream;
+                            return mediaFile.GetStream();
                         });
 
                         ShowAlertInfoDialog(AppLanguage.BleSetInfoUploadSuccessText);
