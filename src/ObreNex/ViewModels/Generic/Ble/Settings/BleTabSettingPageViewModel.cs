@@ -393,7 +393,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             if (parameters.ContainsKey("macAddress"))
             {
                 var macAddress = (string)parameters["macAddress"];
-                device = (BleAgent.Models.MyBatteryDevice)DeviceManager.GetInstance().GetDevice(macAddress);
+                device = DeviceManager.GetInstance().GetDevice(macAddress);
                 _oldName = device.DeviceName;
                 BleDeviceName = _oldName;
                 BleIsLock = device.Is_battery_lock;

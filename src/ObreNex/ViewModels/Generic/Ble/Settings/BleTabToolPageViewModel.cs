@@ -72,7 +72,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             if (parameters.ContainsKey("macAddress"))
             {
                 var macAddress = (string)parameters["macAddress"];
-                 device = (BleAgent.Models.MyBatteryDevice)DeviceManager.GetInstance().GetDevice(macAddress);
+                 device = DeviceManager.GetInstance().GetDevice(macAddress);
                 InitWebVeiw(BaseBatteryToolsAddress, "");
             }
             
