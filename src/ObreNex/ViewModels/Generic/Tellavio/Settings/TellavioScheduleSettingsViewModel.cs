@@ -24,7 +24,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
     /// <summary>
     /// View model for the Tellavio schedule settings page (timers that define the autonomous work time per day).
     /// </summary>
-    /// <seealso cref="ObreNex.ViewModels.BaseViewModel" />
+    /// <seealso cref="ObreNex.ViewModels.Generic.BaseViewModel" />
     public class TellavioScheduleSettingsViewModel: BaseViewModel, IActiveAware, INavigationAware
     {
         private readonly ISettingsRepository _settingsRepository;

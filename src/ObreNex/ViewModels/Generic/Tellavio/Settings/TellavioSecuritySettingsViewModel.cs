@@ -19,7 +19,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
     /// <summary>
     /// View model for the Tellavio security settings (pin code protection, geo fence protection).
     /// </summary>
-    /// <seealso cref="ObreNex.ViewModels.BaseViewModel" />
+    /// <seealso cref="ObreNex.ViewModels.Generic.BaseViewModel" />
     public class TellavioSecuritySettingsViewModel: BaseViewModel, INavigatedAware
     {
         private readonly IDeviceService _deviceService;
@@ -57,10 +57,10 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
         private void ShowGeofence()
         {
-            var p = new NavigationParameters();
-            p.Add("deviceItem",_deviceItem);
-            p.Add("pinCode", _pinCode);
-            NavigateAsync("GeofencingPage",p);
+            var parameters = new NavigationParameters();
+            parameters.Add("deviceItem",_deviceItem);
+            parameters.Add("pinCode", _pinCode);
+            NavigateAsync("GeofencingPage",parameters);
         }
 
         /// <summary>
