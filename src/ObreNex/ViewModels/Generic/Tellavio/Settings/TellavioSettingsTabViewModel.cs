@@ -569,10 +569,10 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         enabled = 1;
                     else enabled = 0;
                     saved &= (await _deviceService.SetStartPointEnabledSettingAsync(DeviceId, 5, enabled)).Type == ResultType.Success;
-                    var tjo = await _deviceService.SetStartPointSettingsAsync(DeviceId, 5, (byte) info.How,
+                    var result = await _deviceService.SetStartPointSettingsAsync(DeviceId, 5, (byte) info.How,
                         (ushort) info.Distance, (ushort) info.HowOften);
-                    if (tjo.Type == ResultType.Success)
-                        response = tjo.Data;
+                    if (result.Type == ResultType.Success)
+                        response = result.Data;
                     else saved = false;
                 }
             }
@@ -665,8 +665,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             }
             if (all.Type != ResultType.Success)
             {
-                var errors = all.Errors;
-                return (false, errors);
+                return (false, all.Errors);
             }
             LoadStartPoint(all.Data);
             var res = await _deviceService.GetStartPointEnabledSettingAsync(DeviceId, 1);
