@@ -45,7 +45,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         private bool _canCenterOnDevice;
         
         /// <summary>
-        /// Maximu the radius.
+        /// Gets or sets the maximum radius.
         /// </summary>
         public int MaxRadius
         {
@@ -54,7 +54,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         }
 
         /// <summary>
-        /// Mini the radius.
+        /// Gets or sets the minimum radius.
         /// </summary>
         public int MinRadius
         {
@@ -83,7 +83,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         }
 
         /// <summary>
-        /// Gets or sets the longitudee.
+        /// Gets or sets the longitude.
         /// </summary>
         /// <value>The longitude.</value>
         public string Longitude
@@ -176,7 +176,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         {
             using (UserDialogs.Instance.Loading(AppLanguage.SavingSettings))
             {
-                var res = await SetGeofenceCenterPoint();
+                await SetGeofenceCenterPoint();
             }
         }
         
@@ -253,17 +253,17 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         /// <returns>Task.</returns>
         private async Task<bool> SetGeofenceCenterPoint()
         {
-            var pos = await _deviceService.SetGeofenceCenterPoint(DeviceId, _pinCode);
+            var res = await _deviceService.SetGeofenceCenterPoint(DeviceId, _pinCode);
 
-            if (pos.Type != ResultType.Ok)
+            if (res.Type != ResultType.Ok)
             {
                 await PopupDialogHelper.ShowModal(pw, AppLanguage.ErrorLoadSettings,
-                    BundleErrors(pos.Errors), DialogType.Error,
+                    BundleErrors(res.Errors), DialogType.Error,
                     "OK", null, true);
                 return false;
             }
 
-            if (pos.Data == ReturnCode.UserAccessControlError)
+            if (res.Data == ReturnCode.UserAccessControlError)
             {
                 await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
                     AppLanguage.WrongPinCode, DialogType.Error,
@@ -271,7 +271,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 return false;
             }
 
-            if (pos.Data != ReturnCode.Success)
+            if (res.Data != ReturnCode.Success)
             {
                 await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
                     AppLanguage.SettingSetGeofenceCenterPointError, DialogType.Error,
