@@ -465,7 +465,7 @@ namespace ObreNex.ViewDTO
             
             if (res.Type != ResultType.Ok)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                     AppLanguage.WrongPinCode, DialogType.Error);
                 HandleAlarmAck();
             }
@@ -506,7 +506,7 @@ namespace ObreNex.ViewDTO
             }
             catch (Exception ex)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, ex.Message,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, ex.Message,
                     DialogType.Error);
             }
         }
@@ -589,7 +589,7 @@ namespace ObreNex.ViewDTO
                     }
                     else
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioStartMower, AppLanguage.RenvovioStartMowerMalformedPincode,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioStartMower, AppLanguage.RenvovioStartMowerMalformedPincode,
                             DialogType.Error);
                         return;
                     }
@@ -613,7 +613,7 @@ namespace ObreNex.ViewDTO
                         else
                         {
                             CurrentAlarmState = PinCodeAlertState.None;
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.WrongPinCode,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.WrongPinCode,
                                 DialogType.Error);
                         }
                     }
@@ -623,14 +623,14 @@ namespace ObreNex.ViewDTO
                         if (res.Errors.Any())
                             errorStr += string.Join(", ", res.Errors);
                         
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, errorStr,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, errorStr,
                             DialogType.Error);
                     }
                 }
             }
             catch (Exception ex)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioStartMowerErrorStart, ex.Message,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioStartMowerErrorStart, ex.Message,
                     DialogType.Error);
             }
             finally
@@ -654,13 +654,13 @@ namespace ObreNex.ViewDTO
                 RefreshMowerState();
                 if (res.Data != ReturnCode.OK)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.TellavioPauseMowerError,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.TellavioPauseMowerError,
                         DialogType.Error);
                 }
             }
             catch (Exception ex)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error + " " + AppLanguage.TellavioPause, ex.Message,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error + " " + AppLanguage.TellavioPause, ex.Message,
                     DialogType.Error);
             }
             finally
@@ -680,13 +680,13 @@ namespace ObreNex.ViewDTO
                 RefreshMowerState();
                 if (res.Data != ReturnCode.OK)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.TellavioParkMowerError,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.TellavioParkMowerError,
                         DialogType.Error);
                 }
             }
             catch (Exception ex)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error + " " + AppLanguage.TellavioPark, ex.Message,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error + " " + AppLanguage.TellavioPark, ex.Message,
                     DialogType.Error);
             }
             finally
@@ -869,7 +869,7 @@ namespace ObreNex.ViewDTO
             var ts = DateTimeOffset.FromUnixTimeSeconds(_errorTimestamp)
                 .ToLocalTime().DateTime.ToString(CultureInfo.CurrentUICulture);
             var eventInfo = ErrorEventHelper.GetMessageFromEventId(_errorEventId);
-            await PopupDialogHelper.ShowModal(pw, Name,  eventInfo.ErrorMessage +" "+ AppLanguage.Clock + ": " + ts, eventInfo.DialogType);
+            await PopupDialogHelper.ShowModal(_navigationService, Name,  eventInfo.ErrorMessage +" "+ AppLanguage.Clock + ": " + ts, eventInfo.DialogType);
             _preventDuplicate = false;
             _previousErrorEventId = _errorEventId;
             _previousErrorTimeStamp = _errorTimestamp;

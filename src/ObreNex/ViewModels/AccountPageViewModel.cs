@@ -83,7 +83,7 @@ namespace ObreNex.ViewModels
             var res = await _userService.GetUserInfo(_userRepository.Uid);
             if (res.Type != ResultType.Success)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, res.Errors.FirstOrDefault(), DialogType.Error);
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, res.Errors.FirstOrDefault(), DialogType.Error);
                 return;
             }
             _user = res.Data;
@@ -133,11 +133,11 @@ namespace ObreNex.ViewModels
             {
                 _userRepository.Name = Name;
                 _user = user;
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.AccountPageHeaderTile, AppLanguage.AccountInfoSaved, DialogType.Information);
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.AccountPageHeaderTile, AppLanguage.AccountInfoSaved, DialogType.Information);
             }
             else
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.AccountPageHeaderTile, AppLanguage.AccountInfoSaveError, DialogType.Error);
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.AccountPageHeaderTile, AppLanguage.AccountInfoSaveError, DialogType.Error);
             }
         }
     }

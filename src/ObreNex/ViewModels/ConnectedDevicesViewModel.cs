@@ -91,7 +91,7 @@ namespace ObreNex.ViewModels
             _appService = appService;
             _mowerStateRepository = mowerStateRepository;
             _environmentStorage = environmentStorage;
-            pw = navigationService;
+            _navigationService = navigationService;
             _bleBatteryRepository = bleBatteryRepository;
             _mowerFotaService = mowerFotaService;
             BackgroundColor = _branding.BackgroundColor;
@@ -172,7 +172,7 @@ namespace ObreNex.ViewModels
                     if (info.Version != null) verStr = info.Version.ToString();
                     string header = AppLanguage.ApplicationTitle;
                     string sub = string.Format(AppLanguage.CanUpdateApp, verStr);
-                    Device.BeginInvokeOnMainThread(async () => await PopupDialogHelper.ShowModal(pw, header, sub, DialogType.Warning));
+                    Device.BeginInvokeOnMainThread(async () => await PopupDialogHelper.ShowModal(_navigationService, header, sub, DialogType.Warning));
                 }
                 return false;
             }
@@ -203,7 +203,7 @@ namespace ObreNex.ViewModels
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
                         });
                     }
                     else
@@ -237,14 +237,14 @@ namespace ObreNex.ViewModels
 
                                     unknownNameCount++;
                                 }
-                                DeviceItem deviceItem = new DeviceItem(name, device.sn ?? "", device.id, _deviceService, _subscribeDataPointService, pw, _branding, _mowerStateRepository, _mowerFotaService, OnEnterPinCodePage);
+                                DeviceItem deviceItem = new DeviceItem(name, device.sn ?? "", device.id, _deviceService, _subscribeDataPointService, _navigationService, _branding, _mowerStateRepository, _mowerFotaService, OnEnterPinCodePage);
                                 devices.Add(deviceItem);
                             }
                             else if (device.productId == productIdBattery)
                             {
                                 DeviceManager.GetInstance().AddOrUpdateDevice(new MyBatteryDevice(device));
                                 BLEWrapper.GetInstance().AddDevice2Dic(device.mac);
-                                BleDeviceItem deviceItem = new BleDeviceItem(pw, _bleDeviceService, device, productIdBattery, ProductType.Battery, _branding, _bleBatteryRepository);
+                                BleDeviceItem deviceItem = new BleDeviceItem(_navigationService, _bleDeviceService, device, productIdBattery, ProductType.Battery, _branding, _bleBatteryRepository);
                                 devices.Add(deviceItem);
                                 devicesDic.Add(device.mac, deviceItem);
                                 RefreshBleItem(device.mac);
@@ -263,7 +263,7 @@ namespace ObreNex.ViewModels
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
                 });
             }
         }
@@ -556,7 +556,7 @@ namespace ObreNex.ViewModels
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText, AppLanguage.BleBluetoothPrompt, DialogType.ScanWarning, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText, AppLanguage.BleBluetoothPrompt, DialogType.ScanWarning, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
                 });
             }
         }

@@ -377,7 +377,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
             }
             catch (System.Exception e)        
             {
-                await Helpers.PopupDialogHelper.ShowModal(pw, AppLanguage.Error, e.Message, Enums.DialogType.Error);
+                await Helpers.PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, e.Message, Enums.DialogType.Error);
             }
         }
 

@@ -16,17 +16,17 @@ namespace ObreNex.ViewModels.Generic
     /// </summary>
     public abstract class BaseViewModel : BindableBase
     {
-        protected INavigationService pw;
+        protected INavigationService _navigationService;
 
         private string _pageTitle;
         private Color _backgroundColor;
 
         protected BaseViewModel(INavigationService navigationService)
         {
-            pw = navigationService;
+            _navigationService = navigationService;
         }
 
-        protected INavigationService NavigationService => pw;
+        protected INavigationService NavigationService => _navigationService;
 
         public string PageTitle
         {
@@ -42,18 +42,18 @@ namespace ObreNex.ViewModels.Generic
 
         protected async void NavigateAsync(string page)
         {
-            await pw.NavigateAsync(page);
+            await _navigationService.NavigateAsync(page);
         }
 
         protected async void NavigateAsync(string page, INavigationParameters parameters)
         {
-            await pw.NavigateAsync(page, parameters);
+            await _navigationService.NavigateAsync(page, parameters);
         }
 
         /// <summary>Makes the page the new root: the detail of the main menu.</summary>
         protected async void NavigateNewRootAsync(string page)
         {
-            await pw.NavigateAsync($"/MainMenu/NavigationPage/{page}");
+            await _navigationService.NavigateAsync($"/MainMenu/NavigationPage/{page}");
         }
 
         /// <summary>Opens the page of a main menu item as the new root.</summary>
@@ -70,7 +70,7 @@ namespace ObreNex.ViewModels.Generic
         /// <summary>Back to the start page, where the user signs in.</summary>
         protected async void NavigateLoginRootAsync()
         {
-            await pw.NavigateAsync("/NavigationPage/StartupPage");
+            await _navigationService.NavigateAsync("/NavigationPage/StartupPage");
         }
     }
 }

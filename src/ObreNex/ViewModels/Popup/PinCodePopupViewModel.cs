@@ -144,7 +144,7 @@ namespace ObreNex.ViewModels.Popup
         #region -----------------Private helpers-----------------
         private async void OnCancel()
         {
-            await pw.GoBackAsync(new NavigationParameters() { { "isCanceled", true } });
+            await _navigationService.GoBackAsync(new NavigationParameters() { { "isCanceled", true } });
         }
         private async void OnNavigateBack(string pin)
         {
@@ -153,7 +153,7 @@ namespace ObreNex.ViewModels.Popup
 
             if (!string.IsNullOrEmpty(_operation)) _inParameters.Add("operation", _operation);
 
-            await pw.GoBackAsync(_inParameters);
+            await _navigationService.GoBackAsync(_inParameters);
         }
         #endregion
     }

@@ -61,7 +61,7 @@ namespace ObreNex.ViewModels.Popup
         {
             var parameters = new NavigationParameters { { "isCanceled", isCanceled } };
             if (_operation != null) parameters.Add("operation", _operation);
-            await pw.GoBackAsync(parameters);
+            await _navigationService.GoBackAsync(parameters);
         }
     }
 }

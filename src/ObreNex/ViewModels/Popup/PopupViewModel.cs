@@ -7,7 +7,7 @@ namespace ObreNex.ViewModels.Popup
     {
         public PopupViewModel(INavigationService navigationService) : base(navigationService)
         {
-            NavigateBackCommand = new DelegateCommand(() => pw.GoBackAsync());
+            NavigateBackCommand = new DelegateCommand(() => _navigationService.GoBackAsync());
         }
 
         public string Message { get; set; }

@@ -160,7 +160,7 @@ namespace ObreNex.ViewModels.Generic.Developer
             var devices = new List<DeviceItem>();
             foreach (var device in result.Data.list)
             {
-                var item = new DeviceItem(_deviceService, null, pw, _branding, _mowerStateRepository, _fotaService)
+                var item = new DeviceItem(_deviceService, null, _navigationService, _branding, _mowerStateRepository, _fotaService)
                 {
                     DeviceId = device.id, Name = device.name, ProductId = device.productId, Sn = device.sn
                 };
@@ -196,7 +196,7 @@ namespace ObreNex.ViewModels.Generic.Developer
             }
             else
             {
-                await PopupDialogHelper.ShowModal(pw,
+                await PopupDialogHelper.ShowModal(_navigationService,
                     "Developer tools",
                     "You must choose a device!",
                     DialogType.Error,
@@ -233,7 +233,7 @@ namespace ObreNex.ViewModels.Generic.Developer
             }
             else
             {
-                await PopupDialogHelper.ShowModal(pw,
+                await PopupDialogHelper.ShowModal(_navigationService,
                     "Developer tools",
                     "You must choose a device!",
                     DialogType.Error,

@@ -62,14 +62,14 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         {
             if (string.IsNullOrEmpty(OldPasswordText))
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePassword, AppLanguage.OldPasswordEmpty,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePassword, AppLanguage.OldPasswordEmpty,
                     DialogType.Error, "OK");
                 return;
             }
 
             if (PasswordText != RepeatPasswordText)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePassword, AppLanguage.RegistrationPagePasswordsNoMatch,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePassword, AppLanguage.RegistrationPagePasswordsNoMatch,
                     DialogType.Error, "OK");
                 return;
             }
@@ -79,19 +79,19 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                 var res = await _userService.ChangePasswordAsync(OldPasswordText, PasswordText);
                 if (res.Data)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePassword, AppLanguage.ChangePasswordSuccess,DialogType.Information, AppLanguage.OK);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePassword, AppLanguage.ChangePasswordSuccess,DialogType.Information, AppLanguage.OK);
                     await Login();
                     NavigateNewRootAsync("ConnectedDevicesPage");
                 }
                 else
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePassword, AppLanguage.ConnectionProblems, DialogType.Error, "OK");
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePassword, AppLanguage.ConnectionProblems, DialogType.Error, "OK");
                 }
             }
             else
             {
                 var errors = string.Join(System.Environment.NewLine, validation.Errors);
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePassword, AppLanguage.RegistrationPagePasswordTooWeak + System.Environment.NewLine + errors, DialogType.Error, "OK");
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePassword, AppLanguage.RegistrationPagePasswordTooWeak + System.Environment.NewLine + errors, DialogType.Error, "OK");
             }
         }
 

@@ -38,7 +38,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             _userRepository = userRepository;
             _branding = branding;
             _environmentStorage = environmentStorage;
-            pw = navigationService;
+            _navigationService = navigationService;
 
             PageTitle = AppLanguage.LoginPageForgotBtn;
             SubHeader = AppLanguage.ForgotPasswordSubHeader;
@@ -100,14 +100,14 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         {
             if (string.IsNullOrEmpty(email))
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid,
                     DialogType.Error, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
                 return;
             }
 
             if (!CredentialValidation.IsEmailValid(email.Trim()).Data)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid, 
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid, 
                     DialogType.Error, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
                 return;
             }
@@ -121,7 +121,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             if (res.Type == ResultType.Successful)
                 NavigateAsync("ForgotPasswordSuccessfulPage");
             else
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, res.Errors.FirstOrDefault(),
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, res.Errors.FirstOrDefault(),
                     DialogType.Error, "OK", null);
             }
 

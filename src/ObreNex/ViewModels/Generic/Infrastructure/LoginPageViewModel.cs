@@ -81,7 +81,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             : base(navigationService)
         {
             BackgroundColor = branding.BackgroundColor;
-            pw = navigationService;
+            _navigationService = navigationService;
             _accountService = accountService;
             _userService = userService;
             _consentService = consentService;
@@ -132,14 +132,14 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         {
             if (string.IsNullOrEmpty(email))
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.LoginPageHeader, AppLanguage.EmailEmpty,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.LoginPageHeader, AppLanguage.EmailEmpty,
                     DialogType.Error, "OK", null);
                 return;
             }
 
             if (string.IsNullOrEmpty(password))
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.LoginPageHeader, AppLanguage.PasswordEmpty,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.LoginPageHeader, AppLanguage.PasswordEmpty,
                     DialogType.Error, "OK", null);
                 return;
             }
@@ -186,7 +186,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
                     NavigateNewRootAsync("ConnectedDevicesPage");
                 } 
                 else
-                    await PopupDialogHelper.ShowModal(pw,
+                    await PopupDialogHelper.ShowModal(_navigationService,
                         AppLanguage.Error, res.Errors.FirstOrDefault(), DialogType.Error,
                         AppLanguage.OK);
             }
@@ -223,7 +223,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
-            var path = pw.GetNavigationUriPath();
+            var path = _navigationService.GetNavigationUriPath();
             if (path.Contains("useModalNavigation")) parameters.Add("GoBack", "Yes");
         }
 
@@ -233,7 +233,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             if (parameters.TryGetValue("MustUpdateApp", out bool mustUpdate)) 
             {
                 var versionText = parameters.TryGetValue("Version", out Version ver) ? ver.ToString() : string.Empty;
-                PopupDialogHelper.ShowModal(pw, AppLanguage.ApplicationTitle,
+                PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ApplicationTitle,
                     string.Format(AppLanguage.MustUpdateApp, versionText), DialogType.Warning, AppLanguage.OK);
             }
             else

@@ -28,7 +28,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio
         private void SetPin()
         {
             NavigationParameters parameters = new NavigationParameters {{"pinCode", PinCodeText}};
-            pw.GoBackAsync(parameters);
+            _navigationService.GoBackAsync(parameters);
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

@@ -12,7 +12,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio
 
         public TellavioMowingCycleViewModel(INavigationService navigationService) : base(navigationService)
         {
-            pw = navigationService;
+            _navigationService = navigationService;
             for (int i = 0; i < 40; i++)
                 CycleHistory.Add(new MowingCycleItem(
                     $"01/{i} - 8h", 

@@ -34,7 +34,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         {
             NavigationParameters parameter = new NavigationParameters("CountryCode");
             parameter.Add("CountryCode", countryCode);
-            pw.GoBackAsync(parameter);
+            _navigationService.GoBackAsync(parameter);
         }
 
         public DelegateCommand<CountryCodeDto> SelectedCountryCodeCommand { get; set; }

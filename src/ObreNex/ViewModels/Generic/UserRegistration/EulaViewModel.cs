@@ -55,7 +55,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
             _userService = userService;
             _branding = branding;
             _envStorage = envStorage;
-            pw = navigationService;
+            _navigationService = navigationService;
             NextButtonCommand = new DelegateCommand(RegisterAsync);
             PageTitle = AppLanguage.EulaPageHeader;
             ScrollDownImage = _branding.ScrollDownImageSource;
@@ -73,7 +73,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
                 RegistrationDto regDto = _registrationRepository.RegistrationInfo;
                 if(regDto == null)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.AccountPageHeaderTile, AppLanguage.NoRegistrationInfoFound, DialogType.Error);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.AccountPageHeaderTile, AppLanguage.NoRegistrationInfoFound, DialogType.Error);
                     return;
                 }
 
@@ -93,11 +93,11 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
                 {
                     if (res.Type == ApplicationModels.DataResult.ResultType.InvalidArgument || res.Type == ApplicationModels.DataResult.ResultType.AlreadyExists)
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, res.Errors.FirstOrDefault(), DialogType.Error);
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, res.Errors.FirstOrDefault(), DialogType.Error);
                     }
                     else
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.ConnectionProblems, DialogType.Error);
                     }
                 }
             }

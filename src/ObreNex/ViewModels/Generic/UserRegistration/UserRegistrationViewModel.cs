@@ -139,7 +139,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         public UserRegistrationViewModel(IAccountService accountService, INavigationService navigationService, IUserService userService, IUserRepository userRepository, IRegistrationRepository registrationRepository, IGeographyService geographyService) : base(navigationService)
         {
             PageTitle = AppLanguage.RegistrationPageHeader;
-            pw = navigationService;
+            _navigationService = navigationService;
 
             _accountService = accountService;
             _userService = userService;
@@ -170,7 +170,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
 
             if (!CredentialValidation.IsEmailValid(Email).Data)
             {
-                await PopupDialogHelper.ShowModal(pw, PageTitle, AppLanguage.RegistrationPageEmailInvalid, DialogType.Error);
+                await PopupDialogHelper.ShowModal(_navigationService, PageTitle, AppLanguage.RegistrationPageEmailInvalid, DialogType.Error);
                 return;
             }
             
@@ -179,7 +179,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
 
             if (Password != RepeatPassword)
             {
-                await PopupDialogHelper.ShowModal(pw, PageTitle, AppLanguage.RegistrationPagePasswordsNoMatch, DialogType.Error);
+                await PopupDialogHelper.ShowModal(_navigationService, PageTitle, AppLanguage.RegistrationPagePasswordsNoMatch, DialogType.Error);
                 return;
             }
 
@@ -187,7 +187,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
             if (!pwdRes.Data)
             {
                 string errors = string.Join(Environment.NewLine, pwdRes.Errors);
-                await PopupDialogHelper.ShowModal(pw, PageTitle, AppLanguage.RegistrationPagePasswordTooWeak + Environment.NewLine + errors, DialogType.Error);
+                await PopupDialogHelper.ShowModal(_navigationService, PageTitle, AppLanguage.RegistrationPagePasswordTooWeak + Environment.NewLine + errors, DialogType.Error);
                 return;
             }
 

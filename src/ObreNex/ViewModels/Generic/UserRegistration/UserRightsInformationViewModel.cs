@@ -40,7 +40,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         #region Ctor
         public UserRightsInformationViewModel(INavigationService navigationService, IAccountService accountService, IBrandDesign branding, IRegistrationRepository registrationRepository) : base(navigationService)
         {
-            pw = navigationService;
+            _navigationService = navigationService;
             _accountService = accountService;
             _branding = branding;
             _registrationRepository = registrationRepository;

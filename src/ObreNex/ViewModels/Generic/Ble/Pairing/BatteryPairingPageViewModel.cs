@@ -125,7 +125,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioChooseMethodWarning,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioChooseMethodWarning,
                              AppLanguage.PermissionLocationObtainError, DialogType.Warning, AppLanguage.BleOk);
                     });
                 }
@@ -145,7 +145,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                               AppLanguage.BleBluetoothPrompt, DialogType.ScanWarning, AppLanguage.BleOk);
                 });
             }
@@ -243,7 +243,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
                     StopScan();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.BleBatteryPairingPageNoFoundHeader,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleBatteryPairingPageNoFoundHeader,
                               AppLanguage.BleBatteryPairingPageNoFoundText, DialogType.ScanWarning, "OK", null, false, DialogBtnImageSet.None);
                     });
                 }
@@ -269,7 +269,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
             {
                 if ((bool)parameters["isCanceled"] == false && (string)parameters["Operation"] == "popup")
                 {
-                    Device.BeginInvokeOnMainThread(async () => { await pw.GoBackAsync(); });
+                    Device.BeginInvokeOnMainThread(async () => { await _navigationService.GoBackAsync(); });
                     return;
                 }
             }
@@ -336,7 +336,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                 AppLanguage.BleBatteryPairingPageConnectFailToast, DialogType.ScanWarning, AppLanguage.BleOk);
             });
         }
@@ -371,7 +371,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Pairing
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                       AppLanguage.BleBatteryPairingPageSubcribeFailToast, DialogType.Error, AppLanguage.BleOk);
                 });
             }

@@ -130,7 +130,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                     AppLanguage.ConnectionProblems, DialogType.Error, AppLanguage.BleOk, operation: DFU_FAIL_SIGN);
                 });
             }
@@ -232,7 +232,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
 
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.BleDFUUpgradeSuccessHeadText, 
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleDFUUpgradeSuccessHeadText, 
                             AppLanguage.BleDFUUpgradeSuccess,
                             DialogType.Information, AppLanguage.BleOk, DFU_SUCCESS_SIGN, false);
                     });
@@ -258,7 +258,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             Device.BeginInvokeOnMainThread(async () =>
             {
                 UserDialogs.Instance.Loading().Hide();
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                     msg, DialogType.ScanWarning, AppLanguage.BleOk, operation: DFU_FAIL_SIGN);
             });
         }
@@ -287,11 +287,11 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 if (!(bool)parameters["isCanceled"] && (string)parameters["operation"] == DFU_SUCCESS_SIGN)
                 {
-                    _ = await pw.GoBackToRootAsync();
+                    _ = await _navigationService.GoBackToRootAsync();
                 }
                 else if (!(bool)parameters["isCanceled"] && (string)parameters["operation"] == DFU_FAIL_SIGN)
                 {
-                    _ = await pw.GoBackAsync();
+                    _ = await _navigationService.GoBackAsync();
                 }
                 else
                 {

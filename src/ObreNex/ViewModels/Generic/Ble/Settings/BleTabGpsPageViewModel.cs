@@ -115,7 +115,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 _isPermissionAlertShow = true;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioChooseMethodWarning,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioChooseMethodWarning,
                                                     AppLanguage.PermissionLocationError, DialogType.Warning, "OK");
                 });
             }

@@ -168,7 +168,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 await CrossMedia.Current.Initialize();
                 if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleSetInfoNoCameraTitle,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleSetInfoNoCameraTitle,
                                                      AppLanguage.BleSetInfoNoCameraContent, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
                     return;
                 }
@@ -198,7 +198,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                     }
                     else
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabInfoReplaceImageHead,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabInfoReplaceImageHead,
                                                     AppLanguage.BleTabInfoReplaceImageContent, DialogType.ScanWarning, "OK", RE_TAKE_PICTURE, true);
                     }
                 }
@@ -207,7 +207,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             catch (Plugin.Media.Abstractions.MediaPermissionException mpex)
             {
                 MyLog.ShowLine(mpex.ToString());
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleSetInfoNoCameraTitle,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleSetInfoNoCameraTitle,
                                                  AppLanguage.BleSetInfoNoCameraContent, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
             }
             catch (Exception ex)
@@ -247,7 +247,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
 
                         if(!saveSuccess)
                         {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                                     AppLanguage.BleSetInfoUploadFaildText, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
                             return;
                         }
@@ -260,7 +260,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                     }
                     else
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                     AppLanguage.ConnectionProblems, DialogType.Error, "OK", null);
                     }
                 }
@@ -268,12 +268,12 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             catch (Plugin.Media.Abstractions.MediaPermissionException mpex)
             {
                 MyLog.ShowLine(mpex.ToString());
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleSetInfoNoCameraTitle,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleSetInfoNoCameraTitle,
                                                  AppLanguage.BleSetInfoNoCameraContent, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
             }
             catch (Exception)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                         AppLanguage.BleSetInfoUploadFaildText, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
             }
         }
@@ -327,7 +327,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 }
                 else
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                 AppLanguage.ConnectionProblems, DialogType.Error, "OK", null);
                 }
             }
@@ -341,7 +341,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                                 msg, DialogType.ScanWarning, AppLanguage.BleOk, null);
             });
         }
@@ -350,7 +350,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await PopupDialogHelper.ShowModal(pw, title,
+                await PopupDialogHelper.ShowModal(_navigationService, title,
                                                 "", DialogType.Information, AppLanguage.BleOk, null);
             });
         }
@@ -361,7 +361,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             MyConnectionProgress connState = BLEWrapper.GetInstance().GetDeviceConnStatus(device.MacAddress);
             if (connState != MyConnectionProgress.CONNECTED)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                                                 AppLanguage.BleSetChangeLockMsgNoConn, DialogType.Error, "OK", null, false, DialogBtnImageSet.ImageVisibleLeft);
                 return;
             }

@@ -38,7 +38,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
 
         private async void NavigateToPinCodePage()
         {
-            await pw.NavigateAsync("PinCodePopupPage", new NavigationParameters() { { "repeatInput", true } });
+            await _navigationService.NavigateAsync("PinCodePopupPage", new NavigationParameters() { { "repeatInput", true } });
         }
         
         public void OnNavigatedFrom(INavigationParameters parameters)
@@ -54,7 +54,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 SetPin();
             }
             if(parameters.TryGetValue("isCanceled", out bool isCanceled))
-                if(isCanceled)   pw.GoBackAsync();
+                if(isCanceled)   _navigationService.GoBackAsync();
         }
         
         public async void SetPin()
@@ -63,11 +63,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
             if (res)
             {
                 _previousPinEntered = string.Empty;
-                await pw.NavigateAsync("TellavioPairSuccessPage");
+                await _navigationService.NavigateAsync("TellavioPairSuccessPage");
             }
             else
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.SettingSetPincodeError, DialogType.Error, "OK");
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.SettingSetPincodeError, DialogType.Error, "OK");
             }
         }
     }

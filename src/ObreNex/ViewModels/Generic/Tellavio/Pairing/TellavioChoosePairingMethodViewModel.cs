@@ -10,7 +10,6 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
 {
     public class TellavioChoosePairingMethodViewModel : BaseViewModel, INavigatedAware
     {
-        private readonly INavigationService _navigationService;
         public ImageSource Step1of3Image { get; }
         public ImageSource BottomMowerImage { get; }
         

@@ -52,7 +52,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 if (string.IsNullOrEmpty(SerialNumber)) return;
                 if (!(PinCode.Length == 4))
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairPinFailHeader, AppLanguage.TellavioPairPinFailWrongFormat, DialogType.Error, "OK");
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairPinFailHeader, AppLanguage.TellavioPairPinFailWrongFormat, DialogType.Error, "OK");
                     return;
                 }
 
@@ -61,7 +61,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                     NavigateAsync("TellavioPairSuccessPage");
                 else
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairPinFailHeader, AppLanguage.TellavioPairPinFailDesc, DialogType.Error, "OK");
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairPinFailHeader, AppLanguage.TellavioPairPinFailDesc, DialogType.Error, "OK");
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
             PageTitle = AppLanguage.Tellavio;
             Step2of3Image = branding.PairingWizardStepTwoImageSource;
             BottomMowerImage = branding.PairingWizardBottomMowerImageSource;
-            pw = navigationService;
+            _navigationService = navigationService;
             _deviceService = deviceService;
             _userRepository = userRepository; 
             PairCmd = new DelegateCommand(PairDevice);
@@ -70,20 +70,20 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 {
                     if (res.Result == PairResult.DeviceAlreadySubscribed)
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairAlreadySubscribed, DialogType.Error, "OK");
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairAlreadySubscribed, DialogType.Error, "OK");
                     }
                     else
                         if (res.Result == PairResult.ValidationFailed)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairValidationFailed, DialogType.Error, "OK");
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairValidationFailed, DialogType.Error, "OK");
                         else
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairFailed, string.Join(":", res.ErrorMessage), DialogType.Error, "OK");
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairFailed, string.Join(":", res.ErrorMessage), DialogType.Error, "OK");
                 }
             }
         }
 
         private async Task ShowWarning()
         {
-            await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioChooseMethodWarning, AppLanguage.TellavioChooseMethodWarningDescr, DialogType.Warning, "OK");
+            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioChooseMethodWarning, AppLanguage.TellavioChooseMethodWarningDescr, DialogType.Warning, "OK");
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

@@ -14,11 +14,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
     {
         private readonly IPairDeviceService _deviceService;
         public DelegateCommand LaunchPopupCommand => new DelegateCommand(OnLaunchPopupCommandExecuted);
-        public DelegateCommand<string> NavigateCommand => new DelegateCommand<string>(path => pw.NavigateAsync(path));
+        public DelegateCommand<string> NavigateCommand => new DelegateCommand<string>(path => _navigationService.NavigateAsync(path));
         public string Message { get; set; }
         private async void OnLaunchPopupCommandExecuted()
         {
-            await pw.NavigateAsync("PopupView");
+            await _navigationService.NavigateAsync("PopupView");
         }
 
         private int _pinCode;
@@ -52,7 +52,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
 
         private async void ShowPinPop()
         {
-            await pw.NavigateAsync("PinCodePopupPage", new NavigationParameters() { { "repeatInput",true } });
+            await _navigationService.NavigateAsync("PinCodePopupPage", new NavigationParameters() { { "repeatInput",true } });
         }
 
         public async void SetPin()
@@ -61,11 +61,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
             if (res)
             {
                 _previousPinEntered = string.Empty;
-                await pw.NavigateAsync("TellavioPairSuccessPage");
+                await _navigationService.NavigateAsync("TellavioPairSuccessPage");
             }
             else
             {
-                await PopupDialogHelper.ShowModal(pw,AppLanguage.Error, AppLanguage.SettingSetPincodeError, DialogType.Error, "OK");
+                await PopupDialogHelper.ShowModal(_navigationService,AppLanguage.Error, AppLanguage.SettingSetPincodeError, DialogType.Error, "OK");
                 ShowPinPop();
             }
         }
@@ -89,7 +89,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 SetPin();
             }
             if(parameters.TryGetValue("isCanceled", out bool isCanceled))
-                if(isCanceled)   pw.GoBackAsync();
+                if(isCanceled)   _navigationService.GoBackAsync();
         }
     }
 }

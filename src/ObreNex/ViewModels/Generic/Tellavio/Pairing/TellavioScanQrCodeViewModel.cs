@@ -67,7 +67,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
             Step2of3Image = branding.PairingWizardStepTwoImageSource;
             BottomMowerImage = branding.PairingWizardBottomMowerImageSource;
             IsScanning = true;
-            pw = navigationService;
+            _navigationService = navigationService;
             _deviceService = deviceService;
             _userRepository = userRepository;
             OnScanningResult = new DelegateCommand(OnScanned);
@@ -124,10 +124,10 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
                 {
                     if (res.Result == PairResult.DeviceAlreadySubscribed)
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairAlreadySubscribed, DialogType.Error, "OK");
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairFailed, AppLanguage.TellavioPairAlreadySubscribed, DialogType.Error, "OK");
                     }
                     else
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioPairFailed, string.Join(":", res.ErrorMessage), DialogType.Error, "OK");
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioPairFailed, string.Join(":", res.ErrorMessage), DialogType.Error, "OK");
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Pairing
         }
         private async Task ShowWarning()
         {
-            await PopupDialogHelper.ShowModal(pw, AppLanguage.TellavioChooseMethodWarning, AppLanguage.TellavioChooseMethodWarningDescr, DialogType.Warning, "OK");
+            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.TellavioChooseMethodWarning, AppLanguage.TellavioChooseMethodWarningDescr, DialogType.Warning, "OK");
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)

@@ -160,7 +160,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         {
             _informationService = informationService;
             _deviceService = deviceService;
-            pw = navigationService;
+            _navigationService = navigationService;
             HeaderColor = brand.HeaderColor;
             TypeOfMap = MapType.Satellite;
             PageTitle = "Geofence";
@@ -257,7 +257,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
             if (res.Type != ResultType.Ok)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ErrorLoadSettings,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ErrorLoadSettings,
                     BundleErrors(res.Errors), DialogType.Error,
                     "OK", null, true);
                 return false;
@@ -265,7 +265,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
             if (res.Data == ReturnCode.UserAccessControlError)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                     AppLanguage.WrongPinCode, DialogType.Error,
                     "OK", null, true);
                 return false;
@@ -273,7 +273,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
             if (res.Data != ReturnCode.Success)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                     AppLanguage.SettingSetGeofenceCenterPointError, DialogType.Error,
                     "OK", null, true);
                 return false;
@@ -323,7 +323,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             }
             else
             {    
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                     "No deviceId provided", DialogType.Error,
                     "OK", null, true);
             }

@@ -143,7 +143,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 var res = await _deviceService.SetFactorySettingResetAsync(DeviceId,pinCode);
                 if (res.Type != ApplicationModels.DataResult.ResultType.Ok || res.Data != ReturnCode.Ok)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                         AppLanguage.SettingResetUserSettingsError, DialogType.Error,
                         "OK", null, true);
                     return;
@@ -172,7 +172,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
             if (res.Type == ApplicationModels.DataResult.ResultType.Ok)
             {
-              await pw.GoBackAsync();
+              await _navigationService.GoBackAsync();
             }
         }
 

@@ -173,7 +173,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         WeekTimers.Add(CreateDayTimer(AppLanguage.Sunday,timers.Data.Sunday1,timers.Data.Sunday2));
                     }
                     else
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.ErrorGettingTimers);
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.ErrorGettingTimers);
                     
                 }
                 WeekTimers = new ObservableCollection<TellavioTimerDay>(WeekTimers);
@@ -202,7 +202,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
         {
             var timeSpan = mowerClock - DateTime.Now;
             if (Math.Abs(timeSpan.TotalMinutes) > 10)
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Clock, AppLanguage.ClockSyncWarning, DialogType.Warning);
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Clock, AppLanguage.ClockSyncWarning, DialogType.Warning);
         }
 
         private string GetTimezoneDisplay(int timeZoneOffset)
@@ -267,7 +267,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
                 var res = await _deviceService.SetAllWeekTimersAsync(DeviceId, week);
                 if (res.Type != ResultType.Success)
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.SavingTimers, AppLanguage.SaveTimersError);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SavingTimers, AppLanguage.SaveTimersError);
             }
         }
 

@@ -110,12 +110,12 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 var res = await _deviceService.SetPinProtectionSetting(_deviceId, value, _pinCode);
 
                 if (res.Type != ResultType.Success)
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.SettingSetPincodeError);
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.SettingSetPincodeError);
                 else
                 {
                     if (res.Data != 0)
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.SecuritySettings,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SecuritySettings,
                             AppLanguage.SettingSetPincodeError);
                     }
                 }
@@ -146,11 +146,11 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     {
                         _isLoading = false;
                         _pinCode = 0;
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.SecuritySettings,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SecuritySettings,
                             AppLanguage.WrongPinCode);
                     }
                     else
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.SecuritySettings, AppLanguage.ErrorLoadSettings);
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SecuritySettings, AppLanguage.ErrorLoadSettings);
                 }
             }
         }
@@ -170,13 +170,13 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
 
                     if (res.Type != ResultType.Success)
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.SecuritySettings, AppLanguage.SettingSetGeofenceError);
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SecuritySettings, AppLanguage.SettingSetGeofenceError);
                     }
                     else
                     {
                         if (res.Data != ReturnCode.Success)
                         {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.SecuritySettings,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SecuritySettings,
                                 AppLanguage.SettingSetGeofenceError);
                         }
                     }
@@ -191,7 +191,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             var parameters = new NavigationParameters();
             parameters.Add("repeatInput", true);
             parameters.Add("operation", "changePinOperation");
-            pw.NavigateAsync("PinCodePopupPage",parameters);
+            _navigationService.NavigateAsync("PinCodePopupPage",parameters);
         }
 
 
@@ -230,7 +230,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     {
                         if (parameters.ContainsKey("isCanceled"))
                         {
-                            pw.GoBackAsync();
+                            _navigationService.GoBackAsync();
                         }
                         else
                         {
@@ -257,7 +257,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             {
                 if (res.Data == ReturnCode.Success)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePinCode, AppLanguage.ChangePinCodeOK,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePinCode, AppLanguage.ChangePinCodeOK,
                         DialogType.Information, AppLanguage.OK, "changePinOperationMessage"); 
                     _pinCode = Convert.ToUInt16(newPinCode);
                 }
@@ -265,13 +265,13 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 {
                     
                     // display pin code change error
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePinCode, AppLanguage.SettingSetPincodeError,"changePinOperationMessage");
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePinCode, AppLanguage.SettingSetPincodeError,"changePinOperationMessage");
                 }
             }
             else
             {
                 // display pin code change error
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ChangePinCode, res.Errors.FirstOrDefault(), "changePinOperationMessage");
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ChangePinCode, res.Errors.FirstOrDefault(), "changePinOperationMessage");
             }
             
         }

@@ -251,7 +251,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 var res = await _deviceService.SetNewReadomLoopCodeAsync(DeviceId, pinCode);
                 if (res.Type != ResultType.Success || res.Data != ReturnCode.Success)
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.SettingSetNewLoopCodeError,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.SettingSetNewLoopCodeError,
                         DialogType.Error);
                     return;
                 }
@@ -517,7 +517,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             var sum = _startPointDictionary.Values.Where(x => x.Enabled).Sum(x => x.HowOften);
             if (sum > 100)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.SaveStartPoints, AppLanguage.StartPointMoreThanHundredPercent,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SaveStartPoints, AppLanguage.StartPointMoreThanHundredPercent,
                     DialogType.Error);
                 return;
             }
@@ -577,7 +577,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                 }
             }
             if (!saved)
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.SaveStartPoints, AppLanguage.SettingStartPointError,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.SaveStartPoints, AppLanguage.SettingStartPointError,
                     DialogType.Error);
         }
 
@@ -797,7 +797,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     var errMess = BundleErrors(errors);
                     if (!string.IsNullOrEmpty(errMess))
                     {
-                        await PopupDialogHelper.ShowModal(pw, AppLanguage.ErrorLoadSettings, errMess,
+                        await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ErrorLoadSettings, errMess,
                             DialogType.Error);
                         return false;
                     }
@@ -805,13 +805,13 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
             }
             catch (TaskCanceledException taske)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ErrorLoadSettings,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ErrorLoadSettings,
                     AppLanguage.ConnectionProblems, DialogType.Error);
                 return false;
             }
             catch (Exception e)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.ErrorLoadSettings,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.ErrorLoadSettings,
                     e.Message, DialogType.Error);
                 return false;
             }
@@ -846,7 +846,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                     case SettingsType.Name:
                         res = await _deviceService.SetDeviceName(DeviceId, Name, _deviceItem.Sn);
                         if (res.Type != ResultType.Success)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                 AppLanguage.SettingSetDeviceNameError,
                                 DialogType.Error);
 
@@ -860,7 +860,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         res = await _deviceService.SetRainSensorSetting(DeviceId, IsUseRainSensor);
 
                         if (res.Type != ResultType.Success)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                 AppLanguage.SettingSetRainSensorError,
                                 DialogType.Error);
                         else resRainResult = IsUseRainSensor;
@@ -874,7 +874,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         res = await _deviceService.SetUseWireSettingAsync(DeviceId, IsUseWire);
 
                         if (res.Type != ResultType.Success)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                 AppLanguage.SettingUseBoundaryWireError,
                                 DialogType.Error);
 
@@ -888,7 +888,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         res = await _deviceService.SetCorridorWidthForBoundaryWireAsync(DeviceId, MaxDistFromBoundary);
 
                         if (res.Type != ResultType.Success)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                 AppLanguage.SettingMaxDistanceError,
                                 DialogType.Error);
 
@@ -902,7 +902,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         res = await _deviceService.SetCorridorWidthForGuideWireAsync(DeviceId, MaxDistFromGuide);
 
                         if (res.Type != ResultType.Success)
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error,
                                 AppLanguage.SettingMaxDistanceFollowGWError,
                                 DialogType.Error);
 
@@ -922,7 +922,7 @@ namespace ObreNex.ViewModels.Generic.Tellavio.Settings
                         var errMess = BundleErrors(res.Errors);
                         if (!string.IsNullOrEmpty(errMess))
                         {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, errMess,
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, errMess,
                                 DialogType.Error);
                             return false;
                         }
