@@ -43,10 +43,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         private readonly string DFU_FAIL_SIGN = "DFU_Fail";
         private readonly int MAX_DFU_TIME = 3 * 60 * 1000; //3min
 
-        /// 
-        /// Initializes a new instance of the  class.
-        /// 
-        ///  An INavigationService instance.
+        /// <summary>
+        /// Initializes a new instance of the <see cref="BleDFUStartPageViewModel"/> class.
+        /// </summary>
+        /// <param name="navigationService">An INavigationService instance.</param>
         public BleDFUStartPageViewModel(INavigationService navigationService,
             IBrandDesign branding,
             IBleDeviceService deviceService,
@@ -63,9 +63,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         #region -- Bindable properties --
 
         private ImageSource _bleBatteryImg;
-        /// 
+        /// <summary>
         /// Battery image.
-        /// 
+        /// </summary>
         public ImageSource BleBatteryImg
         {
             get => _bleBatteryImg;
@@ -73,9 +73,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string remoteTargetVersion;
-        /// 
+        /// <summary>
         /// Remote target version string
-        /// 
+        /// </summary>
         public string RemoteTargetVersion
         {
             get => remoteTargetVersion;
@@ -83,9 +83,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string deviceName;
-        /// 
+        /// <summary>
         /// Device name
-        /// 
+        /// </summary>
         public string DeviceName
         {
             get => deviceName;
@@ -93,9 +93,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string deviceCurrentVersion;
-        /// 
+        /// <summary>
         /// Current device firmware version string.
-        /// 
+        /// </summary>
         public string DeviceCurrentVersion
         {
             get => deviceCurrentVersion;
@@ -110,9 +110,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private bool isCanDFU = false;
-        /// 
+        /// <summary>
         /// Can DFU.
-        /// 
+        /// </summary>
         public bool IsCanDFU
         {
             get => isCanDFU;
@@ -141,10 +141,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             }
         }
 
-        /// 
+        /// <summary>
         /// Check service whether upgrade device is success.
-        /// 
-        /// it is newest version 
+        /// </summary>
+        /// <param name="isUpToDate">it is newest version</param>
         private void CheckDFUTaskSuccess(bool isUpToDate)
         {
             if (!isUpToDate)
@@ -154,9 +154,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             UserDialogs.Instance.Loading().Hide();
         }
 
-        /// 
+        /// <summary>
         /// Check service whether upgrade device is failed.
-        /// 
+        /// </summary>
         private void CheckDFUTaskFail()
         {
             IsCanDFU = false;
