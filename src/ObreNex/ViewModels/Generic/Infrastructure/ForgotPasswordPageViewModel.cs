@@ -38,7 +38,7 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
             _userRepository = userRepository;
             _branding = branding;
             _environmentStorage = environmentStorage;
-            pw = navigationService;
+            _navigationService = navigationService;
 
             PageTitle = AppLanguage.LoginPageForgotBtn;
             SubHeader = AppLanguage.ForgotPasswordSubHeader;
@@ -100,28 +100,28 @@ namespace ObreNex.ViewModels.Generic.Infrastructure
         {
             if (string.IsNullOrEmpty(email))
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid,
                     DialogType.Error, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
                 return;
             }
 
             if (!CredentialValidation.IsEmailValid(email.Trim()).Data)
             {
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid, 
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, AppLanguage.RegistrationPageEmailInvalid, 
                     DialogType.Error, AppLanguage.BleOk, null, false, DialogBtnImageSet.ImageVisibleLeft);
                 return;
             }
 
-            var obj = new PasswordForgotRequest
+            var request = new PasswordForgotRequest
             {
                 email = email.Trim(),
                 corpId = _environmentStorage.Get(_userRepository.CurrentEnvironment).CompanyId
             };
-            var res = await _accountService.UserForgotPassword(obj);
+            var res = await _accountService.UserForgotPassword(request);
             if (res.Type == ResultType.Successful)
                 NavigateAsync("ForgotPasswordSuccessfulPage");
             else
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.Error, res.Errors.FirstOrDefault(),
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.Error, res.Errors.FirstOrDefault(),
                     DialogType.Error, "OK", null);
             }
 

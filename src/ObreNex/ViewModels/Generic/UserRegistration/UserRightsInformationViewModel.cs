@@ -6,9 +6,6 @@ using ApplicationModels.Translation;
 using ObreNex.Helpers;
 using Prism.Commands;
 using Prism.Navigation;
-using ApplicationInterfaces.Brandings;
-using ApplicationInterfaces.Repositories;
-using ApplicationInterfaces.Services;
 using Xamarin.Forms;
 
 namespace ObreNex.ViewModels.Generic.UserRegistration
@@ -43,7 +40,7 @@ namespace ObreNex.ViewModels.Generic.UserRegistration
         #region Ctor
         public UserRightsInformationViewModel(INavigationService navigationService, IAccountService accountService, IBrandDesign branding, IRegistrationRepository registrationRepository) : base(navigationService)
         {
-            pw = navigationService;
+            _navigationService = navigationService;
             _accountService = accountService;
             _branding = branding;
             _registrationRepository = registrationRepository;

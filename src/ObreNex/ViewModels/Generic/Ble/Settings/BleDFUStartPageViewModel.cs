@@ -43,10 +43,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         private readonly string DFU_FAIL_SIGN = "DFU_Fail";
         private readonly int MAX_DFU_TIME = 3 * 60 * 1000; //3min
 
-        /// 
-        /// Initializes a new instance of the  class.
-        /// 
-        ///  An INavigationService instance.
+        /// <summary>
+        /// Initializes a new instance of the <see cref="BleDFUStartPageViewModel"/> class.
+        /// </summary>
+        /// <param name="navigationService">An INavigationService instance.</param>
         public BleDFUStartPageViewModel(INavigationService navigationService,
             IBrandDesign branding,
             IBleDeviceService deviceService,
@@ -63,9 +63,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         #region -- Bindable properties --
 
         private ImageSource _bleBatteryImg;
-        /// 
+        /// <summary>
         /// Battery image.
-        /// 
+        /// </summary>
         public ImageSource BleBatteryImg
         {
             get => _bleBatteryImg;
@@ -73,9 +73,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string remoteTargetVersion;
-        /// 
+        /// <summary>
         /// Remote target version string
-        /// 
+        /// </summary>
         public string RemoteTargetVersion
         {
             get => remoteTargetVersion;
@@ -83,9 +83,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string deviceName;
-        /// 
+        /// <summary>
         /// Device name
-        /// 
+        /// </summary>
         public string DeviceName
         {
             get => deviceName;
@@ -93,9 +93,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private string deviceCurrentVersion;
-        /// 
+        /// <summary>
         /// Current device firmware version string.
-        /// 
+        /// </summary>
         public string DeviceCurrentVersion
         {
             get => deviceCurrentVersion;
@@ -110,9 +110,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
         }
 
         private bool isCanDFU = false;
-        /// 
+        /// <summary>
         /// Can DFU.
-        /// 
+        /// </summary>
         public bool IsCanDFU
         {
             get => isCanDFU;
@@ -130,7 +130,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                    await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                     AppLanguage.ConnectionProblems, DialogType.Error, AppLanguage.BleOk, operation: DFU_FAIL_SIGN);
                 });
             }
@@ -141,10 +141,10 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             }
         }
 
-        /// 
+        /// <summary>
         /// Check service whether upgrade device is success.
-        /// 
-        /// it is newest version 
+        /// </summary>
+        /// <param name="isUpToDate">it is newest version</param>
         private void CheckDFUTaskSuccess(bool isUpToDate)
         {
             if (!isUpToDate)
@@ -154,9 +154,9 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             UserDialogs.Instance.Loading().Hide();
         }
 
-        /// 
+        /// <summary>
         /// Check service whether upgrade device is failed.
-        /// 
+        /// </summary>
         private void CheckDFUTaskFail()
         {
             IsCanDFU = false;
@@ -198,8 +198,8 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 TargetVersionUrl = TargetVersionUrl.Replace("http://172.30.20.10", baseAddress)
                     .Replace("https://172.30.20.10", baseAddress).Replace("http://", "https://");
 
-                Stream stream1 = HttpDownload(TargetVersionUrl);
-                if (stream1 == null)
+                Stream firmwareStream = HttpDownload(TargetVersionUrl);
+                if (firmwareStream == null)
                 {
                     ShowAlertDialog(AppLanguage.BleDfuFwDownloadError);
                     return;
@@ -215,7 +215,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
                 DfuServiceInitiator.GetInstance(device.MacAddress).PlatFormType = phonePlatformType;
 
                 AddDfuStateAndProgressEvent(true);
-                DfuServiceInitiator.GetInstance(device.MacAddress).SetFirmWareFile(stream1);
+                DfuServiceInitiator.GetInstance(device.MacAddress).SetFirmWareFile(firmwareStream);
                 DfuServiceInitiator.GetInstance(device.MacAddress).StartDfu();
             });
         }
@@ -232,7 +232,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
 
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                            await PopupDialogHelper.ShowModal(pw, AppLanguage.BleDFUUpgradeSuccessHeadText, 
+                            await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleDFUUpgradeSuccessHeadText, 
                             AppLanguage.BleDFUUpgradeSuccess,
                             DialogType.Information, AppLanguage.BleOk, DFU_SUCCESS_SIGN, false);
                     });
@@ -258,7 +258,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             Device.BeginInvokeOnMainThread(async () =>
             {
                 UserDialogs.Instance.Loading().Hide();
-                await PopupDialogHelper.ShowModal(pw, AppLanguage.BleTabSettingErrorDialogHeadText,
+                await PopupDialogHelper.ShowModal(_navigationService, AppLanguage.BleTabSettingErrorDialogHeadText,
                     msg, DialogType.ScanWarning, AppLanguage.BleOk, operation: DFU_FAIL_SIGN);
             });
         }
@@ -287,11 +287,11 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 if (!(bool)parameters["isCanceled"] && (string)parameters["operation"] == DFU_SUCCESS_SIGN)
                 {
-                    _ = await pw.GoBackToRootAsync();
+                    _ = await _navigationService.GoBackToRootAsync();
                 }
                 else if (!(bool)parameters["isCanceled"] && (string)parameters["operation"] == DFU_FAIL_SIGN)
                 {
-                    _ = await pw.GoBackAsync();
+                    _ = await _navigationService.GoBackAsync();
                 }
                 else
                 {
@@ -363,9 +363,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             {
                 var request = WebRequest.Create(url) as System.Net.HttpWebRequest;
                 var response = request.GetResponse() as HttpWebResponse;
-                var stream = response.GetResponseStream();
-
-                return stream;
+                return response.GetResponseStream();
             }
             catch (Exception e)
             {

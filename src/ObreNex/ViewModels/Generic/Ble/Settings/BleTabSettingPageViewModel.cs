@@ -22,7 +22,6 @@ using ApplicationModels.Translation;
 using ApplicationModels.DataResult;
 using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.Enums;
-using Rg.Plugins.Popup.Extensions;
 using ObreNex.Enums;
 using ObreNex.ViewDTO.BleDeviceItem;
 
@@ -394,7 +393,7 @@ namespace ObreNex.ViewModels.Generic.Ble.Settings
             if (parameters.ContainsKey("macAddress"))
             {
                 var macAddress = (string)parameters["macAddress"];
-                device = (BleAgent.Models.MyBatteryDevice)DeviceManager.GetInstance().GetDevice(macAddress);
+                device = DeviceManager.GetInstance().GetDevice(macAddress);
                 _oldName = device.DeviceName;
                 BleDeviceName = _oldName;
                 BleIsLock = device.Is_battery_lock;
