@@ -40,7 +40,7 @@ namespace ObreNex.ViewDTO
         }
         private readonly IDeviceService _deviceService;
         private readonly ISubscribeDataPointService _subscribeDataPointService;
-        private readonly IMowerStateRepository _mowerState;
+        private readonly IMowerStateRepository _mowerStateRepository;
         private readonly IMowerFotaService _fotaService;
         private DelegateCommand _buttonOneCommand;
         DelegateCommand _buttonTwoCommand;
@@ -178,13 +178,13 @@ namespace ObreNex.ViewDTO
             ISubscribeDataPointService subscribeDataPointService,
             INavigationService navigationService,
             IBrandDesign branding,
-            IMowerStateRepository mowerState,
+            IMowerStateRepository mowerStateRepository,
             IMowerFotaService fotaService
             ) : base(navigationService)
         {
             _deviceService = deviceService;
             _subscribeDataPointService = subscribeDataPointService;
-            _mowerState = mowerState;
+            _mowerStateRepository = mowerStateRepository;
             _fotaService = fotaService;
 
             ButtonOneCommand = new DelegateCommand(ButtonOneClick);
@@ -473,17 +473,17 @@ namespace ObreNex.ViewDTO
 
         private void SetMowerState()
         {
-            var mowerState = _mowerState.GetCurrentStateForMower(DeviceId);
+            var mowerState = _mowerStateRepository.GetCurrentStateForMower(DeviceId);
             if (mowerState == null) mowerState = new MowerStateDto();
             mowerState.DeviceId = DeviceId;
             mowerState.LastErrorEventId = _errorEventId;
             mowerState.LastErrorShownTimeStamp = _errorTimestamp;
-            _mowerState.SetCurrentStateForMower(mowerState);
+            _mowerStateRepository.SetCurrentStateForMower(mowerState);
         }
 
         private void GetMowerState()
         {
-            var mowerState = _mowerState.GetCurrentStateForMower(DeviceId);
+            var mowerState = _mowerStateRepository.GetCurrentStateForMower(DeviceId);
 
             if (mowerState != null)
             {
