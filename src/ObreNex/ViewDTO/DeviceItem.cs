@@ -368,7 +368,7 @@ namespace ObreNex.ViewDTO
 
         private void UpdateParkedReason(long statusSourceForNextStart)
         {
-            _parkedReasonStatus = (ParkedReason) (int) statusSourceForNextStart;
+            _parkedReasonStatus = (ParkedReason) statusSourceForNextStart;
             switch (_parkedReasonStatus)
             {
                 case ParkedReason.NoSource:
