@@ -315,7 +315,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
 
                 var device = DeviceManager.GetInstance().GetDevice(MacAddress);
 
-                var addDataPointTask = _deviceService.SetDeviceDatapoint(ViewModels.Generic.Ble.DataPoint.DataPointUtils.GetJsonFromList(dataPoints, device.MacAddress));
+                _deviceService.SetDeviceDatapoint(ViewModels.Generic.Ble.DataPoint.DataPointUtils.GetJsonFromList(dataPoints, device.MacAddress));
 
             });
 
@@ -336,7 +336,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
 
             var battery = device.Battery_soc;
 
-            BatteryValue = battery * 1.0 / 100d;
+            BatteryValue = battery / 100d;
 
             if (battery < BatteryLevel1)
             {
@@ -357,9 +357,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
             }
             else
             {
-                var percent = $"{battery,1 }%";
-
-                BatteryPercent = percent;
+                BatteryPercent = $"{battery,1 }%";
             }
         }
 
@@ -415,8 +413,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
 
             if (string.IsNullOrEmpty(modelNumber))
             {
-                imageSource = branding.BleDeviceItemIcon;
-                return imageSource;
+                return branding.BleDeviceItemIcon;
             }
 
             modelNumber = modelNumber.ToUpper();
@@ -531,7 +528,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
                 {
                     var device = DeviceManager.GetInstance().GetDevice(MacAddress);
 
-                    var deviceTask = _deviceService.SetDeviceDatapoint(ViewModels.Generic.Ble.DataPoint.DataPointUtils.GetJsonFromDevice(device));
+                    _deviceService.SetDeviceDatapoint(ViewModels.Generic.Ble.DataPoint.DataPointUtils.GetJsonFromDevice(device));
 
                     IDictionary<string, Object> lockAbout = new Dictionary<string, Object>();
 
@@ -555,9 +552,7 @@ namespace ObreNex.ViewDTO.BleDeviceItem
         {
             var st = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
 
-            var timestamp = (System.DateTime.Now - st).TotalMilliseconds;
-
-            return timestamp;
+            return (System.DateTime.Now - st).TotalMilliseconds;
         }
     }
 
