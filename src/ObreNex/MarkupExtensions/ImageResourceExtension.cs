@@ -16,12 +16,7 @@ namespace ObreNex.MarkupExtensions
             if (Source == null)
                 return null;
 
-            ImageSource imageSource = null;
-
-           
-                imageSource = ImageSource.FromResource(Source, typeof(LanvovoClass).GetTypeInfo().Assembly);
-          
-            return imageSource;
+            return ImageSource.FromResource(Source, typeof(LanvovoClass).GetTypeInfo().Assembly);
         }
     }
 }
