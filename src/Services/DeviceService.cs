@@ -486,10 +486,10 @@ namespace Services
             bool mode)
         {
             int dayIndex = ((int) day + 6) % 7;
-            byte t = (byte) (dayIndex * 2 + timerNumber);
-            byte m = mode ? (byte) 1 : (byte) 0;
+            byte timerIndex = (byte) (dayIndex * 2 + timerNumber);
+            byte modeValue = mode ? (byte) 1 : (byte) 0;
             string packet = new PacketBuilder(useCrc16: false).BuildPackage(XlinkParameter.SetTimerMode,
-                t, m);
+                timerIndex, modeValue);
 
             Result<CommandResponse> response = await SendCommandRawAsync(deviceId, packet);
             return CreateReturnCodeFromCommandResponse(response);
@@ -518,11 +518,11 @@ namespace Services
 
                      if (s.Substring(6, 2) == "00")
                      {
-                         byte[] rofl = this.StringToByteArray(s.Substring(8, 8));
-                         UInt32 unixTime = BitConverter.ToUInt32(rofl, 0);
+                         byte[] unixTimeBytes = this.StringToByteArray(s.Substring(8, 8));
+                         UInt32 unixTime = BitConverter.ToUInt32(unixTimeBytes, 0);
                          
-                         byte[] bofl = StringToByteArray(s.Substring(16, 8));
-                         Int32 offset = BitConverter.ToInt32(bofl, 0);
+                         byte[] offsetBytes = StringToByteArray(s.Substring(16, 8));
+                         Int32 offset = BitConverter.ToInt32(offsetBytes, 0);
 
                          TimeResponse timeResponse = new TimeResponse();
                          timeResponse.ReturnCode = 0;
@@ -811,8 +811,8 @@ namespace Services
         {
             if (payload.ToLower().StartsWith("ffff04"))
             {
-                string noStart = new PacketBuilder(useCrc16: false).BuildPackage(param).Substring(0,4).ToLower();
-                if (payload.ToLower().EndsWith(noStart))
+                string parameterId = new PacketBuilder(useCrc16: false).BuildPackage(param).Substring(0,4).ToLower();
+                if (payload.ToLower().EndsWith(parameterId))
                 {
                     if (payload.Substring(6, 2) == "00")
                         return ResultType.Cmd_NAK_SecurityLock;
