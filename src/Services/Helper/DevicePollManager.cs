@@ -20,7 +20,7 @@ namespace Services.Helper
         private EventHandler<DataPointEventArgs> _callBack;
         private int _deviceId = -1;
         private int _timerElapasedCount;
-        private int _isForced = -1;
+        private int _forcedDataPointIndex = -1;
         private bool _pause; // dont like it but there is not other easy way to bereak a for each because a return value
 
 
@@ -80,16 +80,16 @@ namespace Services.Helper
         }
 
 
-        public async void ForcePollAsync(XlinkParameter dataPointIndex)
+        public async void ForcePollAsync(XlinkParameter dataPoint)
         {
-            _isForced = ParameterIndexMap.GetIndexForParameter(dataPointIndex);
+            _forcedDataPointIndex = ParameterIndexMap.GetIndexForParameter(dataPoint);
             
-            if (RequestDataPoint(dataPointIndex))
+            if (RequestDataPoint(dataPoint))
             {
                 await HandleResponseAsync();
                 _timerElapasedCount = 0;
             }
-            _isForced = -1;
+            _forcedDataPointIndex = -1;
         }
 
 
@@ -173,11 +173,11 @@ namespace Services.Helper
                         var oldData = _responseDataPoints[dpKey];
                         if (oldData != null)
                         {
-                            if (_isForced == dpKey)
+                            if (_forcedDataPointIndex == dpKey)
                             {
                                 _responseDataPoints[dpKey] = newData;
                                 MakeCallback(dpKey,newData);
-                                _isForced = -1;
+                                _forcedDataPointIndex = -1;
                             }
 
                             if (newData.ReportTime != oldData.ReportTime)
