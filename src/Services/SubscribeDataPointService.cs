@@ -51,21 +51,21 @@ namespace Services
         /// <returns></returns>
         public bool SubscribeDataPoints(int deviceId, List<XlinkParameter> datapointIndexes, EventHandler<DataPointEventArgs> callBack)
         {
-            DevicePollManager ppm = null;
+            DevicePollManager pollManager = null;
             if (!_pollManagers.ContainsKey(deviceId))
             {
-                ppm = new DevicePollManager(_deviceService);
-                _pollManagers.Add(deviceId, ppm);
+                pollManager = new DevicePollManager(_deviceService);
+                _pollManagers.Add(deviceId, pollManager);
             }
             else
             {
-                ppm = _pollManagers[deviceId];
+                pollManager = _pollManagers[deviceId];
             }
 
             foreach (var index in datapointIndexes)
             {
-                if (ppm.AddPoint(deviceId, index))
-                    ppm.ForcePollAsync(index);
+                if (pollManager.AddPoint(deviceId, index))
+                    pollManager.ForcePollAsync(index);
             }
 
             if (!DoesListContainCallback(callBack, deviceId))
@@ -79,8 +79,8 @@ namespace Services
                     _callBacks.Add(deviceId, list);
                 }
             }
-            ppm.Init(deviceId, OnPollManagerDataPointChanged);
-            ppm.StartPoll();
+            pollManager.Init(deviceId, OnPollManagerDataPointChanged);
+            pollManager.StartPoll();
             return true;
         }
 
@@ -103,14 +103,14 @@ namespace Services
         /// <returns></returns>
         public bool UnSubscribeDataPoints(int deviceId, List<int> datapointIndexes)
         {
-            _pollManagers.TryGetValue(deviceId, out var ppm);
-            if (ppm != null)
+            _pollManagers.TryGetValue(deviceId, out var pollManager);
+            if (pollManager != null)
             {
                 var isPolling = false;
                 foreach (var index in datapointIndexes ?? new List<int>())
-                    isPolling = ppm.RemovePoint(index);
+                    isPolling = pollManager.RemovePoint(index);
                 if (isPolling) return true;
-                ppm.StopPoll();
+                pollManager.StopPoll();
                 _pollManagers.Remove(deviceId);
                 _callBacks.Remove(deviceId);
                 return true;
@@ -127,9 +127,9 @@ namespace Services
         /// <returns>Was unsubbing succeeful</returns>
         public bool UnSubscribeAllDataPointsForDevice(int deviceId)
         {
-            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            if (_pollManagers.TryGetValue(deviceId, out var pollManager))
             {
-                ppm?.StopPoll();
+                pollManager?.StopPoll();
                 _pollManagers?.Remove(deviceId);
                 _callBacks.Remove(deviceId);
                 return true;
@@ -140,33 +140,33 @@ namespace Services
 
         public void ForceReadDataPoints(int deviceId, XlinkParameter parameter)
         {
-            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            if (_pollManagers.TryGetValue(deviceId, out var pollManager))
             {
-                ppm.ForcePollAsync(parameter);
+                pollManager.ForcePollAsync(parameter);
             }
         }
 
         public void StartReadOut(int deviceId)
         {
-            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            if (_pollManagers.TryGetValue(deviceId, out var pollManager))
             {
-                ppm?.StartPoll();
+                pollManager?.StartPoll();
             }
         }
 
         public void PauseReadOut(int deviceId)
         {
-            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            if (_pollManagers.TryGetValue(deviceId, out var pollManager))
             {
-                ppm.PausePoll();
+                pollManager.PausePoll();
             }
         }
 
         public void ResumeReadOut(int deviceId)
         {
-            if (_pollManagers.TryGetValue(deviceId, out var ppm))
+            if (_pollManagers.TryGetValue(deviceId, out var pollManager))
             {
-                ppm.ResumePoll();
+                pollManager.ResumePoll();
             }
         }
     }
