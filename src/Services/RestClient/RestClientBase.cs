@@ -109,9 +109,9 @@ namespace Services.RestClient
         protected Result<T> HandleXlinkException<T>(ApiException ax)
         {
 
-            var x = ReadError(ax);
+            var error = ReadError(ax);
 
-            var errorCode = x?.error.code ?? 0;
+            var errorCode = error?.error.code ?? 0;
 
             return HandleXlinkException<T>(errorCode);
 
