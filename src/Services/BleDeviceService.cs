@@ -22,9 +22,9 @@ namespace Services
         private readonly DeviceApi _api;
         public BleDeviceService(IUserRepository userRepository, IEnvironmentStorage storage) : base(userRepository, storage)
         {
-            var handler = new System.Net.Http.HttpClient()
+            var httpClient = new System.Net.Http.HttpClient()
             { BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(15) };
-            _api = RestService.For<DeviceApi>(handler, ApiSettings);
+            _api = RestService.For<DeviceApi>(httpClient, ApiSettings);
 
         }
         public async Task<Result<string>> SubscribeBleDeviceAsync(int userId, string active_code, string mac, string product_id)
@@ -98,9 +98,9 @@ namespace Services
                 }
 
             }
-            catch (ApiException api)
+            catch (ApiException apiEx)
             {
-                return new Result<ReturnCode>(ResultType.Error, api.Content);
+                return new Result<ReturnCode>(ResultType.Error, apiEx.Content);
             }
             catch (Exception ex)
             {
@@ -118,9 +118,9 @@ namespace Services
                 return new Result<ReturnCode>(ReturnCode.Ok);
 
             }
-            catch (ApiException api)
+            catch (ApiException apiEx)
             {
-                return new Result<ReturnCode>(ResultType.Error, api.Content);
+                return new Result<ReturnCode>(ResultType.Error, apiEx.Content);
             }
             catch (Exception ex)
             {
