@@ -174,9 +174,9 @@ namespace Services
         private string GetTag(string content, string type)
         {
             if (string.IsNullOrEmpty(content)) return null;
-            var d = content.Split('|');
-            if (!d.Length.Equals(2)) return null;
-            if (d[0] == type) return d[1];
+            var parts = content.Split('|');
+            if (!parts.Length.Equals(2)) return null;
+            if (parts[0] == type) return parts[1];
             return null;
         }
         private string SetTag(string content, string type)
