@@ -2,6 +2,7 @@ using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
+using ApplicationModels.Error;
 using ApplicationModels.Mapper;
 using ApplicationModels.Models;
 using ApplicationModels.Models.User;
@@ -53,10 +54,10 @@ namespace Services
 			{
 				var jsonError = ReadError(ex);
 
-				if (jsonError.error.code == 4041010)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_CORP_NOT_EXISTS)
 					return new Result<EmailRegisterResponse>(ResultType.Error, AppLanguage.CompanyNotExist);
 
-				if (jsonError.error.code == 4001006)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_REGISTER_EMAIL_EXISTS)
 					return new Result<EmailRegisterResponse>(ResultType.Error, AppLanguage.EmailAlreadyExist);
 
 				return new Result<EmailRegisterResponse>(ResultType.Error, AppLanguage.ConnectionProblems);
@@ -83,27 +84,27 @@ namespace Services
 			catch (ApiException ex)
 			{
 				var jsonError = ReadError(ex);
-				if (jsonError.error.code == 4001001)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_PARAM_VALID_ERROR)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, AppLanguage.WrongPassword);
 				}
-				if(jsonError.error.code == 4001061)
+				if(jsonError.error.code == XLinkErrorCodes.ERROR_API_ACCOUNT_PASSWORD_RETRY_LIMIT)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, "Number of retries limit reached. Please wait before you try again or use forgot password link");
 				}
-				if (jsonError.error.code == 4001008)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_ACCOUNT_VAILD_ERROR)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, "Account is not yet activated. Check your email.");
 				}
-				if (jsonError.error.code == 4041010)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_CORP_NOT_EXISTS)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, AppLanguage.CompanyNotExist);
 				}
-				if (jsonError.error.code == 4001007)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_ACCOUNT_PASSWORD_ERROR)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, AppLanguage.WrongPassword);
 				}
-				if (jsonError.error.code == 4041011)
+				if (jsonError.error.code == XLinkErrorCodes.ERROR_API_USER_NOT_EXISTS)
 				{
 					return new Result<UserAuthResponse>(ResultType.Error, AppLanguage.UserNotExist);
 				}

@@ -2,6 +2,7 @@ using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Device;
 using ApplicationModels.Models.Device_BLE;
@@ -44,7 +45,7 @@ namespace Services
             catch (ApiException apiEx)
             {
                 ErrorModel err = ReadError(apiEx);
-                if (err.error.code == 4041008)
+                if (err.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
             }
@@ -68,7 +69,7 @@ namespace Services
             catch (ApiException apiEx)
             {
                 ErrorModel err = ReadError(apiEx);
-                if (err.error.code == 4041008)
+                if (err.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
             }
@@ -144,7 +145,7 @@ namespace Services
                 try
                 {
                     ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(apiEx.Content);
-                    if (err.error.code == 4031022)
+                    if (err.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH)
                         return new Result<DeviceExtendResponse>(ResultType.Error, "Access token expired.");
                 }
                 catch(Exception e) { }

@@ -3,6 +3,7 @@ using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
 using ApplicationModels.Enums;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Device_BLE;
 using ApplicationModels.StorageDto.Authentication;
@@ -93,7 +94,7 @@ namespace Services
                 {
                     err = JsonConvert.DeserializeObject<ErrorModel>(e.Content);
 
-                    if (err.error.code == 4031022)
+                    if (err.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH)
                         return new Result<DeviceIdentifyCodesResponse>(ResultType.Unauthentificated, "Access token expired.");
                 }
                 catch { }
@@ -129,7 +130,7 @@ namespace Services
                 {
                     err = JsonConvert.DeserializeObject<ErrorModel>(e.Content);
 
-                    if (err.error.code == 4031022)
+                    if (err.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH)
                         return new Result<IdentifyCode>(ResultType.Unauthentificated, "Access token expired.");
                 }
                 catch { }

@@ -10,6 +10,7 @@ using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
 using ApplicationModels.Enums;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Command;
 using ApplicationModels.Models.Device;
@@ -77,7 +78,7 @@ namespace Services
                 try
                 {
                     ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
-                    if (err.error.code == 4031022)
+                    if (err.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH)
                         return new Result<SubscribeDevicesResponse>(ResultType.TokenExpired,
                             "Access token expired.");
                 }
@@ -885,7 +886,7 @@ namespace Services
             catch (ApiException ex)
             {
                 ErrorModel err = ReadError(ex);
-                if (err.error.code == 4041008)
+                if (err.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS)
                     return new Result<string>(ResultType.TokenExpired, "Device Id doesn't exist");
                 return new Result<string>(ResultType.TokenExpired, ex.Message);
             }

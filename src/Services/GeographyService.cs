@@ -5,6 +5,7 @@ using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Geography;
 using ApplicationModels.Translation;
@@ -45,7 +46,7 @@ namespace Services
                 try
                 {
                     var errModel = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
-                    if (errModel.error.code == 4031022) // ACCESS TOKEN EXPIRED
+                    if (errModel.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH) // ACCESS TOKEN EXPIRED
                         return new Result<CountryListResponse>(ResultType.GeneralFail, "Access token expired.");
                     return new Result<CountryListResponse>(ResultType.GeneralFail, ex.Message);
                 }
@@ -80,7 +81,7 @@ namespace Services
                 try
                 {
                     var errModel = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
-                    if (errModel.error.code == 4031022) // ACCESS TOKEN EXPIRED
+                    if (errModel.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH) // ACCESS TOKEN EXPIRED
                         return new Result<ProvinceListResponse>(ResultType.GeneralFail, "Access token expired.");
                     return new Result<ProvinceListResponse>(ResultType.GeneralFail, ex.Message);
                 }
@@ -115,7 +116,7 @@ namespace Services
                 try
                 {
                     var errModel = JsonConvert.DeserializeObject<ErrorModel>(ex.Content);
-                    if (errModel.error.code == 4031022) // ACCESS TOKEN EXPIRED
+                    if (errModel.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH) // ACCESS TOKEN EXPIRED
                         return new Result<CityListResponse>(ResultType.GeneralFail, "Access token expired.");
                     return new Result<CityListResponse>(ResultType.GeneralFail, ex.Message);
                 }

@@ -8,6 +8,7 @@ using Services.RestClient;
 using ApplicationInterfaces.Services;
 using ApplicationModels.DataResult;
 using ApplicationModels.Enums;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Device;
 using ApplicationModels.Translation;
@@ -277,17 +278,17 @@ namespace Services
             catch (ApiException e)
             {
                 var errModel = ReadError(e);
-                if (errModel.error.code == 4041005) //no product with this id
+                if (errModel.error.code == XLinkErrorCodes.ERROR_API_PRODUCT_NOT_EXISTS) //no product with this id
                 {
                     return new Result<SerialNumberSubscribeResponse>(ResultType.GeneralFail, "Product id doesn't exist");
                 }
 
-                if (errModel.error.code == 4041008) //wrong sn
+                if (errModel.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS) //wrong sn
                 {
                     return new Result<SerialNumberSubscribeResponse>(ResultType.GeneralFail, "Device does not exist.");
                 }
 
-                if (errModel.error.code == 4001033) //already subscribed
+                if (errModel.error.code == XLinkErrorCodes.ERROR_API_USER_HAS_SUBSCRIBE_DEVICE) //already subscribed
                 {
                     return new Result<SerialNumberSubscribeResponse>(ResultType.PairedWithAnotherUser, "You already have subscribed to device.");
                 }

@@ -6,6 +6,7 @@ using ApplicationModels.DataResult;
 using ApplicationModels.Models;
 using ApplicationModels.Models.User;
 using ApplicationModels.Enums;
+using ApplicationModels.Error;
 using ApplicationModels.StorageDto;
 using ApplicationModels.Translation;
 using ApplicationInterfaces.Repositories;
@@ -99,7 +100,7 @@ namespace Services.RestClient
         {
             switch (errorCode)
             {
-                case 1001001:
+                case XLinkErrorCodes.ERROR_API_PARAM_NETIO_ERROR:
                     return new Result<T>();
                 default:
                     return new Result<T>(ResultType.ValidationProblems, AppLanguage.Error);
