@@ -52,7 +52,7 @@ namespace Services
             }
         }
 
-        private long GetTotalSizeAsync(DeviceStatusResponse state)
+        private long GetTotalSize(DeviceStatusResponse state)
         {
             if (state.Datapoints.TryGetValue(
                 ParameterIndexMap.GetIndexForParameter(XlinkParameter.GetSwHeaderInfo).ToString(), 
