@@ -2,6 +2,7 @@ using ApplicationInterfaces.Repositories;
 using ApplicationInterfaces.Services;
 using ApplicationModels.Api;
 using ApplicationModels.DataResult;
+using ApplicationModels.Error;
 using ApplicationModels.Models;
 using ApplicationModels.Models.Device;
 using ApplicationModels.Models.Device_BLE;
@@ -22,9 +23,9 @@ namespace Services
         private readonly DeviceApi _api;
         public BleDeviceService(IUserRepository userRepository, IEnvironmentStorage storage) : base(userRepository, storage)
         {
-            var handler = new System.Net.Http.HttpClient()
+            var httpClient = new System.Net.Http.HttpClient()
             { BaseAddress = new Uri(BaseAddressApiServer), Timeout = TimeSpan.FromSeconds(15) };
-            _api = RestService.For<DeviceApi>(handler, ApiSettings);
+            _api = RestService.For<DeviceApi>(httpClient, ApiSettings);
 
         }
         public async Task<Result<string>> SubscribeBleDeviceAsync(int userId, string active_code, string mac, string product_id)
@@ -44,7 +45,7 @@ namespace Services
             catch (ApiException apiEx)
             {
                 ErrorModel err = ReadError(apiEx);
-                if (err.error.code == 4041008)
+                if (err.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
             }
@@ -68,7 +69,7 @@ namespace Services
             catch (ApiException apiEx)
             {
                 ErrorModel err = ReadError(apiEx);
-                if (err.error.code == 4041008)
+                if (err.error.code == XLinkErrorCodes.ERROR_API_DEVICE_NOT_EXISTS)
                     return new Result<string>(ApplicationModels.DataResult.ResultType.Error, "Device Id doesn't exist");
                 return new Result<string>(ApplicationModels.DataResult.ResultType.Error, apiEx.Message);
             }
@@ -98,9 +99,9 @@ namespace Services
                 }
 
             }
-            catch (ApiException api)
+            catch (ApiException apiEx)
             {
-                return new Result<ReturnCode>(ResultType.Error, api.Content);
+                return new Result<ReturnCode>(ResultType.Error, apiEx.Content);
             }
             catch (Exception ex)
             {
@@ -118,9 +119,9 @@ namespace Services
                 return new Result<ReturnCode>(ReturnCode.Ok);
 
             }
-            catch (ApiException api)
+            catch (ApiException apiEx)
             {
-                return new Result<ReturnCode>(ResultType.Error, api.Content);
+                return new Result<ReturnCode>(ResultType.Error, apiEx.Content);
             }
             catch (Exception ex)
             {
@@ -144,7 +145,7 @@ namespace Services
                 try
                 {
                     ErrorModel err = JsonConvert.DeserializeObject<ErrorModel>(apiEx.Content);
-                    if (err.error.code == 4031022)
+                    if (err.error.code == XLinkErrorCodes.ERROR_API_ACCESS_TOKEN_REFRESH)
                         return new Result<DeviceExtendResponse>(ResultType.Error, "Access token expired.");
                 }
                 catch(Exception e) { }

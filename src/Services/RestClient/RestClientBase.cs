@@ -6,6 +6,7 @@ using ApplicationModels.DataResult;
 using ApplicationModels.Models;
 using ApplicationModels.Models.User;
 using ApplicationModels.Enums;
+using ApplicationModels.Error;
 using ApplicationModels.StorageDto;
 using ApplicationModels.Translation;
 using ApplicationInterfaces.Repositories;
@@ -99,7 +100,7 @@ namespace Services.RestClient
         {
             switch (errorCode)
             {
-                case 1001001:
+                case XLinkErrorCodes.ERROR_API_PARAM_NETIO_ERROR:
                     return new Result<T>();
                 default:
                     return new Result<T>(ResultType.ValidationProblems, AppLanguage.Error);
@@ -109,9 +110,9 @@ namespace Services.RestClient
         protected Result<T> HandleXlinkException<T>(ApiException ax)
         {
 
-            var x = ReadError(ax);
+            var error = ReadError(ax);
 
-            var errorCode = x?.error.code ?? 0;
+            var errorCode = error?.error.code ?? 0;
 
             return HandleXlinkException<T>(errorCode);
 
